@@ -1,0 +1,106 @@
+namespace NordaVel.Game {
+    /// <summary>
+    /// Members have no explicit values, so each one's number is its position from zero. Inserting
+    /// or reordering entries renumbers every later member.
+    /// </summary>
+    public enum IncomingNetworkEventForGame {
+        /// <summary>
+        /// NONE is 0, which is also the value of a default or uninitialised field of this type.
+        /// </summary>
+        NONE,
+        SEAT_SELECTION_SUCCESS,
+        SEAT_SELECTION_ERROR,
+        PLAYER_AVATAR_UPDATED,
+        TABLE_SEAT_UPDATE_RECEIVED,
+        PLAYER_TURN_RECEIVED,
+        PLAYER_TURN_UPDATE_RECEIVED,
+        HAND_CARDS_RECEIVED,
+        TABLE_LEAVE_RECEIVED,
+        TABLE_LEAVE_SUCCESS,
+        TABLE_LEAVE_ERROR,
+        TABLE_STANDUP_SUCCESS,
+        TABLE_STANDUP_ERROR,
+        BOOT_INFO_RECEIVED,
+        DISTRIBUTE_CARDS_RECEIVED,
+        BET_RECEIVED,
+        BET_SUCCESS,
+        BET_ERROR,
+        SEECARDS_SUCCESS,
+        SEECARDS_ERROR,
+        CARDS_SEEN,
+        SIDESHOW_RECEIVED,
+        SIDESHOW_REPLY_RECEIVED,
+        SIDESHOW_RESULT_RECEIVED,
+        SIDESHOW_REPLY_ERROR,
+        SIDESHOW_REPLY_SUCCESS,
+        SIDESHOW_SUCCESS,
+        SIDESHOW_ERROR,
+        SHOW_RECEIVED,
+        SHOW_SUCCESS,
+        SHOW_ERROR,
+        LEADER_RECEIVED,
+        WINNER_RECEIVED,
+        UPDATE_WINNER_SCREEN,
+        PLAYER_INFO_SUCCESS,
+        PLAYER_INFO_ERROR,
+        SHOW_AD,
+        PURCHASE_GIFT_ERROR,
+        PURCHASE_GIFT_SUCCESS,
+        GIFT_RECEIVED,
+        CHANGE_DEALER_SUCCESS,
+        CHANGE_DEALER_ERROR,
+        CHANGE_DEALER_RECEIVED,
+        TIP_DEALER,
+        TIP_DEALER_ERROR,
+        TIP_DEALER_SUCCESS,
+        TIP_DEALER_RECEIVED,
+        GAME_CHAT_ACTION_SET_SUCCESS,
+        GAME_CHAT_ACTION_SET_ERROR,
+        DEALER_MESSAGE_RECEIVED,
+        CHANGE_DEALER,
+        TABLE_PLAYER_MONEY_UPDATE_RECEIVED,
+        TOURNAMENT_MESSAGE_RECEIVED,
+        CHOOSE_VARIATION_RECEIVED,
+        SELECT_VARIATION_SUCCESS,
+        SELECT_VARIATION_ERROR,
+        SELECTED_VARIATION_RECEIVED,
+        PLAYER_SPAWN_ERROR,
+        PLAYER_SPAWN_SUCCESS,
+        PLAYER_SAVE_ERROR,
+        PLAYER_SAVE_SUCCESS,
+        CHARACTER_DESTROYED_ERROR,
+        CHARACTER_DESTROYED_SUCCESS,
+        PLAYER_SPAWN_RECEIVED,
+        PLAYER_SPELL_RECEIVED,
+        GAME_START_RECEIVED,
+        GAME_TIME_SYNC_RECEIVED,
+        TIME_SYNC_SUCCESS,
+        TIME_SYNC_ERROR,
+        PLAYER_BUY_SPELL_SUCCESS,
+        PLAYER_BUY_SPELL_ERROR,
+        PLAYER_BUY_SAVE_CHAR_SLOT_SUCCESS,
+        PLAYER_BUY_SAVE_CHAR_SLOT_ERROR,
+        /// <summary>
+        /// The tutorial entries share their names with entries in NordaVelAnimationEvent, but the
+        /// numbers differ between the two enums. Convert between them by name, not by casting the
+        /// number.
+        /// </summary>
+        TUTORIAL_SHOW_WELCOM,
+        TUTORIAL_SHOW_AIM,
+        TUTORIAL_OPEN_CARDS,
+        TUTORIAL_SELECT_CARDS,
+        TUTORIAL_DEPLOY_CHARACTER,
+        TUTORIAL_SPELL,
+        TUTORIAL_END,
+        /// <summary>
+        /// The name is spelled RECEVIED here. Code referring to this member must use that exact
+        /// spelling.
+        /// </summary>
+        HIDE_GAME_TABLE_RECEVIED,
+        PLAY_AGAIN_RECEIVED,
+        PLAY_AGAIN_SUCCESS,
+        PLAY_AGAIN_ERROR,
+        CANCEL_REMATCH_ERROR,
+        CANCEL_REMATCH_SUCCESS,
+    }
+}

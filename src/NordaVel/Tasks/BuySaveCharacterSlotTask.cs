@@ -1,0 +1,211 @@
+using libjingleCSharp.Interfaces.XMLLite;
+using libjingleCSharp.Source.talk_base;
+using libjingleCSharp.Source.talk_base.TalkEventArgs;
+using libjingleCSharp.Source.XMLLite;
+using libjingleCSharp.Source.XMPP;
+using NordaVel.Packets;
+using NordaVel.Structs;
+using NordaVel.TalkEventArgs;
+using NordaVel.Utilities;
+using System;
+using System.Text;
+using UnityEngine;
+
+namespace NordaVel.Tasks
+{
+    /// <summary>
+    /// Task that asks the server to buy a save slot for a character, sending a diamond amount and
+    /// reporting the diamond count from the reply.
+    /// </summary>
+    public class BuySaveCharacterSlotTask : XmppTask
+    {
+        protected static readonly string NS_BUY_SPELL_SPAWN = "cryl:iq:buysavecharslot";
+        protected static readonly QName QN_BUY_SPELL_SPAWN_QUERY = new QName(true, NS_BUY_SPELL_SPAWN, "query");
+        protected static readonly QName QN_BUY_SPELL_SPAWN_ERROR = new QName(true, NS_BUY_SPELL_SPAWN, "error");
+        protected static readonly QName QN_BUY_SPELL_DIAMOND = new QName(true, NS_BUY_SPELL_SPAWN, "diamond");
+
+        /// <summary>
+        /// Shared by every instance so that IQ ids stay distinct.
+        /// </summary>
+        protected static int next_id = 0;
+        private string id_;
+        private XmlElement stanza_;
+
+        public BuySaveCharacterSlotTask(Task parent) : base(parent, HandlerLevel.HL_SINGLE)
+        {
+            set_timeout_seconds(30);
+        }
+
+        public event EventHandler<GenericEventArgs1<int>> OnBuySaveCharSlotSuccess;
+
+        public event EventHandler<GenericEventArgs1<string>> OnBuySaveCharSlotError;
+
+        /// <summary>
+        /// Returns BADSTATE if the task is not in its start state or the server is null. Otherwise
+        /// it stores the stanza to send on start.
+        /// </summary>
+        public XmppReturnStatus sendBuySpell(Jid server, int diamond)
+        {
+            //Check if in Start State  
+            try
+            {
+                if ((Task.TaskState.STATE_START == this.GetState()) && (null != server))
+                {
+                }
+                else
+                {
+                    return XmppReturnStatus.XMPP_RETURN_BADSTATE;
+                }
+
+                //Generate Iq Id
+                id_ = this.NextId();
+
+                //Create Iq
+                XmlElement stanza = this.MakeIq(XmppConstants.STR_SET, server, id_);
+
+                XmlElement query = new XmlElement(QN_BUY_SPELL_SPAWN_QUERY, true);
+
+                XmlElement db = new XmlElement(QN_BUY_SPELL_DIAMOND);
+                db.SetBodyText(diamond.ToString());
+                query.AddElement(db);
+
+                stanza.AddElement(query);
+                stanza_ = stanza;
+            }
+            catch (Exception ex)
+            {
+                // A build failure is only logged; the method still returns OK and leaves stanza_
+                // unset.
+                Debug.LogError(" exception caught in player spawn task sendPlayerSpawn " + ex);
+            }
+
+            return XmppReturnStatus.XMPP_RETURN_OK;
+        }
+
+        public override void Destructor()
+        {
+            base.Destructor();
+            OnBuySaveCharSlotSuccess = null;
+            OnBuySaveCharSlotError = null;
+        }
+
+        protected override Task.TaskState OnTimeout()
+        {
+            return base.OnTimeout();
+        }
+
+        /// <summary>
+        /// The id prefix matches the one in BuySpellNotifierTask, but each class keeps its own
+        /// counter, so both can produce the same id.
+        /// </summary>
+        protected string NextId()
+        {
+            StringBuilder sb = new StringBuilder("PlayerSpawnTask");
+            sb.Append((BuySaveCharacterSlotTask.next_id++));
+            return sb.ToString();
+        }
+
+        protected override Task.TaskState ProcessStart()
+        {
+            if (XmppReturnStatus.XMPP_RETURN_OK != SendStanza(this.stanza_))
+            {
+                return Task.TaskState.STATE_ERROR;
+            }
+
+            return Task.TaskState.STATE_RESPONSE;
+        }
+
+        protected override Task.TaskState ProcessResponse()
+        {
+            XmlElement xmlElement = this.NextStanza();
+            if (null == xmlElement)
+            {
+                return Task.TaskState.STATE_BLOCKED;
+            }
+
+            return Task.TaskState.STATE_DONE;
+        }
+
+        public override bool HandleStanza(XmlElement stanza)
+        {
+            Jid from = XmppConstants.JID_EMPTY;
+
+            // Any sender is accepted; the reply is matched on IQ id alone.
+            if (false == this.MatchResponseIqFromArbitrary(stanza, from, id_))
+            {
+                return false;
+            }
+
+            // Queued first so ProcessResponse can move the task to done.
+            this.QueueStanza(stanza);
+            this.ParseResponse(stanza);
+
+            return true;
+        }
+
+        protected void ParseResponse(XmlElement stanza)
+        {
+            Jid jid = new Jid(stanza.Attr(XmppConstants.QN_FROM));
+            string fromNode = jid.BareJid.Str();
+
+            // Any type other than "result" is treated as a failure.
+            if ((false == stanza.Attr(XmppConstants.QN_TYPE).Equals(XmppConstants.STR_RESULT)))
+            {
+                string error;
+                //Error Packet
+                XmlElement errorPacket = stanza.FirstNamed(BuySaveCharacterSlotTask.QN_BUY_SPELL_SPAWN_ERROR);
+                if (errorPacket != null)
+                    error = errorPacket.BodyText();
+                else
+                    error = "Error occured while buying spells";
+
+                this.FirePlayerSpawnError(error);
+            }
+            else
+            {
+                XmlElement tebleDetailsElement = stanza.FirstNamed(BuySaveCharacterSlotTask.QN_BUY_SPELL_SPAWN_QUERY);
+                // A result with no query element fires neither event.
+                if (tebleDetailsElement != null)
+                {
+                    int diamond = 0;
+                    string diamd = this.getValueFromPacket(BuySaveCharacterSlotTask.QN_BUY_SPELL_DIAMOND, tebleDetailsElement);
+                    // A missing, empty or non-numeric value reports 0. A failed TryParse also sets
+                    // diamond to 0.
+                    if (!string.IsNullOrEmpty(diamd)) int.TryParse(diamd, out diamond);
+                    this.FirePlayerSpawnSuccess(diamond);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the body of the first child with that name, or an empty string when there is
+        /// none.
+        /// </summary>
+        private string getValueFromPacket(QName tagName, XmlElement parent)
+        {
+            XmlElement tagkPacket = parent.FirstNamed(tagName);
+            if (tagkPacket != null)
+                return tagkPacket.BodyText();
+
+            return string.Empty;
+        }
+
+        protected virtual void FirePlayerSpawnSuccess(int diamond)
+        {
+            EventHandler<GenericEventArgs1<int>> onBuySpell = this.OnBuySaveCharSlotSuccess;
+            if (null != onBuySpell)
+            {
+                onBuySpell(this, new GenericEventArgs1<int>(diamond));
+            }
+        }
+
+        protected virtual void FirePlayerSpawnError(string tableId)
+        {
+            EventHandler<GenericEventArgs1<string>> onBuySpellError = this.OnBuySaveCharSlotError;
+            if (null != onBuySpellError)
+            {
+                onBuySpellError(this, new GenericEventArgs1<string>(tableId));
+            }
+        }
+    }
+}

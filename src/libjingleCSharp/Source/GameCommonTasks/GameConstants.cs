@@ -1,0 +1,12 @@
+using libjingleCSharp.Source.XMLLite;
+
+namespace libjingleCSharp.Source.GameCommonTasks
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class GameConstants
+	{
+		
+	}
+}

@@ -1,0 +1,353 @@
+using System.Collections.Generic;
+using libjingleCSharp.Source.XMPP;
+
+namespace libjingleCSharp.Source.engine
+{
+	/// <summary>
+	/// Values count up from Chat at 0.
+	/// </summary>
+	public enum ApplicationViews
+	{
+		Chat = 0,
+		Call,
+		Sms
+	}
+
+	public enum CallDirection
+	{
+		NODIRECTION = 0,
+		MISSEDCALL,
+		INCALL,
+		OUTCALL,
+		ALLCALLS
+	}
+
+	/// <summary>
+	/// Every field is a string, including the channel number.
+	/// </summary>
+	public struct ChannelInfo
+	{
+		public string iChannelName;
+		public string iChannelInfo;
+		public string iChannelNumber;
+	}
+
+	public struct ChannelListStruct
+	{
+		/// <summary>
+		/// These fields are private and the struct has no members that expose them.
+		/// </summary>
+		private Jid iJid;
+		private List<ChannelInfo> iChannelList;
+	}
+
+	/// <summary>
+	/// Win is 0, so a default-valued result reads as a win.
+	/// </summary>
+	public enum GameResultType
+	{
+		Win = 0,
+		Loose,
+		Tie
+	}
+
+	public struct GamesListItemStruct
+	{
+		/// <summary>
+		/// Holds the player's Facebook id alongside the Jabber id.
+		/// </summary>
+		public string m_playerFbId;
+		public string m_playerJabberId;
+		public string m_playerName;
+		public string m_gameId;
+		public string m_gameName;
+		public string m_gameState;
+		public string m_lastMoveTime;
+		/// <summary>
+		/// Marks whether this player is the dealer.
+		/// </summary>
+		public bool m_dealer;
+	}
+
+	public enum Gender
+	{
+		/// <summary>
+		/// Unknown is 0, so an unset gender reads as Unknown.
+		/// </summary>
+		Unknown = 0,
+		Male,
+		Female
+	}
+
+	public enum ItemType
+	{
+		ITEM_MESSAGING = 0,
+		ITEM_PHONE,
+		ITEM_EMAIL,
+		ITEM_ADDRESS,
+		ITEM_URL,
+		ITEM_NOTE
+	}
+
+	/// <summary>
+	/// Values are implicit and sequential, so inserting a message type in the middle renumbers
+	/// everything after it.
+	/// </summary>
+	public enum JabberMessageType
+	{
+		MSG_LOGIN = 0,
+		MSG_CLEAR,
+		MSG_LOGOUT,
+		MSG_POLL,
+		MSG_SETBANDWIDTH,
+		MSG_LOUDSPEAKER,
+		MSG_VOLUME,
+		MSG_SETQUALITY,
+		MSG_SETZOOMFACTOR,
+		MSG_PAUSE,
+		MSG_PLAY,
+		MSG_STARTPING,
+		MSG_CONNECTING_TIMER,
+		MSG_LOGGINGIN_TIMER,
+		MSG_INIT_AUDIOSESSION,
+		MSG_SETDEVICEID,
+		MSG_SENDCONTACTS,
+		MSG_GETMESSAGINGRESOURCE,
+		MSG_SPSPPS176x144_DATAREC,
+		MSG_TRY_SYNCHRONIZATION,
+		MSG_PAYMENTRECEIPT,
+		MSG_AUTHCODE,
+		MSG_AUTHENTICATION,
+		MSG_REMOVEAUTH,
+		MSG_END,
+		MSG_MUTE_AUDIO,
+		MSG_UNMUTE_AUDIO,
+		MSG_MUTE_VIDEO,
+		MSG_UNMUTE_VIDEO,
+		MSG_MERGEAUTHENTICATION,
+		MSG_SETDEVICETOKEN,
+		MSG_SET_VCARD,
+		MSG_GET_VCARD,
+		MSG_SEND_MESSAGE,
+		MSG_GET_PLAYER_STATS,
+		MSG_GET_PLAYER_INFO,
+		MSG_GET_CHEST_INFO,
+		MSG_OPEN_CHEST,
+		MSG_START_UNLOCK,
+		MSG_INVITE_FRIENDS,
+		MSG_SEND_INVITE_RESPONSE,
+		MSG_CREATE_TABLE,
+		MSG_SYNC_GOOGLE,
+		MSG_SYNC_GAMECENTER,
+		MSG_ASSO_FB,
+		MSG_JOIN_PUBLIC_TABLE,
+		MSG_CANCEL_JOIN_PUBLIC_TABLE,
+		MSG_JOIN_TOURNAMENT,
+		MSG_GET_LEADER_BOARD,
+		MSG_SEND_VIDEO_COMPLETED,
+		MSG_GET_ACHIEVEMENT_DATA,
+		MSG_CLAIM_ACHIEVEMENT_TASK,
+		MSG_GET_GAME_INVITATIONS_LIST,
+		MSG_GET_ACTIVE_TABLE,
+		MSG_REJOIN_TABLE,
+		MSG_GET_PROMOTIONAL_GAMES,
+		MSG_SET_FACEBOOK_INVITATION,
+		MSG_GET_ROSTER_LIST,
+		MSG_GET_PDMS,
+		MSG_CHANGE_PERIODIC_PING,
+		MSG_PAYMENT_RECEIPT,
+		MSG_BET_SET,
+		MSG_LEAVE_TABLE,
+		MSG_STAND_UP,
+		MSG_REPLY_GAME_REQUEST,
+		MSG_SELECT_DESIRED_SEAT,
+		MSG_SHOW_REPLY_CARDS,
+		MSG_SIDESHOW_REPLY_NordaVel_CARDS,
+		MSG_SIDE_SHOW_NordaVel_CARDS,
+		MSG_SHOW_NordaVel_CARDS,
+		MSG_SEE_NordaVel_CARDS,
+		MSG_GET_INVITATIONLIST,
+		MSG_GET_CARD_DETAILS,
+		MSG_GET_ARENA_DETAILS,
+		MSG_GET_TUTORIAL_END,
+		MSG_GET_GAME_STUFF,
+		MSG_GET_GAME_MESSAGE,
+		MSG_CANCEL_REMATCH,
+		MSG_TIP_DEALER,
+		MSG_CHANGE_DEALER,
+		MSG_GAME_CHAT_ACTION,
+		MSG_DEALER_STORE_HASH,
+		MSG_DEALER_STORE_ITEMS,
+		MSG_FRIEND_TABLE_INFO,
+		MSG_GET_THEME_STORE_HASH,
+		MSG_GET_THEME_STORE_ITEMS,
+		MSG_PURCHASE_THEME,
+		MSG_GET_INAPP_PRODUCTS_LIST,
+		MSG_GET_GIFTS_STORE_HASH,
+		MSG_GET_GIFTS_STORE_ITEMS,
+		MSG_BUY_GIFT,
+		MSG_GET_VARIATION_LIST,
+		MSG_JOIN_VARIATION_TABLE,
+		MSG_SELECT_VARIATION,
+		MSG_SEND_PLAYER_SPAWN,
+		MSG_SEND_TIME_SYNC_SERVER,
+		MSG_SEND_CHARACTER_DESTROYED,
+		MSG_SEND_CHARACTER_UPGRADE,
+		MSG_SEND_BUY_SPELL,
+		MSG_SEND_BUY_SAVE_CHARACTER_SLOT,
+		MSG_PLAY_AGAIN,
+		MSG_SEND_CHARACTER_PURCHASE,
+		MSG_SEND_CHEST_PURCHASE,
+		MSG_SEND_CHOIN_PURCHASE,
+		MSG_WATCH_VEDIO,
+		MSG_SAVE_CHARACTER,
+		MSG_SEND_ACTION,
+		MSG_GET_TOURNAMENT,
+		MSG_SEND_CHARACTER_TO_DEFAULT
+	}
+
+	/// <summary>
+	/// Values are implicit from zero, so inserting a member renumbers all later messages.
+	/// </summary>
+	public enum JabberMessages
+	{
+		MSG_MESSAGE_RECEIVED_NORMAL = 0,
+		MSG_MESSAGE_RECEIVED_SUBJECT_B,
+		MSG_MESSAGE_RECEIVED_SUBJECT,
+		MSG_LOGGEDIN,
+		MSG_LOGGEDOUT,
+		MSG_USERUPDATE,
+		MSG_MESSAGE_SYNC_SUCCESS,
+		MSG_MESSAGE_SYNC_MESSAGE,
+		MSG_MESSAGE_RECEIVED,
+		MSG_MESSAGE_SUCCESS,
+		MSG_MESSAGE_DELIVERED,
+		MSG_JABBERSTATECHANGE,
+		MSG_LOGGEDOUT_RECONNECT,
+		MSG_KEY_TIMEOUT,
+		MSG_KEY_ERROR,
+		MSG_KEY_MATCHED,
+		MSG_ROSTER_ADD_ERROR,
+		MSG_MESSAGE_RECEIVED_OLD,
+		MSG_AUDIOVIDEO_FOCUSCHANGE,
+		MSG_AUDIOVIDEO_MYTERMINATE,
+		MSG_AUDIOVIDEO_RECTERMINATE,
+		MSG_OUT_AUDIOVIDEO,
+		MSG_AUDIOVIDEO_ACCEPTED,
+		MSG_AUDIOVIDEO_AWNSERED,
+		MSG_IN_AUDIOVIDEO,
+		MSG_DRAW_VIDEO_RECIEVED,
+		MSG_DRAW_VIDEO_SENT,
+		MSG_STOP_MISSEDCALL_TIMER,
+		MSG_FILESTATE,
+		MSG_FILEPROGRESS,
+		MSG_FILESHAREINIT,
+		MSG_FILESHARE_MANIFESTUPDATE,
+		MSG_CHANNEL_STATE,
+		MSG_CHANNEL_QUALITY_AUDIO,
+		MSG_CHANNEL_QUALITY_VIDEO,
+		MSG_RTT_RECIEVED,
+		MSG_FPS_RECVD,
+		REMOVE_NOTIFICATION,
+		REMOVE_NOTIFICATION_END,
+		MESSAGE_TIME_STAMP,
+		MESSAGE_TIME_STAMP_END,
+		MSG_LICENSE_INFO_ERROR,
+		MSG_LICENSE_INFO_EXPIRED,
+		MSG_LICENSE_INFO_GET_UPDATE,
+		MSG_LICENSE_INFO_SET_UPDATE,
+		GAME_START_SUCCESS,
+		GAME_START_RESPONSE_SUCCESS,
+		GAME_START_REQUEST_RECIEVED,
+		GAME_START_RESPONSE_RECIEVED,
+		HAND_CARD_RECIEVED,
+		FLOOR_CARD_RECIEVED,
+		GAME_BEGIN_SUCCESS,
+		MSG_BID_SUCCESS,
+		CARDS_MOVE_RECIEVED,
+		SEND_MOVE_SUCCESS,
+		MSG_CONTACTS_SUCCESS,
+		MSG_BID_RECIEVED,
+		GAME_BEGIN_RECIEVED,
+		GAME_RESULT_RECIEVED,
+		GAME_SYNC_SUCCESS,
+		GAME_QUIT_RECIEVED,
+		QUIT_GAME_SUCCESS,
+		MSG_FRIENDLIST,
+		MSG_VCARD,
+		MSG_MY_VCARD,
+		RANDOM_USER_LIST,
+		GAME_LIST_RECIEVED,
+		SEND_MOVE_ERROR,
+		GAME_HASH_SUCCESS,
+		GAME_HASH_ERROR,
+		GAME_LIST_ERROR,
+		MSG_PLAYER_STATS,
+		MSG_PLAYER_STATS_ERROR,
+		GAME_START_ERROR,
+		GAME_START_RESPONSE_ERROR,
+		MSG_BID_ERROR,
+		GAME_SYNC_ERROR,
+		GAME_BEGIN_ERROR,
+		QUIT_GAME_ERROR,
+		MSG_SERVER_NOTIFICATION,
+		MSG_FACEBOOK_POST_REQUEST
+	}
+
+	/// <summary>
+	/// The member names and their order match XmppState.
+	/// </summary>
+	public enum JabberState
+	{
+		STATE_NONE = 0,
+		STATE_START,
+		STATE_OPENING,
+		STATE_OPEN,
+		STATE_CLOSED
+	}
+
+	/// <summary>
+	/// The member names and their order match the first fourteen XmppError codes, without the
+	/// registration outcomes.
+	/// </summary>
+	public enum LogginError
+	{
+		ERROR_NONE = 0,
+		ERROR_XML,
+		ERROR_STREAM,
+		ERROR_VERSION,
+		ERROR_UNAUTHORIZED,
+		ERROR_TLS,
+		ERROR_AUTH,
+		ERROR_BIND,
+		ERROR_CONNECTION_CLOSED,
+		ERROR_DOCUMENT_CLOSED,
+		ERROR_SOCKET,
+		ERROR_NETWORK_TIMEOUT,
+		ERROR_MISSING_USERNAME,
+		ERROR_REGISTERATION_CONFLICT
+	}
+
+	public enum MESSAGE_DELIVERY_STATUS
+	{
+		/// <summary>
+		/// The statuses run in order from pending through sending and delivered to read.
+		/// </summary>
+		MESSAGE_PENDING = 0,
+		MESSAGE_SENDING,
+		MESSAGE_DELIVERED,
+		MESSAGE_READ
+	}
+
+	public enum MESSAGE_DIRECTION
+	{
+		RECEIVED_MESSAGE = 0,
+		SENT_MESSAGE
+	}
+
+	public enum MESSAGE_ID_TYPE
+	{
+		MESSAGE_ID_TYPE_PHONE = 0,
+		MESSAGE_ID_TYPE_EMAIL
+	}
+}
