@@ -1,0 +1,117 @@
+// Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity). Login signs in the local test account named
+// by EngineHost.Host.Account: user id "fb_" + account, token "fbtoken_" + account. With no account, login and
+// dialogs are cancelled (Cancelled true, Error null). Dialogs log to Host.Log. Every callback runs at once on
+// the calling (main) thread. A result's ToString() is its raw JSON, as callers parse it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using EngineHost;
+using Facebook.MiniJSON;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+    public delegate void HideUnityDelegate(bool isUnityShown);
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public interface IResult
+    {
+        string Error { get; }
+        string RawResult { get; }
+        bool Cancelled { get; }
+    }
+    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface IShareResult : IResult { }
+    public interface IAppRequestResult : IResult { }
+    public interface IAppInviteResult : IResult { }
+
+    class Result : ILoginResult, IShareResult, IAppRequestResult, IAppInviteResult
+    {
+        public string Error { get; set; }
+        public string RawResult { get; set; }
+        public bool Cancelled { get; set; }
+        public AccessToken AccessToken { get; set; }
+        public override string ToString() { return RawResult; }
+
+        // A dialog answered by the local account, or cancelled when there is none.
+        internal static Result Dialog(string what, Dictionary<string, object> answer)
+        {
+            bool cancelled = string.IsNullOrEmpty(Host.Account);
+            Host.Log.Add("Facebook " + what + (cancelled ? " cancelled" : ""));
+            return new Result { Cancelled = cancelled, RawResult = Json.Serialize(cancelled ? new Dictionary<string, object> { { "cancelled", true } } : answer) };
+        }
+    }
+
+    public class AccessToken
+    {
+        internal AccessToken(string tokenString, string userId) { TokenString = tokenString; UserId = userId; }
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; private set; }
+        public string UserId { get; private set; }
+    }
+
+    public static class Utilities
+    {
+        public static long TotalSeconds(DateTime dateTime) { return (long)(dateTime.ToUniversalTime() - DateTime.UnixEpoch).TotalSeconds; }
+    }
+
+    public static class FB
+    {
+        static int requestCount;
+
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            IsInitialized = true;
+            if (onInitComplete != null) onInitComplete();
+        }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            AccessToken token = string.IsNullOrEmpty(Host.Account) ? null : new AccessToken("fbtoken_" + Host.Account, "fb_" + Host.Account);
+            Result result = Result.Dialog(("login " + token?.UserId).TrimEnd(), token == null ? null : new Dictionary<string, object> {
+                { "access_token", token.TokenString }, { "user_id", token.UserId },
+                { "granted_permissions", string.Join(",", permissions ?? Enumerable.Empty<string>()) } });
+            if (token != null) AccessToken.CurrentAccessToken = result.AccessToken = token;
+            if (callback != null) callback(result);
+        }
+
+        public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+
+        public static void ActivateApp() { Host.Log.Add("Facebook activate app"); }
+
+        public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "",
+            Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
+        {
+            Result r = Result.Dialog("feed share " + link, new Dictionary<string, object> { { "postId", "post_" + ++requestCount } });
+            if (callback != null) callback(r);
+        }
+
+        public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null,
+            FacebookDelegate<IShareResult> callback = null)
+        {
+            Result r = Result.Dialog("share link " + contentURL, new Dictionary<string, object> { { "postId", "post_" + ++requestCount } });
+            if (callback != null) callback(r);
+        }
+
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
+            int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            List<string> recipients = to == null ? new List<string>() : to.ToList();
+            Result r = Result.Dialog("app request to " + string.Join(",", recipients) + ": " + message,
+                new Dictionary<string, object> { { "request", "request_" + ++requestCount }, { "to", recipients } });
+            if (callback != null) callback(r);
+        }
+
+        public static class Mobile
+        {
+            public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
+            {
+                Result r = Result.Dialog("app invite " + appLinkUrl, new Dictionary<string, object> { { "didComplete", true } });
+                if (callback != null) callback(r);
+            }
+        }
+    }
+}
