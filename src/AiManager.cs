@@ -23,4 +23,5 @@ public enum SpellType
 	FREEZE = 19,
 	WIND = 34,
 	MIRROR = 31,
+	CHARACTER = NONE,
 }

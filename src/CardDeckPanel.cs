@@ -5,16 +5,11 @@ using System.Collections.Generic;
 using NordaVel.Structs;
 using NordaVel.Helpers;
 using NordaVel.NetworkInterface;
-using NordaVel.gameScreenManagement;
 using NordaVel.UiScripts;
 using UnityEngine.UI;
 using NordaVel.ThirdPartyHandler;
-using NordaVel.Constants;
 using NordaVel.Utils;
-using com.freshdesk.mobihelp;
 using UnityEngine.SceneManagement;
-using com.adjust.sdk;
-using usm = NordaVel.NetworkInterface.UserStateManager;
 using NordaVel;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 

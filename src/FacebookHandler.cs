@@ -8,7 +8,6 @@ using NordaVel.Helpers;
 using System;
 using NordaVel.Utils;
 using System.IO;
-using NordaVel.Enums;
 using Analytics;
 using libjingleCSharp.Source.talk_base;
 
@@ -420,7 +419,7 @@ public class FacebookHandler : MonoSingleton<FacebookHandler> {
                 thumbNailURL = thumbNailURL.Replace('"', ' ').Trim();
 
                 // friends gender is unknown
-                NordaVel.Data.Friend frnd = new NordaVel.Data.Friend(libjingleCSharp.Source.engine.Gender.Unknown, toName, toId);
+                NordaVel.Data.Friend frnd = new NordaVel.Data.Friend(libjingleCSharp.Source.engine.Gender.Unknown, toName, toId, string.Empty);
                 frnd.ImageUrl = thumbNailURL;// download image with this link
 
                 imageURls.Add(frnd);

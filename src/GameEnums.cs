@@ -13,7 +13,9 @@ public enum DirectionEnum
 public enum ElementType
 {
 	CHARACTER,
-	SPELL
+	SPELL,
+	NORMAL_UNIT = CHARACTER,
+	CARD = CHARACTER
 }
 
 public enum GameState

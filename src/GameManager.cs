@@ -6,7 +6,6 @@ using NordaVel.Helpers;
 using NordaVel.NetworkInterface;
 using NordaVel.Structs;
 using NordaVel.ThirdPartyHandler;
-using NordaVel.UI;
 using NordaVel.Utils;
 using System;
 using System.Collections;

@@ -10,12 +10,10 @@ using NordaVel.Structs;
 using NordaVel.NetworkInterface;
 using NordaVel.Utils;
 using NordaVel.Extensions;
-using NordaVel.UI;
 using NordaVel.Game;
 using NordaVel.Data;
 using NordaVel.ThirdPartyHandler;
 using System.Timers;
-using NordaVel.Enums;
 using Facebook.Unity;
 using Analytics;
 /// <summary>

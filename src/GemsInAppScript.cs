@@ -104,7 +104,7 @@ public class GemsInAppScript : MonoBehaviour
 			EChestType chestType = SubScreenPopUps.Instance.chestInfoScript.chestTypeToPurchase;
 			// The chest type chosen in the info dialog is the fallback; a valid type reported by
 			// the server takes precedence.
-			if (ac.chestBoxType != EChestType.eChestTypeInvalid)
+			if (ac.chestBoxType != EChestType.eChestTypeNone)
 			{
 				chestType = ac.chestBoxType;
 			}

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
 using NordaVel.NetworkInterface;
-using OSNet;
 using NordaVel;
 using NordaVel.Helpers;
 

@@ -1,6 +1,5 @@
 using System;
 using libjingleCSharp.Source;
-using libjingleCSharp.Source.EchoUtils;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMLLite;

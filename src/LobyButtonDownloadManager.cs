@@ -6,10 +6,8 @@ using libjingleCSharp.Source.talk_base;
 using NordaVel.Helpers;
 using NordaVel.Structs;
 using UnityEngine;
-using ZipLib;
 using NordaVel.NetworkInterface;
 using NordaVel.Utils;
-using UnityEngine.Networking;
 using System.Collections;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Analytics;
 using UnityEngine.UI;
-using NordaVel.UI;
 
 /// <summary>
 /// Schedules and cancels Android local notifications through a Java plugin reached over JNI.

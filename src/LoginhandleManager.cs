@@ -6,16 +6,13 @@ using NordaVel.NetworkInterface;
 using NordaVel.Utils;
 
 using NordaVel.Helpers;
-using NordaVel.Enums;
 using System;
 
 #if UNITY_ANDROID
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 
-using Libjingle;
 
-using Google.Developers;
 using libjingleCSharp.Source.talk_base;
 #endif
 

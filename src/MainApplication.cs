@@ -7,23 +7,18 @@ using UnityEngine;
 using NordaVel.NetworkInterface;
 using libjingleCSharp.Source.XMPP;
 using System.ComponentModel;
-using MsgPack.Serialization;
 using NordaVel.Data;
 using NordaVel.UiScripts.GameScreens;
 using NordaVel.Utils;
-using libjingleCSharp.Source.UI;
+using Managers;
 using NordaVel.Game;
-using NordaVel.MessageHandling;
 using NordaVel.Helpers;
 using NordaVel.UiScripts;
-using libjingleCSharp.Source.util;
 using Analytics;
 using NordaVel.ThirdPartyHandler;
 using NordaVel.Structs;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
-using NordaVel.UiScripts.TournamentScripts;
 using UnityEngine.UI;
-using CorgiSpawner;
 using UnityEngine.SceneManagement;
 
 
@@ -1033,7 +1028,7 @@ public class MainApplication : MonoBehaviour {
 		dialogManager.addDialogToUI(newDialogInfo);
 	}
 
-	public void showNotification(string notificationString, bool autoHide, NotificationType notifiType_){
+	public void showNotification(string notificationString, bool autoHide = true, NotificationType notifiType_ = NotificationType.GENERAL){
 
 		notificationManager.showNotification(notificationString, autoHide, notifiType_);
 	}

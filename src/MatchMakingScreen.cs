@@ -9,6 +9,7 @@ using NordaVel.Game;
 using NordaVel.Data;
 using NordaVel.Helpers;
 using libjingleCSharp.Source.talk_base;
+using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using NordaVel.ThirdPartyHandler;
 
 /// <summary>
@@ -156,7 +157,7 @@ public class MatchMakingScreen : MonoBehaviour {
         // A false result means WhatsApp is not available to send the invite.
         if (!DeepLink.Instance.inviteThroughWhatsapp(str, msgBody))
         {
-            MainApplication.mApp.showDialog("App Not Installed", "Please Install Whatsapp to use this feature");
+            MainApplication.mApp.showDialog("App Not Installed", "Please Install Whatsapp to use this feature", DialogType.GENERAL);
         }
     }
 

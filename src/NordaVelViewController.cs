@@ -2,15 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using NordaVel.Image;
 using NordaVel.Game;
 using NordaVel.UiScripts;
 using NordaVel.Utils;
 using NordaVel.NetworkInterface;
 using NordaVel.Helpers;
-using NordaVel.Config;
 using NordaVel.Structs;
-using NordaVel.Constants;
 
 public class NordaVelViewController : MonoBehaviour
 {

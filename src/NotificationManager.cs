@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using libjingleCSharp.Source.talk_base;
+using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using System.Collections.Generic;
 using UnityEngine.UI;
 

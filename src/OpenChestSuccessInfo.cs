@@ -1,11 +1,6 @@
-using NordaVel.LocalisationContent.LocalizeStruct;
-using NordaVel.LocalisationContent.Managers;
 using NordaVel.NetworkInterface;
 using NordaVel.Structs;
-using NordaVel.LocalisationContent.Dictionaries;
-using NordaVel.UiScripts.GameScreens.DeckScreen.CharacterUpgrade;
 using NordaVel.Game;
-using NordaVel.LocalisationContent.LocalisationScriptWrapper;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

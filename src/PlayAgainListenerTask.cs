@@ -5,7 +5,6 @@ using libjingleCSharp.Interfaces.XMLLite;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
-using RealtimeMultiplayer.Structs;
 
 /// <summary>
 /// Listens for play-again requests at a table, acknowledges each one to the server, and raises

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NordaVel.LocalisationContent.Managers;
 
 /// <summary>
 /// Shows counts of prize cards by rarity. Values can arrive before Start, and they are written to

@@ -41,7 +41,7 @@ public class RedPlayer : Character
         healthBarSprite.transform.localScale.z);
       setLevelText(charLevel);
       /* Attach HealthBar to the attach point */
-      if (GameManager.Instance.m_direction == GameManager.PlayerDirection.Difference)
+      if (GameManager.Instance.m_direction == DirectionEnum.FORWARD)
       {
         if (direction.z > 0)
         {
@@ -123,7 +123,7 @@ public class RedPlayer : Character
       }
 
       /* Attach HealthBar to the attach point */
-      if (GameManager.Instance.m_direction == GameManager.PlayerDirection.Difference)
+      if (GameManager.Instance.m_direction == DirectionEnum.FORWARD)
       {
         if (direction.z > 0)
         {

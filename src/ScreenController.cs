@@ -1,7 +1,5 @@
 using UnityEngine;
-using NativePluginScripting;
 using NordaVel.UiScripts.GameScreens;
-using NordaVel.UiScripts.GameScreens.TransitionScreens;
 
 /// <summary>
 /// Start and Update do nothing here.

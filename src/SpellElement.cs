@@ -1,12 +1,9 @@
-using NordaVel.LocalisationContent.LocalizeStruct;
-using NordaVel.LocalisationContent.Managers;
 using NordaVel.NetworkInterface;
 using NordaVel.Structs;
 using NordaVel.UiScripts.GameScreens;
 using UnityEngine;
 using UnityEngine.UI;
 using NordaVel.ThirdPartyHandler;
-using NordaVel.LocalisationContent.Dictionaries;
 using NordaVel.Game;
 
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using NordaVel.NetworkInterface;
 using NordaVel.Utils;
-using NordaVel.Config;
 using NordaVel.Data;
 using NordaVel.Helpers;
 using NordaVel.Structs;

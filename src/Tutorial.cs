@@ -3,14 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using Analytics;
 using NordaVel.ThirdPartyHandler;
-using NordaVel.VisualInterface;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using NordaVel.Game;
 using NordaVel.Helpers;
 using NordaVel.NetworkInterface;
 using NordaVel.Structs;
-using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -55,9 +55,9 @@ public class TweenScrollBar : UITweener
         this.value = from * (1f - factor) + to * factor;
     }
 
-    static public TweenVolume Begin(GameObject go, float duration, float targetVolume)
+    static public TweenScrollBar Begin(GameObject go, float duration, float targetVolume)
     {
-        TweenVolume comp = UITweener.Begin<TweenVolume>(go, duration);
+        TweenScrollBar comp = UITweener.Begin<TweenScrollBar>(go, duration);
         comp.from = comp.value;
         comp.to = targetVolume;
         return comp;

@@ -61,9 +61,9 @@ public class TweenSlider : UITweener
         this.value = from * (1f - factor) + to * factor;
     }
 
-    static public TweenVolume Begin(GameObject go, float duration, float targetVolume)
+    static public TweenSlider Begin(GameObject go, float duration, float targetVolume)
     {
-        TweenVolume comp = UITweener.Begin<TweenVolume>(go, duration);
+        TweenSlider comp = UITweener.Begin<TweenSlider>(go, duration);
         comp.from = comp.value;
         comp.to = targetVolume;
         return comp;

@@ -57,9 +57,9 @@ public class TweenValue : UITweener
         value = (from * (1f - factor)) + (to * factor);
     }
 
-    static public TweenVolume Begin(GameObject go, float duration, float targetVolume)
+    static public TweenValue Begin(GameObject go, float duration, float targetVolume)
     {
-        TweenVolume comp = UITweener.Begin<TweenVolume>(go, duration);
+        TweenValue comp = UITweener.Begin<TweenValue>(go, duration);
         comp.from = comp.value;
         comp.to = targetVolume;
         return comp;

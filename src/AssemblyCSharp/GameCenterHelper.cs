@@ -3,8 +3,6 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.SocialPlatforms.GameCenter;
 
 using libjingleCSharp.Source.talk_base;
-using NordaVel.Network;
-using NordaVel.Providers;
 using NordaVel.Utils;
 using NordaVel.Data;
 using NordaVel.NetworkInterface;

@@ -1,7 +1,6 @@
 using System;
 using NordaVel.Data;
 using NordaVel.Utils;
-using UnityEngine.Networking;
 using NordaVel.Helpers;
 
 namespace NordaVel.Data

@@ -11,7 +11,6 @@ using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using NordaVel.Data;
-using NordaVel.Connection;
 using Analytics;
 
 namespace NordaVel.Game

@@ -1,4 +1,3 @@
-using NordaVel.Enums;
 
 namespace NordaVel.Game
 {

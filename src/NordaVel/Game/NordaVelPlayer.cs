@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NordaVel.Data;
-using NordaVel.Enums;
 using NordaVel.Structs;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ namespace NordaVel.Game {
         TS_MY_TURN,
         TS_OTHER_PLAYER_TURN,
         TS_RESULTS,
-        TS_KILL_TABLE
+        TS_KILL_TABLE,
+        TS_NS_ROUND = TS_GAME_STARTED
     }
 }

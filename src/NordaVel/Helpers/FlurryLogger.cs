@@ -4,10 +4,8 @@ using NordaVel.NetworkInterface;
 using UnityEngine;
 
 using NordaVel.Data;
-using NordaVel.Enums;
 using NordaVel.Helpers;
 using NordaVel.Utils;
-using Prime31.ZestKit;
 namespace NordaVel.Helpers
 {
     /// <summary>

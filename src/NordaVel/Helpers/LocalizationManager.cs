@@ -1,9 +1,7 @@
-using NordaVel.Json;
 using UnityEngine;
 using NordaVel.Game;
 using System.Security.Cryptography;
 using Analytics;
-using NordaVel.Storage;
 
 
 namespace NordaVel.Helpers

@@ -1,4 +1,3 @@
-using OSNet;
 using UnityEngine;
 
 namespace NordaVel.NetworkInterface

@@ -1,12 +1,7 @@
-using libjingleCSharp.Source.Account;
 using libjingleCSharp.Source.engine;
-using libjingleCSharp.Source.engine.types;
-using libjingleCSharp.Source.MessagingTasks;
 using NordaVel.Data;
-using NordaVel.JSONConverter;
 using libjingleCSharp.Source.talk_base;
 using UnityEngine.SceneManagement;
-using NordaVel.Popup;
 using NordaVel.Structs;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,33 +10,16 @@ using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using System.Collections.Generic;
 using libjingleCSharp.Source.XMPP;
 using NordaVel;
-using NordaVel.GA;
-using NordaVel.Friends;
-using NordaVel.Navigation;
 
-using NordaVel.PostGameDetails;
-using NordaVel.LeagueManager;
 
 using System.Net.Sockets;
-using NordaVel.GameDetails;
 
-using NordaVel.Settings;
 using System.Xml.Serialization;
-using NordaVel.Mute;
-using NordaVel.CharacterSkinManager;
 
-using NordaVel.Store;
 
-using NordaVel.Notifications;
 
-using NordaVel.Card;
-using NordaVel.CardInfo;
-using NordaVel.LevelUpAnimations;
-using NordaVel.SideMenu;
 using System.ComponentModel;
 
-using NordaVel.LeagueInvite;
-using NordaVel.Achievements;
 
 
 namespace NordaVel.NetworkInterface
@@ -57,14 +35,13 @@ namespace NordaVel.NetworkInterface
         {
             // Tutorial table info goes to the same handler as live table info, so the tutorial
             // reuses the normal table path once subscribed.
-            m_tutorialManager.OnTableInformationReceivedTutorial -= new
-            EventHandler<GenericEventArgs<NordaVelTableInfoStruct>>(OnTableInformationReceived);
-            m_tutorialManager.OnShowWelcomeNoteTutorial -= new EventHandler<GenericEventArgs<TutorialEventStruct>>(ShowWelcomeNoteTutorial);
-			m_tutorialManager.OnShowGameAimTutorial -= new EventHandler<GenericEventArgs<TutorialEventStruct>>(ShowGameAimTutorial);
-			m_tutorialManager.OnShowOpenCardTutorial -= new EventHandler<GenericEventArgs<TutorialEventStruct>>(ShowTutorialOpenCard);
-			m_tutorialManager.OnShowSelectCardTutorial -= new EventHandler<GenericEventArgs<TutorialEventStruct>>(ShowTutorialSelectCard);
-			m_tutorialManager.OnShowSpellDeployementTutorial -= new EventHandler<GenericEventArgs<TutorialEventStruct>>(ShowSpellDeployementTutorial);
-            m_tutorialManager.OnEndTutorial -= new EventHandler<GenericEventArgs<TutorialEventStruct>>(EndTutorial);
+            m_tutorialManager.OnTableInformationReceivedTutorial -= OnTableInformationReceived;
+            m_tutorialManager.OnShowWelcomeNoteTutorial -= ShowWelcomeNoteTutorial;
+			m_tutorialManager.OnShowGameAimTutorial -= ShowGameAimTutorial;
+			m_tutorialManager.OnShowOpenCardTutorial -= ShowTutorialOpenCard;
+			m_tutorialManager.OnShowSelectCardTutorial -= ShowTutorialSelectCard;
+			m_tutorialManager.OnShowSpellDeployementTutorial -= ShowSpellDeployementTutorial;
+            m_tutorialManager.OnEndTutorial -= EndTutorial;
     		// Tutorial spawns and spells also go to the live-game handlers. After unsubscribing,
     		// only the server events reach them.
     		m_tutorialManager.OnCharacterSpawnedTutorial -= new EventHandler<GenericEventArgs<PlayerSpawnInfo>>(OnPlayerSpawnReceived);
@@ -124,10 +101,8 @@ namespace NordaVel.NetworkInterface
 
 		private void OnVCardUpdated(object sender, FriendVCardEventArgs e)
 		{
-			// This is typed as object, not object[], so it is passed as one value. That gives the
-			// same single wrapped array the other handlers build explicitly.
 			object args = new object[] { CallbackMessages.MSG_FRIEND_VCARD, e.FBId, e.Hash, e.FileName, e.image, e.Url };
-			this.Dispatcher.BeginInvoke(args);
+			this.Dispatcher.BeginInvoke(new object[] { args });
 		}
 
 		/// <summary>

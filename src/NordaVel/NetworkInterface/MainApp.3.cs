@@ -9,20 +9,12 @@ using System;
 using System.Security.Policy;
 using System.ComponentModel;
 using NordaVel.Structs;
-using NordaVel.Scenes;
 using UnityEngine.UI;
 using NordaVel.Game;
-using MiniJSON;
 using NordaVel;
-using NordaVel.IAP;
-using libjingleCSharp.Source.talk_base.Win32;
 
 using Facebook.Unity;
 using Analytics;
-using NordaVel.Messages;
-using Sesame.Melvizo.Generic;
-using NordaVel.Messages.Server;
-using NordaVel.WindowManager;
 
 
 #if UNITY_IOS || UNITY_STANDALONE_OSX
@@ -33,13 +25,13 @@ namespace NordaVel.NetworkInterface
 {
     public sealed partial class MainApp : MonoBehaviour, INotifyPropertyChanged
     {
-        void Update()
+        internal void Update()
         {
             #region key mapping for debug
 
             if (Input.GetKeyDown(KeyCode.Q))
             {
-                m_jabber.DoLogout(logoutAllDevices: true, restart: false);
+                m_jabber.DoLogout(actualLogout: true, pingMeBackFail: false);
             }
             if (Input.GetKeyDown(KeyCode.W))
             {

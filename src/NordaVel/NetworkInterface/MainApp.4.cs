@@ -4,9 +4,7 @@ using System.Collections;
 using System.ComponentModel;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.talk_base;
-using libjingleCSharp.Source.xmllite;
 using libjingleCSharp.Source.engine;
-using libjingleCSharp.Source.base_;
 
 using NordaVel.Game;
 using NordaVel.Data;

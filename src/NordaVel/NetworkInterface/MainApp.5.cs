@@ -9,7 +9,6 @@ using NordaVel.Data;
 using NordaVel.Utils;
 using libjingleCSharp.Source.engine;
 using UnityEngine.SceneManagement;
-using NordaVel.Network.GooglePlus;
 using UnityEngine;
 using System.IO;
 using Analytics;
@@ -376,7 +375,7 @@ namespace NordaVel.NetworkInterface{
                         invitationData.SenderName = friendName;
                         string showMsg = friendName + " has Challenged you for a battle !";
 
-                        MainApplication.mApp.showDialog("INVITATION", showMsg, DialogType.INVITE, model1: tableId, model2: sender);
+                        MainApplication.mApp.showDialog("INVITATION", showMsg, DialogType.INVITE, URL_: tableId, palyerId_: sender);
                         // Removing first moves a repeated invitation to the end with fresh data
                         // instead of keeping two copies.
                         if (m_gameInvitationList.Contains(invitationData))
@@ -411,7 +410,7 @@ namespace NordaVel.NetworkInterface{
                 gameInvitationData.SenderName = friendName;
                 string showMsg = friendName + " has Challenged you for a battle !";
 
-                MainApplication.mApp.showDialog("INVITATION", showMsg, DialogType.INVITE, model1: gameInvitationData.TableId.Str());
+                MainApplication.mApp.showDialog("INVITATION", showMsg, DialogType.INVITE, URL_: gameInvitationData.TableId.Str());
             }
 			FireOnInvitationListRetrieveSuccess ();
         }
@@ -680,7 +679,7 @@ namespace NordaVel.NetworkInterface{
                 }
                 // Shown when the server allows gems, a video or both. Only the allowed buttons are
                 // added.
-                MainApplication.mApp.showDialog("Out of trophies", "Please  watch video to play more", DialogType.VIDEO_GEMS, buttons:buttons);
+                MainApplication.mApp.showDialog("Out of trophies", "Please  watch video to play more", DialogType.VIDEO_GEMS, buttonToAdd_: buttons);
 
 
             }
@@ -1059,7 +1058,7 @@ namespace NordaVel.NetworkInterface{
             // the error is queued as an admin message for later.
             if (SceneManager.GetActiveScene().buildIndex == 0 && MainApplication.mApp.dataLoadingPanelObj.GetComponent<DATALoadingPanel>().getCurrentImageFill() >= 1f)
             {
-                MainApplication.mApp.showDialog("Error", errorStr, DialogType.GENERAL, buttons: buttons);
+                MainApplication.mApp.showDialog("Error", errorStr, DialogType.GENERAL, buttonToAdd_: buttons);
             }
             else
             {

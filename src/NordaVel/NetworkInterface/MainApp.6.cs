@@ -3,8 +3,6 @@ namespace NordaVel.NetworkInterface
     using Analytics;
     using Facebook.MiniJSON;
     using Facebook.Unity;
-    using GoogleMobileAds.Api;
-    using libjingleCSharp.Source.libjingle;
     using libjingleCSharp.Source.talk_base;
     using libjingleCSharp.Source.talk_base.TalkEventArgs;
     using libjingleCSharp.Source.XMPP;
@@ -13,7 +11,6 @@ namespace NordaVel.NetworkInterface
     using NordaVel.Extensions;
     using NordaVel.Game;
     using NordaVel.Helpers;
-    using NordaVel.NetworkInterface.Protocol.Xmpp.Iq;
     using NordaVel.Structs;
     using NordaVel.Utils;
     using System;

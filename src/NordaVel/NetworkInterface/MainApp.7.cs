@@ -3,11 +3,8 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMPP;
 using NordaVel.Data;
-using NordaVel.Filter;
 using NordaVel.Game;
 using NordaVel.Helpers;
-using NordaVel.Networking.Backup.PhysicalConnections;
-using NordaVel.RestApi;
 using NordaVel.Structs;
 using NordaVel.ThirdPartyHandler;
 using System;
@@ -16,7 +13,6 @@ using System.ComponentModel;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using XMPP_Network;
 namespace NordaVel.NetworkInterface
 {
     public sealed partial class MainApp : MonoBehaviour, INotifyPropertyChanged

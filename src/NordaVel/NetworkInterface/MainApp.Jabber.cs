@@ -1,9 +1,7 @@
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using NordaVel.Structs;
-using libjingleCSharp.Source.MessagingTasks;
 using libjingleCSharp.Source.engine;
-using libjingleCSharp.Source.err;
 
 namespace NordaVel.NetworkInterface
 {

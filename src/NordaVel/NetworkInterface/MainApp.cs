@@ -10,30 +10,15 @@ using UnityEngine;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.engine;
-using libjingleCSharp.Source.engine.Tasks;
-using libjingleCSharp.Source.xml;
 using NordaVel.NetworkInterface;
-using NordaVel.Events.Messages;
-using NordaVel.Events.Tasks;
 using NordaVel.Helpers;
 using NordaVel.Extensions;
-using NordaVel.Graph;
 using NordaVel.Game;
-using NordaVel.GameDetails;
 using NordaVel.Data;
 using NordaVel.Structs;
-using NordaVel.Game.Enums;
 using NordaVel.ThirdPartyHandler;
 using SimpleJSON;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
-using JabberTask = NordaVel.NetworkInterface.Task;
-using MelvizoDialog = NordaVel.Helpers.AlertDialog;
-using ProtocolLibrary;
-using ProtocolLibrary.Requests;
-using ProtocolLibrary.Responses;
-using ProtocolLibrary.MessageNotification;
-using ProtocolLibrary.EventNotification;
-using ProtocolLibrary.util;
 
 namespace NordaVel.NetworkInterface
 {
@@ -210,7 +195,6 @@ namespace NordaVel.NetworkInterface
 		public bool firstlaunchDone = false;
 		public FBLoginStatus FbLogin = FBLoginStatus.FB_LOGGED_OUT;
 		public int retryLoginCount;
-		AlertDialog alertDialog;
 		bool m_isLoggingIn;
 		bool tokenSent = false;
 

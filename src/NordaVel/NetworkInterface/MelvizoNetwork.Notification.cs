@@ -8,16 +8,9 @@ using UnityEngine;
 using libjingleCSharp;
 using libjingleCSharp.Source;
 using libjingleCSharp.Source.talk_base;
-using libjingleCSharp.Source.xmpp;
-using libjingleCSharp.Source.xmllite;
-using libjingleCSharp.Source.xmpp.jingle;
 
-using NativeShare.Source;
 
-using NordaVel.HandHistory;
-using NordaVel.Model;
 using NordaVel.Structs;
-using NordaVel.Tournament;
 #endregion
 
 namespace NordaVel.NetworkInterface {

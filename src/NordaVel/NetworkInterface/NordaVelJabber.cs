@@ -7,7 +7,6 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 
 using NordaVel.Tasks;
-using NordaVel.Packets;
 using NordaVel.Structs;
 
 using libjingleCSharp.Source.GameCommonTasks;
@@ -619,7 +618,7 @@ namespace NordaVel.NetworkInterface
 			if (iMainThread_ != null)
 			{
 				GenericMessage2<string,string> m = new GenericMessage2<string,string>(tableId, bet);
-				iMainThread_.Post(this,(int)JabberMessageType.MSG_PLAYER_BET_SET, m);
+				iMainThread_.Post(this,(int)JabberMessageType.MSG_BET_SET, m);
 			}
 		}
 
@@ -677,7 +676,7 @@ namespace NordaVel.NetworkInterface
 			if (iMainThread_ != null)
 			{
 				GenericMessage2<string,string> m = new GenericMessage2<string,string>(tableId, bet);
-				iMainThread_.Post(this,(int)JabberMessageType.MSG_SHOW, m);
+				iMainThread_.Post(this,(int)JabberMessageType.MSG_SHOW_NordaVel_CARDS, m);
 			}
 		}
 
@@ -686,7 +685,7 @@ namespace NordaVel.NetworkInterface
 			if (iMainThread_ != null)
 			{
 				GenericMessage1<ShowReplyData> m = new GenericMessage1<ShowReplyData>(data);
-				iMainThread_.Post(this,(int)JabberMessageType.MSG_SIDE_SHOW_REPLY, m);
+				iMainThread_.Post(this,(int)JabberMessageType.MSG_SIDESHOW_REPLY_NordaVel_CARDS, m);
 			}
 		}
 		
@@ -695,7 +694,7 @@ namespace NordaVel.NetworkInterface
 			if (iMainThread_ != null)
 			{
 				GenericMessage2<string,string> m = new GenericMessage2<string,string>(tableId, bet);
-				iMainThread_.Post(this,(int)JabberMessageType.MSG_SIDE_SHOW, m);
+				iMainThread_.Post(this,(int)JabberMessageType.MSG_SIDE_SHOW_NordaVel_CARDS, m);
 			}
 		}
 		
@@ -2693,8 +2692,8 @@ namespace NordaVel.NetworkInterface
 			case JabberMessageType.MSG_GET_THEME_STORE_HASH:
 			{
 				GetThemeStoreHashTask gethash = new GetThemeStoreHashTask(iXmppClient_);
-				gethash.OnThemeStoreHashSuccess += new EventHandler<GenericEventArgs1< string> >(ThemeStoreHashSuccess);
-				gethash.OnThemeStoreHashError += new EventHandler<GenericEventArgs1< string> >(ThemeStoreHashError);
+				gethash.OnThemeStoreHashSuccess += (s, e) => ThemeStoreHashSuccess(s, new GenericEventArgs1<string>(e.data_));
+				gethash.OnThemeStoreHashError += (s, e) => ThemeStoreHashError(s, new GenericEventArgs1<string>(e.data_));
 				gethash.Timeout += new EventHandler(onTimeout);
 				// The request target is set before Start; Start is what sends the prepared
 				// request.
@@ -2706,8 +2705,8 @@ namespace NordaVel.NetworkInterface
 			{
 				GenericMessage1<string> m = (GenericMessage1<string> ) msg.pdata;
 				GetThemeStoreItemsTask getItems = new GetThemeStoreItemsTask(iXmppClient_);
-				getItems.OnThemeStoreItemsSuccess += new EventHandler<GenericEventArgs2<string, VirtualThemeStore>>(ThemeStoreItemsSuccess);
-				getItems.OnThemeStoreItemsError += new EventHandler<GenericEventArgs1<string>>(ThemeStoreItemsError);
+				getItems.OnThemeStoreItemsSuccess += (s, e) => ThemeStoreItemsSuccess(s, new GenericEventArgs2<string, VirtualThemeStore>(e.data1_, e.data2_));
+				getItems.OnThemeStoreItemsError += (s, e) => ThemeStoreItemsError(s, new GenericEventArgs1<string>(e.data_));
 				getItems.Timeout += new EventHandler(onTimeout);
 				getItems.getThemeStoreItems(getGameServer(),m.Data);
 				getItems.Start();
@@ -2957,8 +2956,8 @@ namespace NordaVel.NetworkInterface
 				Jid to = getGameServer();
 				GetNordaVelLeaderBoardTask GetLeaderBoard = new GetNordaVelLeaderBoardTask(iXmppClient_);
 				GetLeaderBoard.Timeout += new EventHandler(onTimeout);
-				GetLeaderBoard.OnGetLeaderBoardSuccess += new EventHandler<GenericEventArgs1< List<LeaderboardItemInfo> >>(GetLeaderBoardSuccess);
-				GetLeaderBoard.OnGetLeaderBoardError += new EventHandler<GenericEventArgs1<string>>(GetLeaderBoardError);
+				GetLeaderBoard.OnGetLeaderBoardSuccess += (s, e) => GetLeaderBoardSuccess(s, new GenericEventArgs1<List<LeaderboardItemInfo>>(e.data_));
+				GetLeaderBoard.OnGetLeaderBoardError += (s, e) => GetLeaderBoardError(s, new GenericEventArgs1<string>(e.data_));
 				GetLeaderBoard.GetLeaderBoard(to);
 				GetLeaderBoard.Start();
 			}

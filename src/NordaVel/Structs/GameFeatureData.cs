@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NordaVel.DataManagers;
 using NordaVel.Helpers;
 
 // Holds the game feature data

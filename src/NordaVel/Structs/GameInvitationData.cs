@@ -1,8 +1,6 @@
 using System;
-using libjingleCSharp.Source.BaseInfrastructure;
 using System.ComponentModel;
 using libjingleCSharp.Source.XMPP;
-using libjingleCSharp.Source.Lobby;
 
 namespace NordaVel.Structs
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NordaVel.Structs;
-using NordaVel.DataManagers;
 using NordaVel;
 
 namespace NordaVel.Structs

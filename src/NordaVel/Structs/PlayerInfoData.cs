@@ -1,7 +1,6 @@
 namespace NordaVel.Structs
 {
     using System.Collections.Generic;
-	using NordaVel.DataManagers;
 	public class PlayerInfoData
     {
 		public string cardUnlocked;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 
 using NordaVel.Helpers;
-using NordaVel.UI;
 
-using Assets.NordaVel.Scripts.Constants;
-using NordaVel.Constants;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 
 namespace NordaVel.Structs

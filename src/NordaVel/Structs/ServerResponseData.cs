@@ -1,4 +1,3 @@
-using NordaVel.Constants;
 
 using UnityEngine;
 

@@ -11,6 +11,7 @@ namespace NordaVel.Structs
         CLOSED,
         OPEN,
         IN_PROGRESS,
-        TO_BE_CLAIM
+        TO_BE_CLAIM,
+        WAITING_FOR_SERVER = CLOSED
     }
 }

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System;
 
-using NordaVel.Constants;
 using NordaVel.Helpers;
 using NordaVel.Utils;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 
-using libjingleCSharp.Source.logging;
 namespace NordaVel.Structs
 {
 	/// <summary>

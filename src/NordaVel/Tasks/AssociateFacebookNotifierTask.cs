@@ -3,11 +3,7 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
-using NordaVel.Packets;
-using NordaVel.Room;
 using NordaVel.Structs;
-using NordaVel.TalkEventArgs;
-using NordaVel.Utilities;
 using System;
 using UnityEngine;
 
@@ -71,7 +67,7 @@ namespace NordaVel.Tasks
         /// </summary>
         public XmppReturnStatus AssociateFB(bool isLogOut, string authVal, Jid server, string platform, string version)
         {
-            if (Task.TaskState.STATE_START != this.GetState())
+            if (Task.TaskState.STATE_INIT != this.GetState())
             {
                 return XmppReturnStatus.XMPP_RETURN_BADSTATE;
             }
@@ -79,7 +75,7 @@ namespace NordaVel.Tasks
             // The id is kept so that HandleStanza accepts only the reply to this request.
             this.id_ = this.NextId();
 
-            XmlElement xmlElement = this.MakeIq("set", server, this.id_);
+            XmlElement xmlElement = MakeIq("set", server, this.id_);
 
             XmlElement xmlElement2 = new XmlElement(
                                             AssociateFacebookNotifierTask.QN_MELVIZO_ASSO_FB_LOGIN_QUERY, true);

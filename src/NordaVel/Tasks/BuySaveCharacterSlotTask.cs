@@ -3,10 +3,7 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
-using NordaVel.Packets;
 using NordaVel.Structs;
-using NordaVel.TalkEventArgs;
-using NordaVel.Utilities;
 using System;
 using System.Text;
 using UnityEngine;
@@ -49,7 +46,7 @@ namespace NordaVel.Tasks
             //Check if in Start State  
             try
             {
-                if ((Task.TaskState.STATE_START == this.GetState()) && (null != server))
+                if ((Task.TaskState.STATE_INIT == this.GetState()) && (null != server))
                 {
                 }
                 else
@@ -61,7 +58,7 @@ namespace NordaVel.Tasks
                 id_ = this.NextId();
 
                 //Create Iq
-                XmlElement stanza = this.MakeIq(XmppConstants.STR_SET, server, id_);
+                XmlElement stanza = MakeIq(XmppConstants.STR_SET, server, id_);
 
                 XmlElement query = new XmlElement(QN_BUY_SPELL_SPAWN_QUERY, true);
 

@@ -65,7 +65,7 @@ namespace NordaVel.Tasks
 
             id_ = NextId();
 
-            var iq = this.MakeIq(XmppConstants.STR_SET,server, id_);
+            var iq = MakeIq(XmppConstants.STR_SET,server, id_);
             var query = new XmlElement(CancelJoinPublicTableTask.QN_MELVIZO_CANCEL_JOIN_PUBLIC_TABLE_QUERY, true);
             // The cancel element is left out when Cancel is null or empty. The platform element is
             // always added, even when platform is empty.

@@ -71,7 +71,7 @@ namespace NordaVel.Tasks
 
             this.id_ = NextId();
 
-            XmlElement iq = this.MakeIq("set", new Jid(tableId), this.id_);
+            XmlElement iq = MakeIq("set", new Jid(tableId), this.id_);
             XmlElement leaveTable = new XmlElement(QN_MELVIZO_LEAVETABLE_QUERY, true);
 
             iq.AddElement(leaveTable);

@@ -94,7 +94,7 @@ namespace NordaVel.Tasks
 
             this.id_ = NextId();
 
-            var iq = this.MakeIq("get", server, this.id_);
+            var iq = MakeIq("get", server, this.id_);
             var query = new XmlElement(QN_MELVIZO_CLAIM_CARDROYALE_ACHIEVEMENTS_QUERY, true);
             var achievementid = new XmlElement(QN_MELVIZO_CLAIM_CARDROYALE_ACHIEVEMENTS_ACHIEVEMENT_ID);
             // The id is added as text, and may be null or empty; nothing checks it here.

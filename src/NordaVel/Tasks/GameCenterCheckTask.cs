@@ -63,7 +63,7 @@ namespace NordaVel.Tasks
 		public XmppReturnStatus gameCenterCheck (Jid server, string publicUrl, string timeStamp, string signature,
 			string salt, string playerId, string platform, string Version, string bundleId)
 		{
-			if (GetState () != XmppEngine.State.START || server == null)
+			if (GetState () != TaskState.STATE_INIT || server == null)
 				return XmppReturnStatus.XMPP_RETURN_BADSTATE;
 
 			// HandleStanza matches replies on this id, so it must be set before the request is

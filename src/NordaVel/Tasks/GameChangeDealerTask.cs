@@ -47,7 +47,7 @@ namespace NordaVel.Tasks
 		/// </summary>
 		public XmppReturnStatus ChangeDealer (string tableId, string buyValue, int index)
 		{
-			if (GetState () != XmppEngine.State.START)
+			if (GetState () != TaskState.STATE_INIT)
 				return XmppReturnStatus.XMPP_RETURN_BADSTATE;
 			// These fields are stored so OnTimeout has the values to report when no reply arrives.
 			buyValue_ = buyValue;

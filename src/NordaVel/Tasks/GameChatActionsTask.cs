@@ -52,7 +52,7 @@ namespace NordaVel.Tasks
 		/// </summary>
 		public XmppReturnStatus PerformAction (string tableId, string playerId, string action)
 		{
-			if (GetState () != XmppEngine.State.START)
+			if (GetState () != TaskState.STATE_INIT)
 				return XmppReturnStatus.XMPP_RETURN_BADSTATE;
 
 			id_ = NextId (); //this will be the value in the message id

@@ -93,12 +93,12 @@ namespace NordaVel.Tasks
 
         /// <summary>
         /// This only builds and stores the IQ "get"; the stanza is sent later in ProcessStart.
-        /// Outside STATE_START it changes nothing and returns BADSTATE, so each task instance can
+        /// Outside STATE_INIT it changes nothing and returns BADSTATE, so each task instance can
         /// issue one request.
         /// </summary>
         public XmppReturnStatus GetNordaVelCharacterDetails(Jid server)
         {
-            if (GetState() != Task.TaskState.STATE_START)
+            if (GetState() != Task.TaskState.STATE_INIT)
             {
                 return XmppReturnStatus.XMPP_RETURN_BADSTATE;
             }
@@ -411,7 +411,7 @@ namespace NordaVel.Tasks
             }
             catch (Exception e)
             {
-                Debug.LogException(e);
+                UnityEngine.Debug.LogException(e);
             }
         }
 

@@ -211,18 +211,18 @@ namespace NordaVel.Tasks
 					XmlElement pmap = pElement.FirstNamed (QN_MELVIZO_CHESTINFO_CHEST_IMAGE_MAP);
 
 					if (pmap != null) {
-						XmlElement pTable = pmap.FirstNamed (QN_MELVIZO_CHESTINFO_IMAGE_MAPS);
-						while (pTable != null) {
+						XmlElement pImageMap = pmap.FirstNamed (QN_MELVIZO_CHESTINFO_IMAGE_MAPS);
+						while (pImageMap != null) {
 							string chestImageName = string.Empty;
 							string chestImageID = string.Empty;
 
 							
-							XmlElement pName = pTable.FirstNamed (QN_MELVIZO_CHESTINFO_CHEST_IMAGE_NAME);
+							XmlElement pName = pImageMap.FirstNamed (QN_MELVIZO_CHESTINFO_CHEST_IMAGE_NAME);
 							if (pName != null) {
 								chestImageName = pName.BodyText ();
 							}
 
-							XmlElement pId = pTable.FirstNamed (QN_MELVIZO_CHESTINFO_CHEST_IMAGE_ID);
+							XmlElement pId = pImageMap.FirstNamed (QN_MELVIZO_CHESTINFO_CHEST_IMAGE_ID);
 							if (pId != null) {
 								chestImageID = pId.BodyText ();
 							}
@@ -232,7 +232,7 @@ namespace NordaVel.Tasks
 							if (!string.IsNullOrEmpty (chestImageName) && !string.IsNullOrEmpty (chestImageID) && (!chestData.chestMapData.ContainsKey (chestImageID))) {
 								chestData.chestMapData.Add (chestImageID, chestImageName);
 							}
-							pTable = pTable.NextNamed (QN_MELVIZO_CHESTINFO_IMAGE_MAPS);
+							pImageMap = pImageMap.NextNamed (QN_MELVIZO_CHESTINFO_IMAGE_MAPS);
 						}
 					}
 

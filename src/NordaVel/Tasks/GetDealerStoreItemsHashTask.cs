@@ -1,5 +1,4 @@
 using libjingleCSharp.Interfaces.XMLLite;
-using libjingleCSharp.Source.Jingle;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.talk_base;

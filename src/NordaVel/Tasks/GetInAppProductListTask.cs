@@ -6,9 +6,7 @@ using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Interfaces.XMLLite;
-using ProAppPoker.Constants;
 using NordaVel.Structs;
-using ProAppPoker;
 using UnityEngine;
 
 

@@ -5,7 +5,6 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Interfaces.XMLLite;
 using System.Text;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
-using libjingleCSharp.Source.tasks;
 using NordaVel.Structs;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Text;
 
-using RealtimeMultiplayer.Tasks;
-using RealtimeMultiplayer.Structs;
 using libjingleCSharp;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Interfaces.XMLLite;

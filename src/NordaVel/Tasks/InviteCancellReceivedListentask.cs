@@ -5,6 +5,7 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
+using Managers;
 
 namespace NordaVel.Tasks
 {

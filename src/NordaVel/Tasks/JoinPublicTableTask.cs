@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using libjingleCSharp.Source;
-using libjingleCSharp.Source.EchoUtils;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMLLite;

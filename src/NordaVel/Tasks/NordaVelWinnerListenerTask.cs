@@ -1,12 +1,10 @@
 using System;
 using UnityEngine;
-using libjingleCSharp.Source.xmpp;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Interfaces.XMLLite;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.XMLLite;
-using NordaVel.Helper;
 using NordaVel.Structs;
 using libjingleCSharp.Source.talk_base;
 

@@ -2,12 +2,10 @@ namespace NordaVel.Tasks {
 	using System;
 	using UnityEngine;
 	using libjingleCSharp.Source.XMPP;
-	using libjingleCSharp.terms;
 	using libjingleCSharp.Source.talk_base;
 	using libjingleCSharp.Source.XMLLite;
 	using libjingleCSharp.Interfaces.XMLLite;
 	using libjingleCSharp.Source.talk_base.TalkEventArgs;
-	using libjingleCSharp.Source.telephoneCSharp;
 
 	/// <summary>
 	/// Long-lived listener for server-pushed pay-per-event IQs: each one is acknowledged with an IQ

@@ -3,13 +3,10 @@ namespace NordaVel.Tasks {
 	using System;
 	using System.Text;
 	using libjingleCSharp.Source.XMPP;
-	using libjingleCSharp.terms;
 	using libjingleCSharp.Source.talk_base;
 	using libjingleCSharp.Source.XMLLite;
-	using libjingleCSharp.Source.telephoneCSharp;
 	using libjingleCSharp.Interfaces.XMLLite;
 	using libjingleCSharp.Source.talk_base.TalkEventArgs;
-	using NordaVel.GameManager;
 
 	/// <summary>
 	/// Sends a player's bet type to a table over an IQ "set" and reports the table, bet and error

@@ -76,7 +76,7 @@ namespace NordaVel.Tasks
 		{
 			try
 			{
-				if (GetState() != XmppEngine.State.STATE_INIT 
+				if (GetState() != TaskState.STATE_INIT 
 					|| info_ == null
 					)
 				{

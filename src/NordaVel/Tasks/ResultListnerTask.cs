@@ -37,7 +37,7 @@ namespace NordaVel.Tasks
 
        public void SendResponseToServer(XmlElement stanza)
        {
-           XmlElement response = this.MakeIqResult(stanza);
+           XmlElement response = MakeIqResult(stanza);
            // The reply carries the same id attribute as the incoming stanza so the server can pair
            // the acknowledgement with its broadcast.
            response.SetAttr(XmppConstants.QN_ID, stanza.Attr(XmppConstants.QN_ID));

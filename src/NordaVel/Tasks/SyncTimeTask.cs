@@ -8,7 +8,6 @@ namespace NordaVel.Tasks
     using System.Text;
     using UnityEngine;
     using libjingleCSharp.Interfaces.XMLLite;
-    using libjingleCSharp.Source.talk_base.Http;
 
     /// <summary>
     /// Sends one time-sync IQ set per instance and raises success or error from the single matching

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using libjingleCSharp.Source.xmpp;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Interfaces.XMLLite;
 using libjingleCSharp.Source.XMLLite;

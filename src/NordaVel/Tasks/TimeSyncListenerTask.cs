@@ -6,7 +6,6 @@ namespace NordaVel.Tasks
     using libjingleCSharp.Source.XMPP;
     using System;
     using libjingleCSharp.Interfaces.XMLLite;
-    using libjingleCSharp.Source.talk_base.Http;
 
     /// <summary>
     /// A long-lived listener for server time pushes, which acknowledges each IQ set and reports a

@@ -1,15 +1,11 @@
 using System;
 using UnityEngine;
-using libjingleCSharp.Source.xmpp;
 using libjingleCSharp.Source.talk_base;
-using libjingleCSharp.Source.talk_base.Threading;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
-using libjingleCSharp.Source.xmpp.atom;
 using libjingleCSharp.Interfaces.XMLLite;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Source.XMLLite;
-using NordaVel.Helper;
 using NordaVel.Structs;
 
 namespace NordaVel.Tasks

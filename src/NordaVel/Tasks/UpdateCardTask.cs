@@ -2,13 +2,9 @@ using System;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.XMPP;
 using libjingleCSharp.Interfaces.XMLLite;
-using libjingleCSharp.Source.Media.Base;
-using Google2u;
 using System.Text;
 using NordaVel.Structs;
 using libjingleCSharp.Source.XMLLite;
-using NordaVel.Globals;
-using libjingleCSharp.Source.Notifier;
 using Facebook.Unity;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 

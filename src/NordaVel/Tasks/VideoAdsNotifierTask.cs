@@ -5,9 +5,6 @@ using libjingleCSharp.Interfaces.XMLLite;
 using NordaVel.Structs;
 using libjingleCSharp.Source.XMLLite;
 using System.Text;
-using UnityEngine.Networking;
-using UnityEngine.Events;
-using NordaVel.Globals;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
  
 namespace NordaVel.Tasks

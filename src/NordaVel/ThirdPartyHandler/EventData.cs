@@ -2,11 +2,7 @@ using UnityEngine;
 
 using NordaVel.Utils;
 using NordaVel.Data;
-using NordaVel.Enums;
-using NordaVel.Providers;
-using NordaVel.Network;
 using NordaVel.Helpers;
-using NordaVel.Network.Core.ServiceClient;
 using NordaVel.NetworkInterface;
 using Analytics;
 

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using NordaVel.ThirdPartyHandler;
-using NordaVel.TableNamespace;
-using NordaVel.Net;
 
 namespace NordaVel.ThirdPartyHandler
 {

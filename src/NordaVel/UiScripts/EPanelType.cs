@@ -1,11 +1,8 @@
-using Boomlagoon.JSON;
 using Facebook.Unity;
-using socialmedia;
 using UnityEngine;
 using UnityEngine.UI;
 using NordaVel.Utils;
 
-using NordaVel.Net;
 
 using NordaVel.ThirdPartyHandler;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NordaVel.Net;
 
 #if GOOGLE_PURCHASE_IAP
 using UnityEngine.Purchasing;

@@ -1,4 +1,3 @@
-using NordaVel.Activities;
 using NordaVel.Data;
 using System.Collections;
 using System.Collections.Generic;

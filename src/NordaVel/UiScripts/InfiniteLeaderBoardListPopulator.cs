@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using NordaVel.NetworkInterface;
-using NordaVel.Structs.Parsers;
 using System.IO;
 using NordaVel.Structs;
 using libjingleCSharp.Source.XMPP;
@@ -15,7 +14,6 @@ using Facebook.Unity;
 using Analytics;
 using NordaVel.Utils;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using System.Linq;
 
 namespace NordaVel.UiScripts{

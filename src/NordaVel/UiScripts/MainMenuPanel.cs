@@ -8,12 +8,7 @@ using NordaVel.Utils;
 using NordaVel.Helpers;
 using System.Linq;
 using NordaVel.NetworkInterface;
-using System.GeneratedCode;
 using System.IO;
-using Holoville.HOTween.Plugins.Core;
-using Holoville.HOTween;
-using System.GeneratedCode.Plugin;
-using NordaVel.Model;
 using NordaVel.Data;
 
 namespace NordaVel.UiScripts

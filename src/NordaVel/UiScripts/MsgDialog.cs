@@ -1,5 +1,4 @@
 using UnityEngine;
-using UIWidgets;
 
 namespace NordaVel.UiScripts
 {

@@ -3,10 +3,7 @@ using System;
 using NordaVel.Utils;
 using NordaVel.Helpers;
 using NordaVel.Game;
-using System.GeneratedCode;
 using UnityEngine.UI;
-using NordaVel.Game3D;
-using Holoville.HOTween;
 using NordaVel.Structs;
 using NordaVel.NetworkInterface;
 

@@ -3,12 +3,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
-using multipleimageloadDemo;
 using UnityEngine.UI;
 
 using NordaVel.NetworkInterface;
 using NordaVel.Data;
-using NordaVel.Inferaces;
 using NordaVel.Helpers;
 using Analytics;
 namespace NordaVel.UiScripts

@@ -1,15 +1,11 @@
 using Analytics;
-using NordaVel.AppDelegate;
-using NordaVel.Facebook;
 using NordaVel.Game;
 using NordaVel.Helpers;
-using NordaVel.Localization;
 using AssetBundles;
 using NordaVel.ThirdPartyHandler;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using NordaVel.Help;
 using NordaVel.Utils;
 
 

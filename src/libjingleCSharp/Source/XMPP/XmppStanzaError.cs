@@ -2,7 +2,6 @@
 #endif
 using System.Net.Sockets;
 
-using libjingle.Source.Sigslot;
 
 using libjingleCSharp.Source.XMLLite;
 
@@ -10,9 +9,6 @@ using libjingleCSharp.Interfaces.XMPP;
 using libjingle.Interfaces.talk_base;
 using libjingleCSharp.Source.talk_base;
 using libjingle.Source.talk_base;
-using libjingleCSharp.Source.Utils;
-using socialmedia;
-using Boomlagoon.JSON;
 
 namespace libjingleCSharp.Source.XMPP
 {

@@ -4,7 +4,6 @@ using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.talk_base.TalkEventArgs;
 using libjingleCSharp.Source.XMLLite;
 using libjingleCSharp.Source.XMPP;
-using melvizo.net;
 using Application = UnityEngine.Application;
 
 namespace libjingleCSharp.Source.engine
