@@ -158,8 +158,8 @@ public class CardDeckDetail : MonoBehaviour
         if (NordaVel.Game.CharacterUIManager.Instance != null)
         {
             // Subscribed on enable and removed on disable so a hidden popup gets no updates.
-            NordaVel.Game.CharacterUIManager.Instance.OnDefaultCharacterChanged += new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs<int>>(resetDefaultCards);
-            NordaVel.Game.CharacterUIManager.Instance.OnCharacterUpdated += new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs<int>>(updatelayOut);
+            NordaVel.Game.CharacterUIManager.Instance.OnDefaultCharacterChanged += resetDefaultCards;
+            NordaVel.Game.CharacterUIManager.Instance.OnCharacterUpdated += updatelayOut;
         }
         Initialize();
     }
@@ -225,8 +225,8 @@ public class CardDeckDetail : MonoBehaviour
     {
         if (NordaVel.Game.CharacterUIManager.Instance != null)
         {
-            NordaVel.Game.CharacterUIManager.Instance.OnDefaultCharacterChanged -= new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs<int>>(resetDefaultCards);
-            NordaVel.Game.CharacterUIManager.Instance.OnCharacterUpdated -= new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs<int>>(updatelayOut);
+            NordaVel.Game.CharacterUIManager.Instance.OnDefaultCharacterChanged -= resetDefaultCards;
+            NordaVel.Game.CharacterUIManager.Instance.OnCharacterUpdated -= updatelayOut;
         }
         // Disabling the popup runs the close path, resetting change mode and logging the close
         // event.

@@ -34,7 +34,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return Runtime.FindAll(type, false).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Runtime.FindAll(typeof(T), false).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Runtime.FindAll(type, false).ToArray(); }
+        public static Object[] FindObjectsOfType(Type type) { var all = Runtime.FindAll(type, false).ToArray(); var a = (Object[])Array.CreateInstance(type, all.Length); Array.Copy(all, a, all.Length); return a; }
     }
 
     public sealed class GameObject : Object
@@ -132,7 +132,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        [NonSerialized] internal bool awoken, started, onEnabled, filled;
+        [NonSerialized] internal bool awoken, started, onEnabled, filled, copied;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

@@ -149,7 +149,7 @@ namespace UnityEngine
             if (ft.IsAbstract || ft.ContainsGenericParameters || ft == typeof(Object) || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
             if (typeof(Component).IsAssignableFrom(ft))
             {
-                if (ft.Assembly != Engine) { var found = FindAll(ft, true).FirstOrDefault(); if (found) return found; }
+                if (ft.Assembly != Engine) { var found = FindAll(ft, true).FirstOrDefault(); if (found || (owner as MonoBehaviour)?.copied == true) return found; }
                 var g = NewChild(name, owner.gameObject);
                 return typeof(Transform).IsAssignableFrom(ft) ? g.transform : AddComponent(g, ft, false);
             }
@@ -214,7 +214,7 @@ namespace UnityEngine
                 d.go = g;
                 g.components.Add(d);
                 map[c] = d;
-                if (d is MonoBehaviour m) Pending.Add(m);
+                if (d is MonoBehaviour m) { m.copied = true; Pending.Add(m); }
             }
             foreach (var ch in src.transform.children)
             {
@@ -240,7 +240,7 @@ namespace UnityEngine
             if (v == null || v is string) return true;
             if (v is Object o) { if (map.TryGetValue(o, out var m)) r = m; return true; }
             var vt = v.GetType();
-            if (vt.IsValueType) return true;
+            if (vt.IsValueType && (vt.IsPrimitive || vt.IsEnum || vt.Assembly == Engine || vt.Namespace?.StartsWith("System") == true || !vt.IsDefined(typeof(SerializableAttribute), false))) return true; // a project [Serializable] struct is copied field by field, its references remapped
             if (depth > 7) return false;
             if (v is Array a)
             {

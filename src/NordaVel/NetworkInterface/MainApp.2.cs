@@ -44,8 +44,8 @@ namespace NordaVel.NetworkInterface
             m_tutorialManager.OnEndTutorial -= EndTutorial;
     		// Tutorial spawns and spells also go to the live-game handlers. After unsubscribing,
     		// only the server events reach them.
-    		m_tutorialManager.OnCharacterSpawnedTutorial -= new EventHandler<GenericEventArgs<PlayerSpawnInfo>>(OnPlayerSpawnReceived);
-			m_tutorialManager.OnCharacterSpellReceivedTutorial -= new EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs<NordaVel.Structs.SpellReceivedInfoStruct>>(OnPlayerSpellReceived);
+    		m_tutorialManager.OnCharacterSpawnedTutorial -= OnPlayerSpawnReceived;
+			m_tutorialManager.OnCharacterSpellReceivedTutorial -= OnPlayerSpellReceived;
 		}
 
 		/// <summary>
