@@ -35,6 +35,27 @@ namespace GameServer
 		public Dictionary<string, string> Achievements = new Dictionary<string, string> ();
 	}
 
+	[AttributeUsage (AttributeTargets.Method)]
+	public class HandlesAttribute : Attribute
+	{
+		public readonly string Ns;
+		public HandlesAttribute (string ns) { Ns = ns; }
+	}
+
+	[AttributeUsage (AttributeTargets.Method)]
+	public class CommandAttribute : Attribute
+	{
+		public readonly string Word, Usage;
+		public CommandAttribute (string word, string usage) { Word = word; Usage = usage; }
+	}
+
+	/// <summary>A request refused: its text goes in the reply's &lt;error&gt;, Query in its &lt;query&gt;.</summary>
+	public class GameError : Exception
+	{
+		public readonly object[] Query;
+		public GameError (string text, params object[] query) : base (text) { Query = query.Length == 0 ? null : query; }
+	}
+
 	public partial class Server
 	{
 		public readonly Dictionary<string, Player> Players = new Dictionary<string, Player> ();
@@ -42,17 +63,26 @@ namespace GameServer
 		int pushes;
 
 		/// <summary>
-		/// Replies built from a player's state, by query namespace, given data.xml's section with
-		/// that ns. A section with no builder is sent as it stands; a query with neither gets an
-		/// empty result.
+		/// The request handlers by query namespace: every method of this (partial) class marked
+		/// [Handles (ns)], taking the session, the request's query and data.xml's section with that
+		/// ns, and giving the reply's query children (throw GameError for an error reply). A section
+		/// with no handler is sent as it stands; a query with neither gets an empty result.
 		/// </summary>
-		static readonly Dictionary<string, Func<Player, XElement, IEnumerable<XElement>>> Builders = new Dictionary<string, Func<Player, XElement, IEnumerable<XElement>>> {
-			["cryl:iq:characterDetails"] = Cards,
-			["cryl:iq:chest:info"] = ChestInfo,
-			["cryl:iq:achievementdetail"] = (p, d) => d.Elements ("achievement").Select (a => Set (new XElement (a), "status",
-				p.Achievements.GetValueOrDefault ((string)a.Element ("id")) ?? (string)a.Element ("status"))),
-			["game:iq:activetable"] = (p, d) => p.Table == null ? new XElement[0] : new[] { new XElement ("table", p.Table) },
-		};
+		static readonly Dictionary<string, MethodInfo> Handlers = typeof (Server).GetMethods (BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			.SelectMany (m => m.GetCustomAttributes<HandlesAttribute> ().Select (a => (a.Ns, m))).ToDictionary (x => x.Ns, x => x.m);
+
+		[Handles ("cryl:iq:characterDetails")]
+		IEnumerable<XElement> CardDetails (Session s, XElement q, XElement d) => Cards (s.Player, d);
+
+		[Handles ("cryl:iq:chest:info")]
+		IEnumerable<XElement> ChestInfo (Session s, XElement q, XElement d) => ChestInfo (s.Player, d);
+
+		[Handles ("cryl:iq:achievementdetail")]
+		IEnumerable<XElement> Achievements (Session s, XElement q, XElement d) => d.Elements ("achievement").Select (a => Set (new XElement (a), "status",
+			s.Player.Achievements.GetValueOrDefault ((string)a.Element ("id")) ?? (string)a.Element ("status")));
+
+		[Handles ("game:iq:activetable")]
+		IEnumerable<XElement> ActiveTable (Session s, XElement q, XElement d) => s.Player.Table == null ? new XElement[0] : new[] { new XElement ("table", s.Player.Table) };
 
 		void LoadData ()
 		{
@@ -106,18 +136,46 @@ namespace GameServer
 			return Math.Max (0, (long)(until - DateTime.UtcNow).TotalSeconds);
 		}
 
-		/// <summary>The query of the reply to a request, or null when nothing handles it.</summary>
-		internal XElement Answer (Session s, XElement query)
+		/// <summary>
+		/// The reply to a request: a result with the handler's query, or an error whose
+		/// &lt;error xmlns=ns&gt; text (and any extra query children) the GameError carries.
+		/// </summary>
+		internal XElement Answer (Session s, XElement iq, XElement query)
 		{
 			if (query == null || s.Player == null)
-				return null;
+				return s.Reply (iq);
 			string ns = query.Name.NamespaceName;
 			XElement d = Section (ns);
-			lock (this) {
-				IEnumerable<XElement> body = Builders.TryGetValue (ns, out var build) ? build (s.Player, d) : d?.Elements ();
-				return body == null ? null : Ns (new XElement ("query", body), ns);
+			try {
+				lock (this) {
+					IEnumerable<XElement> body = Handlers.TryGetValue (ns, out MethodInfo m)
+						? ((IEnumerable<XElement>)m.Invoke (this, new object[] { s, query, d }))?.ToList () : d?.Elements ();
+					return s.Reply (iq, body == null ? null : Ns (new XElement ("query", body), ns));
+				}
+			} catch (TargetInvocationException e) when (e.InnerException is GameError g) {
+				XElement reply = s.Reply (iq, Ns (new XElement ("error", g.Message), ns), g.Query == null ? null : Ns (new XElement ("query", g.Query), ns));
+				reply.SetAttributeValue ("type", "error");
+				return reply;
 			}
 		}
+
+		/// <summary>
+		/// A typed line at the server: the method marked [Command (word)] gets the line's words
+		/// after the first and answers with a line to print.
+		/// </summary>
+		public string Command (string[] words)
+		{
+			MethodInfo m = typeof (Server).GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.FirstOrDefault (x => x.GetCustomAttribute<CommandAttribute> ()?.Word == words [0]);
+			if (m == null)
+				return "commands: quit, " + string.Join (", ", typeof (Server).GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+					.Select (x => x.GetCustomAttribute<CommandAttribute> ()?.Usage).Where (u => u != null));
+			lock (this)
+				return (string)m.Invoke (this, new object[] { words.Skip (1).ToArray () });
+		}
+
+		[Command ("state", "state <user>")]
+		string StateCommand (string[] args) => args.Length == 0 ? "state <user>" : StateOf (args [0]) ?? "no player " + args [0];
 
 		/// <summary>
 		/// Every card of data.xml's catalogue at the player's level: health/attack/speed/factor

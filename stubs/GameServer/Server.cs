@@ -287,7 +287,7 @@ namespace GameServer
 		void Iq (XElement iq, string to, XElement query)
 		{
 			if (to == null || to.StartsWith (Account + "@") || Server.Serves (to) && (!to.Contains ('@') || to.Contains ("@" + Server.GameService))) {
-				Send (Reply (iq, server.Answer (this, query)));
+				Send (server.Answer (this, iq, query));
 				return;
 			}
 			XElement error = Reply (iq, new XElement ("error", new XAttribute ("type", "cancel"),
