@@ -23,7 +23,7 @@ namespace GameServer
 		public DateTime Ready;
 	}
 
-	public class Player
+	public partial class Player
 	{
 		public string Account, Name, Table;
 		public long Coins, Gems, Trophies;
