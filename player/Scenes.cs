@@ -22,8 +22,14 @@ public static class Scenes
 	{
 		Host.RegisterScene(0, "Loading", Lobby);
 		Host.RegisterScene(1, "royale", Royale);
-		Host.RegisterPrefab("GameController", () => Go("GameController", null, true, "GameController", typeof(MainApplication)));
-		Host.RegisterPrefab("AudioManager", () => Go("AudioManager", null, true, "AudioManager", typeof(AudioManager)));
+		Host.RegisterPrefab("GameController", () => Go("GameController", null, true, "GameController", typeof(MainApplication), typeof(DeepLink)));
+		Host.RegisterPrefab("AudioManager", () =>
+		{
+			// The start jingle has a clip (playGameStartAudio reads its length).
+			var a = Add<AudioManager>("AudioManager", null, true, "AudioManager");
+			(a.gameStartAudio = Add<AudioSource>("gameStartAudio", a)).clip = new AudioClip();
+			return a.gameObject;
+		});
 		Host.RegisterPrefab("InAPPBilling", () => Go("InAPPBilling", null, true, "InAPPBilling", typeof(OpenIABTest)));
 		Host.RegisterPrefab("NotificationCanvas", NotificationCanvas);
 		Host.RegisterPrefab("MatchMakingCanvas", MatchMakingCanvas);
@@ -32,14 +38,12 @@ public static class Scenes
 		foreach (string s in Spells)
 			Host.RegisterPrefab("CharacterPrefab/" + s, () => Character(s, true));
 		// Prefabs that scene objects reference in the inspector (list items, cards).
-		Host.RegisterPrefab("Prefabs/CardElement", () => Card("cardPrefab", null).gameObject);
 		Host.RegisterPrefab("Prefabs/SpellElement", SpellCard);
 		Host.RegisterPrefab("Prefabs/GemsItem", () => Add<InAppItemBehaviour>("gemsItemPrefab").gameObject);
 		Host.RegisterPrefab("Prefabs/ArenaElement", ArenaItem);
 		Host.RegisterPrefab("Prefabs/CharacterElement", () => Add<characterElementScript>("charPrefab").gameObject);
 		Host.RegisterPrefab("Prefabs/AchievementContent", () => Add<AchievementContent>("AchievementContent").gameObject);
 		Host.RegisterPrefab("Prefabs/BattleReportContent", () => Add<BattleReportContent>("battleReportElement").gameObject);
-		Host.RegisterPrefab("Prefabs/GameMsgContent", GameMsgItem);
 		Host.RegisterPrefab("Prefabs/LeaderBoardContent", () => Add<LeaderBoardContent>("listItemPrefab").gameObject);
 		Host.RegisterPrefab("Prefabs/InviteFrienItemUI", () => Add<InviteFrienItemUI>("prefab").gameObject);
 		Host.RegisterPrefab("Prefabs/TournamentInfo", () =>
@@ -84,12 +88,22 @@ public static class Scenes
 		return t;
 	}
 
-	/// <summary>The scene's "On Finished" wiring of a tween: the method is called on the target when it ends.</summary>
-	static void OnFinished(UITweener tween, Component target, string method)
+	/// <summary>The scene's "On Finished" wiring of a tween: the method is called on the target when it ends (played back, at its start).</summary>
+	static void OnFinished(UITweener tween, Component target, string method, bool reverse = false)
 	{
 		var f = target.gameObject.AddComponent<TweenFinished>();
 		f.tween = tween;
 		f.method = method;
+		f.reverse = reverse;
+	}
+
+	/// <summary>The scene's "On Click" wiring of a button: Click calls the method on the target.</summary>
+	static GameObject OnClick(GameObject button, MonoBehaviour target, string method)
+	{
+		var c = button.AddComponent<ButtonClick>();
+		c.target = target;
+		c.method = method;
+		return button;
 	}
 
 	/// <summary>A text inside an image (level badges read their parent's image).</summary>
@@ -141,7 +155,7 @@ public static class Scenes
 		c.levelText = Label("levelText", c);
 		c.barRatioText = Add<Text>("barRatioText", c);
 		c.xpSlider = Bar("xpSlider", c);
-		c.infoDetail = Go("infoDetail", c);
+		c.infoDetail = Go("infoDetail", c, false);
 		Button("InfoButton", c.infoDetail);
 		c.glowAnimationImage = Go("glowAnimationImage", c, false);
 		Tween<TweenCanavasAlpha>(c.glowAnimationImage);
@@ -169,11 +183,13 @@ public static class Scenes
 		return a.gameObject;
 	}
 
-	static GameObject GameMsgItem()
+	/// <summary>The inbox's row template, kept inactive in the scene so that its parentObj is the inbox.</summary>
+	static GameObject GameMsgItem(GameMessageScript inbox)
 	{
-		var m = Add<GameMsgContent>("gameMsgItem");
+		var m = Add<GameMsgContent>("gameMsgItem", inbox, false);
 		m.gameObject.AddComponent<Image>();
 		m.MsgBtn = Button("MsgBtn", m);
+		m.parentObj = inbox.gameObject;
 		return m.gameObject;
 	}
 
@@ -289,9 +305,10 @@ public static class Scenes
 			w.unlockingChestImg = State("unlockingChest");
 			return w.gameObject;
 		});
+		// A won chest's flight: active at rest, as ChestBoxes reads the chest image from it with GetComponentInChildren.
 		box.animationObj = Many("animationObj", box, 4, (n, p) =>
 		{
-			var a = Go(n, Go(n + "Parent", p, false), false);
+			var a = Go(n, Go(n + "Parent", p));
 			Tween<TweenPositionY>(a);
 			Tween<TweenPositionX>(a);
 			Tween<TweenScale>(a);
@@ -313,16 +330,22 @@ public static class Scenes
 		d.pairD = Card("pairD", d.cardGrid).gameObject;
 		d.highCardD = Card("highCardD", d.cardGrid).gameObject;
 		var collection = Add<CardCollection>("cardCollection", d);
-		collection.cardSet = Many("cardSet", collection, 6, (n, p) => Collection(n, p).gameObject);
+		collection.cardSet = Many("cardSet", collection, 6, (n, p) => Collection(n, p, collection.gameObject).gameObject);
 		d.cardCollection = collection.gameObject;
 		return d;
 	}
 
-	/// <summary>One collection row per hand type, each spawning cards into its grid.</summary>
-	static CardCollectionElement Collection(string name, object parent)
+	/// <summary>
+	/// One collection row per hand type, spawning copies of its card template into its grid; the template (a scene
+	/// object) points its parentObj at the row's owner: the deck's CardCollection, or the detail's row itself.
+	/// </summary>
+	static CardCollectionElement Collection(string name, object parent, GameObject owner = null)
 	{
 		var e = Add<CardCollectionElement>(name, parent);
-		e.cardPrefab = Prefab("Prefabs/CardElement");
+		var card = Card("cardPrefab", e);
+		card.parentObj = owner ?? e.gameObject;
+		card.gameObject.SetActive(false);
+		e.cardPrefab = card.gameObject;
 		e.cardParentGrid = Add<GridLayoutGroup>("cardParentGrid", e).gameObject;
 		return e;
 	}
@@ -341,6 +364,12 @@ public static class Scenes
 			return c;
 		});
 		s.chestInappItemScript = Many("chestItem", s.thresureChest, 2, (n, p) => Add<ChestInappItem>(n, p));
+		// Coin tiles are priced in gems; the video and offer-wall buttons sit in the free-chips block.
+		s.coinsInappItemScript = Many("coinItem", Go("coins", s.ScrollPanel), 2, (n, p) => { var c = Add<InAppItemBehaviour>(n, p); c.groupStr = "coins"; return c; });
+		s.freeChips = (RectTransform)Go("freeChips", s.ScrollPanel).transform;
+		s.videoAdBtn = Add<Image>("videoAdBtn", s.freeChips);
+		s.videoGemsText = Add<Text>("videoGemsText", s.videoAdBtn);
+		s.tapjoyBtn = Add<Image>("tapjoyBtn", s.freeChips);
 		return s;
 	}
 
@@ -391,7 +420,7 @@ public static class Scenes
 		reports.battleReportElement = Prefab("Prefabs/BattleReportContent");
 		host.BattleReportScreen = reports.gameObject;
 		var messages = Add<GameMessageScript>("GameMessageScreen", host, false);
-		messages.gameMsgItem = Prefab("Prefabs/GameMsgContent");
+		messages.gameMsgItem = GameMsgItem(messages);
 		messages.bannerGo = Go("bannerGo", messages, false, null, typeof(Image));
 		host.GameMessageScreen = messages.gameObject;
 
@@ -409,18 +438,61 @@ public static class Scenes
 		Tween<TweenCanavasAlpha>(detail.gameObject);
 		detail.xpSlider = Bar("xpSlider", detail);
 		detail.upgradeButton = Button("upgradeButton", detail).GetComponent<Button>();
-		detail.characterAnimationPanel = Go("characterAnimationPanel", detail, false, null, typeof(CharacterUpgradeAnimation));
+		detail.upgradeButton.GetComponentInChildren<Text>(true).text = "Upgrade";
+		UpgradeShow(detail);
 		host.characterDetailUiScript = detail;
 		var deck = Add<CardDeckDetail>("cardDeckDetail", host, false);
 		deck.container = Go("container", deck);
 		deck.defaultCard = Card("defaultCard", deck.container).gameObject;
 		deck.infoButton = Button("infoButton", deck.container);
 		deck.changeButton = Button("changeButton", deck.container);
+		deck.changeButton.GetComponentInChildren<Text>(true).text = "Change";
 		deck.cardDetailParent = Go("cardDetailParent", deck.container, false);
 		deck.cardCollection = Collection("cardCollection", deck.container);
 		host.cardDeckDetail = deck;
 		host.winningChestInfoDialog = Add<WinningChestInfoDialog>("winningChestInfoDialog", host, false);
 		return host;
+	}
+
+	/// <summary>
+	/// The card detail's hand cards and its upgrade show: the character flies in (position tween, group 0) and its
+	/// border flashes, the level changes, it flies back (the tween reversed) and the stats count up (TweenValue).
+	/// </summary>
+	static void UpgradeShow(CharacterdetailUi detail)
+	{
+		detail.cards = Go("cards", detail);
+		detail.cardImgs = new List<RawImage>();
+		for (int i = 0; i < 3; i++)
+			detail.cardImgs.Add(Go("cardImg" + (i + 1), detail.cards, true, null, typeof(RawImage), typeof(SpriteSheetScript)).GetComponent<RawImage>());
+		Text Stat(string name, string finished = null)
+		{
+			var t = Add<Text>(name, detail);
+			var count = Tween<TweenValue>(t.gameObject);
+			if (finished != null)
+				OnFinished(count, detail, finished);
+			return t;
+		}
+		detail.healthText = Stat("healthText", "OnTextTweenFinish");
+		detail.speedText = Stat("speedText");
+		detail.attackText = Stat("attackText");
+		detail.healthPlusText = Stat("healthPlusText", "OnIncreaseTextTweenFinish");
+		detail.speedPlusText = Stat("speedPlusText");
+		detail.attackPlusText = Stat("attackPlusText");
+		var a = Add<CharacterUpgradeAnimation>("characterAnimationPanel", detail, false);
+		detail.characterAnimationPanel = a.gameObject;
+		a.character = Go("character", a);
+		var fly = Tween<TweenPosition>(a.character);
+		fly.duration = 0.5f;
+		Tween<TweenPosition>(a.character).tweenGroup = 1;
+		Tween<TweenScale>(a.character);
+		OnFinished(fly, a, "changeCharView");
+		OnFinished(fly, a, "OnTweenPositionFinished", true);
+		a.innerBorder = Go("innerBorder", a);
+		a.outerBorder = Go("outerBorder", a);
+		foreach (var border in new[] { a.innerBorder, a.outerBorder })
+			Tween<TweenScale>(Go("flash", border, false, null, typeof(Image)));
+		a.levelText = Add<Text>("levelText", a);
+		Tween<TweenScale>(a.levelText.gameObject);
 	}
 
 	/// <summary>
@@ -442,8 +514,29 @@ public static class Scenes
 		t.pairBtn = u.pairBtn = Slot(deck.pairD);
 		t.highCardBtn = u.highCardBtn = Slot(deck.highCardD);
 		t.changeBtn = popUps.cardDeckDetail.changeButton;
-		u.infoBtn = deck.trailD.GetComponent<CardElementScript>().infoDetail.transform.Find("InfoButton").gameObject;
+		u.infoBtn = popUps.cardDeckDetail.infoButton;
 		u.upgradeBtn = popUps.characterDetailUiScript.upgradeButton.gameObject;
+		Guide(t, "deckClickParentObj", "trailBtnClickParent", "changeBtnClickParent", "makeDefaultCardParent");
+		Guide(u, "deckClickParentObj", "trailBtnClickParent", "infoBtnClickParent", "upgradeCardParent");
+	}
+
+	/// <summary>A deck tutorial's message box (its text, OK and continue buttons inside) and its bobbing pointers.</summary>
+	static void Guide(MonoBehaviour t, params string[] pointers)
+	{
+		void Set(string field, object value) { t.GetType().GetField(field).SetValue(t, value); }
+		var box = Go("sadhuMessageParent", t, false);
+		Set("sadhuMessageParent", box);
+		Set("SadhuMessageText", Add<Text>("SadhuMessageText", box));
+		Set("okBtn", Button("okBtn", box));
+		Set("ContinuePlayingbtn", Button("ContinuePlayingbtn", box));
+		foreach (string name in pointers)
+		{
+			var g = Go(name, t, false);
+			Tween<TweenPosition>(g);
+			Set(name, g);
+			if (name == "trailBtnClickParent")
+				Set("trailBtnClickText", Add<Text>("trailBtnClickText", g));
+		}
 	}
 
 	// ---- prefabs ----
@@ -516,7 +609,12 @@ public static class Scenes
 		t.parentScreen.scrollRect = Add<ScrollRect>("scrollRect", t.parentScreen);
 		t.parentScreen.TournamentPrefab = Prefab("Prefabs/TournamentInfo");
 		t.parentScreen.rulesObj = Go("rulesObj", t.parentScreen, false, null, typeof(TournamentRule));
+		t.parentScreen.rulesObj.GetComponent<TournamentRule>().ruleElement = new List<GameObject> { Go("rule1", t.parentScreen.rulesObj, false, null, typeof(TournamentElement)),
+			Go("rule2", t.parentScreen.rulesObj, false, null, typeof(TournamentElement)), Go("rule3", t.parentScreen.rulesObj, false, null, typeof(TournamentElement)) };
 		t.tournamentEnterScreenScript = Add<TournamentEnterScreen>("tournamentEnterScreenScript", t, false);
+		t.tournamentEnterScreenScript.winText = Tween<TweenValue>(Go("winText", t.tournamentEnterScreenScript, true, null, typeof(Text))).GetComponent<Text>();
+		t.tournamentEnterScreenScript.commonCardText = Tween<TweenValue>(Go("commonCardText", t.tournamentEnterScreenScript, true, null, typeof(Text))).GetComponent<Text>();
+		t.tournamentEnterScreenScript.crossArray = new[] { Go("cross1", t.tournamentEnterScreenScript, false), Go("cross2", t.tournamentEnterScreenScript, false), Go("cross3", t.tournamentEnterScreenScript, false) };
 		t.tournamentEnterScreenScript.progressSlider = Tween<TweenSlider>(Go("progressSlider", t.tournamentEnterScreenScript)).GetComponent<Slider>();
 		t.tournamentEnterScreenScript.prizeInfo = Add<PrizeInfoScript>("prizeInfo", t.tournamentEnterScreenScript, false);
 		c.tournamentScript = t;
@@ -571,23 +669,41 @@ public static class Scenes
 			b.selectedObj = Go("selectedObj", b, false);
 		}
 
+		// The HUD (GamePlayUI's parent) is hidden at the result; the result dialog and the score panel it moves up stay.
 		var canvas = Go("Canvas", null, true, null, typeof(GraphicRaycaster));
-		var ui = Add<GamePlayUI>("GamePlayUI", canvas);
+		var ui = Add<GamePlayUI>("GamePlayUI", Go("hud", canvas));
 		gm.gamePlayUI = ui;
 		ui.cameraTween1 = Tween<TweenOrthoSize>(zero);
 		ui.cameraTween2 = Tween<TweenOrthoSize>(rotated);
 		ui.spellToggleGroup = Add<ToggleGroup>("spellToggleGroup", ui);
-		ui.resultDialog = Go("resultDialog", ui, false);
+		ui.scorePanelTween = Tween<TweenPosition>(Go("scorePanel", ui));
+		ui.myScoreText = Add<Text>("myScoreText", ui.scorePanelTween);
+		ui.opponentScoreText = Add<Text>("opponentScoreText", ui.scorePanelTween);
+		ui.resultDialog = Go("resultDialog", canvas, false);
 		ui.winnerObj = Go("winnerObj", ui.resultDialog, false);
 		ui.LoserObj = Go("LoserObj", ui.resultDialog, false);
 		ui.drawObj = Go("drawObj", ui.resultDialog, false);
+		ui.finalScore = Add<Text>("finalScore", ui.resultDialog);
 		ui.chipsWon = Add<Text>("chipsWon", Go("chipsWonFrame", ui.resultDialog));
+		ui.chestImage = Add<Image>("chestImage", ui.resultDialog, false);
 		ui.resultCardInfoParent = Go("resultCardInfoParent", ui.resultDialog);
+		Many("handRow", ui.resultCardInfoParent, 6, (n, p) =>
+		{
+			var r = Add<ResultCardPlayedScript>(n, p);
+			r.hand_Name = Add<Text>("hand_Name", r);
+			r.usedCount_my = Add<Text>("usedCount_my", r);
+			r.usedCount_opp = Add<Text>("usedCount_opp", r);
+			return r;
+		});
 		ui.winPartical = Go("winPartical", ui.resultDialog);
 		Go("particle", ui.winPartical, false);
+		ui.homeBtn = OnClick(Button("homeBtn", ui.resultDialog), ui, "OnMenuClicked");
+		ui.rematchBtn = OnClick(Button("rematchBtn", ui.resultDialog), ui, "onRematchClicked");
 		ui.networkLoadingObj = Go("networkLoadingObj", ui, false, null, typeof(Image));
 		ui.notEnoughExiler = Go("notEnoughExiler", ui, false, null, typeof(CanvasGroup));
 		Tween<TweenCanavasAlpha>(ui.notEnoughExiler);
+		ui.notEnoughExilerText = Add<Text>("notEnoughExilerText", ui.notEnoughExiler);
+		ui.chatHolderObj = Go("chatHolderObj", ui, false);
 		ui.gameOverText = Go("gameOverText", ui, false);
 		ui.cardInfoPanel = Go("cardInfoPanel", ui, false);
 		ui.wantoToPlayAgainObj = Go("wantoToPlayAgainObj", ui, false);
@@ -600,6 +716,7 @@ public static class Scenes
 			Tween<TweenPosition>(t);
 			Add<Text>("timeTakenText", Go("timeTaken", t));
 			var tile = t.GetComponent<PlayerUIScript>();
+			tile.SelectedObj = Go("SelectedObj", t, false);
 			tile.playerToSpawnImage = Go("playerToSpawnImage", t, true, null, typeof(RawImage), typeof(SpriteSheetScript)).GetComponent<RawImage>();
 			return tile;
 		}
@@ -636,9 +753,22 @@ public static class Scenes
 		chat.opponentChatObj = Bubble("opponentChatObj", "OnOpponentChatTweeAlphaFinished");
 		ui.chatUIScript = chat;
 		ui.tutorialUIScript = Add<TutorialUI>("tutorialUIScript", ui, false);
+		ui.tutorialUIScript.hand = Go("hand", ui.tutorialUIScript, false);
 		ui.gameStartingParentScript = Add<GameStartingInfo>("gameStartingParentScript", ui);
 		ui.gameStartingParentScript.messageText = Add<Text>("messageText", Go("message", ui.gameStartingParentScript));
 	}
+}
+
+/// <summary>
+/// Stands in for a button's "On Click" list that the scenes fill in the inspector: Click calls the method on the
+/// target, active or not, as Unity's persistent listeners do.
+/// </summary>
+public class ButtonClick : MonoBehaviour
+{
+	public MonoBehaviour target;
+	public string method;
+
+	public void Click() { target.GetType().GetMethod(method).Invoke(target, null); }
 }
 
 /// <summary>
@@ -649,6 +779,7 @@ public class TweenFinished : MonoBehaviour
 {
 	public UITweener tween;
 	public string method;
+	public bool reverse;
 	bool playing;
 
 	void LateUpdate()
@@ -658,7 +789,7 @@ public class TweenFinished : MonoBehaviour
 		else if (playing)
 		{
 			playing = false;
-			if (tween.tweenFactor >= 1f)
+			if (reverse ? tween.tweenFactor <= 0f : tween.tweenFactor >= 1f)
 				SendMessage(method);
 		}
 	}

@@ -104,7 +104,7 @@ public class AchievementScript : MonoBehaviour
 	void OnEnable()
 	{
 		MainApp.m_mainApp.OnClaimAchieveSuccess += OnClaimAcheiveSuccess;
-		MainApp.m_mainApp.OnAchieveCompError += OnClaimAchieveError;
+		MainApp.m_mainApp.OnClaimAchieveError += OnClaimAchieveError;
 		if (achieveData == null)
 		{
 			achieveData = new List<AcheivementDetailInfoStruct>();
@@ -159,7 +159,7 @@ public class AchievementScript : MonoBehaviour
 	void OnDisable()
 	{
 		MainApp.m_mainApp.OnClaimAchieveSuccess -= OnClaimAcheiveSuccess;
-		MainApp.m_mainApp.OnAchieveCompError -= OnClaimAchieveError;
+		MainApp.m_mainApp.OnClaimAchieveError -= OnClaimAchieveError;
 		foreach (Transform content in ScrollPanel.transform)
 		{
 			Destroy(content.gameObject);

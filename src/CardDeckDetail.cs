@@ -92,12 +92,12 @@ public class CardDeckDetail : MonoBehaviour
         // Reaching the target XP turns the info button into an upgrade button with its own sprite.
         if (characterCurrXp >= characterTargetXp)
         {
-            infoButton.GetComponentInChildren<Text>().text = "Upgrade";
+            infoButton.GetComponentInChildren<Text>(true).text = "Upgrade";
             infoButton.GetComponent<Image>().sprite = UpgradeBtnSprt;
         }
         else
         {
-            infoButton.GetComponentInChildren<Text>().text = "Info";
+            infoButton.GetComponentInChildren<Text>(true).text = "Info";
             infoButton.GetComponent<Image>().sprite = InfoBtnSprt;
         }
     }
@@ -112,12 +112,12 @@ public class CardDeckDetail : MonoBehaviour
         if (!isChangeChar_)
         {
             changeButton.GetComponent<Image>().sprite = orangeBtnSprt;
-            changeButton.GetComponentInChildren<Text>().text = "Change";
+            changeButton.GetComponentInChildren<Text>(true).text = "Change";
         }
         else
         {
             changeButton.GetComponent<Image>().sprite = blueBtnSprt;
-            changeButton.GetComponentInChildren<Text>().text = "Back";
+            changeButton.GetComponentInChildren<Text>(true).text = "Back";
         }
     }
     private void deactivateInfo()

@@ -232,7 +232,7 @@ public class CardElementScript : MonoBehaviour
         {
             if (lockedState == "locked" && notificationPopup != null)
             {
-                notificationPopup.GetComponentInChildren<Text>().text = "This card is locked";
+                notificationPopup.GetComponentInChildren<Text>(true).text = "This card is locked";
                 notificationPopup.SetActive(true);
                 return;
             }
@@ -312,12 +312,12 @@ public class CardElementScript : MonoBehaviour
         // At or past the target experience, the info button becomes an upgrade button.
         if (Xp_current >= XpTarget)
         {
-            tr_InfoBtn.GetComponentInChildren<Text>().text = "Upgrade";
+            tr_InfoBtn.GetComponentInChildren<Text>(true).text = "Upgrade";
             tr_InfoBtn.GetComponent<Image>().sprite = UpgradeBtnSprt;
         }
         else
         {
-            tr_InfoBtn.GetComponentInChildren<Text>().text = "Info";
+            tr_InfoBtn.GetComponentInChildren<Text>(true).text = "Info";
             tr_InfoBtn.GetComponent<Image>().sprite = InfoBtnSprt;
         }
     }
@@ -368,7 +368,7 @@ public class CardElementScript : MonoBehaviour
         {
             if (notificationPopup != null)
             {
-                notificationPopup.GetComponentInChildren<Text>().text = "Not Enough Amrit to set as default.";
+                notificationPopup.GetComponentInChildren<Text>(true).text = "Not Enough Amrit to set as default.";
                 notificationPopup.SetActive(true);
             }
             return;

@@ -1060,7 +1060,7 @@ public class GameManager : MonoBehaviour
 
         if (isMe_)
         {
-            redPlayerScript.player_Friend_id = MainApp.m_mainApp.CurrentUser.FriendJid.Str();
+            redPlayerScript.player_Friend_id = MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
         }
         else
         {

@@ -239,6 +239,7 @@ public class InAppUIScript : MonoBehaviour
     public void InitializeStore()
     {
         setCharacterInfo();
+        setCoinInfo();
         setPromotion();
         setChestInfo();
         setVideoAndTapjoy();

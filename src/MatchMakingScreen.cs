@@ -151,7 +151,7 @@ public class MatchMakingScreen : MonoBehaviour {
 		string str = string.Format("{0} Would like to challenge you in TeenPatti Battle ",name_);
         // The table id is encrypted before it goes into the invite link.
         var encrytedTableId = Util.Encrypt(tableId_);
-        string msgBody="https://deeplink.example/cardroyale/cardroyale.php?join_game="+encrytedTableId;
+        string msgBody="https://deeplink.cardgame.example/cardroyale/cardroyale.php?join_game="+encrytedTableId;
 
 
         // A false result means WhatsApp is not available to send the invite.

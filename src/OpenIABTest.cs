@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Prime31;
 using NordaVel.NetworkInterface;
+using NordaVel.Structs;
 
 /// <summary>
 /// Sits between the Google billing plug-in and MainApp, on the "InAPPBilling" object. A purchase
@@ -14,16 +16,25 @@ public class OpenIABTest : MonoBehaviour
 	bool registered;
 
 	/// <summary>
-	/// Called once the product list has gem products: listens to the store's purchase results.
+	/// Called each time the product list has gem products: listens to the store's results and asks
+	/// the store about the list's gem and promo SKUs, whose details the gems and shop tabs show.
 	/// </summary>
 	public void MapAndInitializeStore ()
 	{
-		if (registered) {
-			return;
+		if (!registered) {
+			GoogleIABManager.purchaseSucceededEvent += purchaseSucceeded;
+			GoogleIABManager.purchaseFailedEvent += purchaseFailed;
+			GoogleIABManager.queryInventorySucceededEvent += queryInventorySucceeded;
+			registered = true;
 		}
-		GoogleIABManager.purchaseSucceededEvent += purchaseSucceeded;
-		GoogleIABManager.purchaseFailedEvent += purchaseFailed;
-		registered = true;
+		List<string> skus = new List<string> ();
+		foreach (InAppProductInfo product in MainApp.m_mainApp.inAppProductStruct.inappGemsProductInfo) {
+			skus.Add (product.getProductId ());
+		}
+		foreach (InAppPromoInfoStruct promo in MainApp.m_mainApp.inAppProductStruct.promoInfo) {
+			skus.Add (promo.getProductId ());
+		}
+		GoogleIAB.queryInventory (skus.ToArray ());
 	}
 
 	/// <summary>
@@ -43,7 +54,23 @@ public class OpenIABTest : MonoBehaviour
 	{
 		GoogleIABManager.purchaseSucceededEvent -= purchaseSucceeded;
 		GoogleIABManager.purchaseFailedEvent -= purchaseFailed;
+		GoogleIABManager.queryInventorySucceededEvent -= queryInventorySucceeded;
 		registered = false;
+	}
+
+	void OnDestroy ()
+	{
+		unRegisterAllEvents ();
+	}
+
+	void queryInventorySucceeded (List<GooglePurchase> owned, List<GoogleSkuInfo> skus)
+	{
+		Inventory inventory = new Inventory ();
+		foreach (GoogleSkuInfo sku in skus) {
+			inventory.AddSkuDetails (new SkuDetails { Sku = sku.productId, Price = sku.price });
+		}
+		MainApp.m_mainApp.InAppInventory = inventory;
+		MainApplication.mApp.FireInventoryReceived ();
 	}
 
 	void purchaseSucceeded (GooglePurchase purchase)

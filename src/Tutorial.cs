@@ -355,7 +355,7 @@ public class Tutorial{
 	/// </summary>
 	public void onMyCharacterPlaced(PlayerSpawnInfo spawnInfo_){
 		spawnInfo_.elementId = spawnInfo_.elementId;
-		spawnInfo_.playerId = MainApp.m_mainApp.CurrentUser.FriendJid.Str();
+		spawnInfo_.playerId = MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
 
 		spawnInfo_.spawnTime +=  5;
 		spawnInfo_.dtCount = spawnInfo_.spawnTime;
@@ -371,7 +371,7 @@ public class Tutorial{
 
 	private void giveSpellToPlayer(SpellType spellType_, int id_){
 		SpellReceivedInfoStruct spellInfo_ = new SpellReceivedInfoStruct ();
-		spellInfo_.playerId = MainApp.m_mainApp.CurrentUser.FriendJid.Str();
+		spellInfo_.playerId = MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
 		spellInfo_.spellType = spellType_;
 		spellInfo_.elementId = id_;
 		fireSpellReceived (spellInfo_);

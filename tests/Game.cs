@@ -26,9 +26,11 @@ public class Game : IDisposable
 	/// <summary>Builds scene 0 for this device and data folder and waits for the main menu.</summary>
 	public void Start(string device, string dataPath)
 	{
-		Host.Reset();
+		Dispose();
 		Host.DeviceId = device;
 		Host.DataPath = dataPath;
+		// A device that has played the guided first battle (the server gives it to every new player).
+		UnityEngine.PlayerPrefs.SetInt(GameConst.showTutorialPlayerPref, 1);
 		Scenes.Register();
 		Host.Start();
 		Assert.True(Host.RunUntil(() => GameInitializer.Instance && GameInitializer.Instance.mainPanel.activeInHierarchy, 30), "main menu\n" + Host.Screen());
@@ -50,9 +52,17 @@ public class Game : IDisposable
 
 	public void Dispose()
 	{
+		// Logged out, with the network off so that the game does not log in again, before the
+		// objects go: no late reply reaches a destroyed scene. The sign-in services forget too.
+		Host.NetworkAvailable = false;
 		if (MainApp.m_mainApp)
+		{
 			MainApp.m_mainApp.DoLogout(true);
-		Host.RunFor(0.2);
+			Host.RunUntil(() => MainApp.m_mainApp.isLoggedOut(), 10);
+		}
 		Host.Reset();
+		Host.NetworkAvailable = true;
+		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+		Facebook.Unity.FB.LogOut();
 	}
 }

@@ -90,7 +90,34 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+        // The ray hits the nearest enabled box collider of an active object that it passes through (boxes unrotated,
+        // centred on their object).
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = new RaycastHit();
+            float best = float.MaxValue;
+            foreach (BoxCollider c in Runtime.FindAll(typeof(BoxCollider), false))
+            {
+                Vector3 p = c.transform.position, o = ray.origin, d = ray.direction;
+                float near = 0, far = float.MaxValue;
+                if (c.enabled && Slab(o.x, d.x, p.x, c.size.x, ref near, ref far) && Slab(o.y, d.y, p.y, c.size.y, ref near, ref far)
+                    && Slab(o.z, d.z, p.z, c.size.z, ref near, ref far) && near < best)
+                {
+                    best = near;
+                    hitInfo = new RaycastHit { collider = c, point = o + d * near };
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        static bool Slab(float o, float d, float centre, float size, ref float near, ref float far)
+        {
+            if (d == 0) return System.Math.Abs(o - centre) <= size / 2;
+            float t1 = (centre - size / 2 - o) / d, t2 = (centre + size / 2 - o) / d;
+            near = System.Math.Max(near, System.Math.Min(t1, t2));
+            far = System.Math.Min(far, System.Math.Max(t1, t2));
+            return near <= far;
+        }
     }
 
     public static class Gizmos

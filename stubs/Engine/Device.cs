@@ -93,11 +93,12 @@ namespace UnityEngine
         public static readonly LocationService location = new LocationService();
         internal static void Press(KeyCode key) { pressed.Add(key); }
         internal static void BeginFrame() { up = down; down = pressed; pressed = new HashSet<KeyCode>(); }
-        internal static void Reset() { pressed.Clear(); down.Clear(); up.Clear(); }
+        internal static void Reset() { pressed.Clear(); down.Clear(); up.Clear(); mousePosition = Vector3.zero; }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKey(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        // Where the finger is (screen coordinates); the host moves it for a drag (Host.Drag).
+        public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }

@@ -73,6 +73,18 @@ namespace EngineHost
             return false;
         }
 
+        // A drag as a finger makes it: OnDrag on the object touched, the finger over the target (screen and world
+        // coordinates coincide), a frame, then OnEndDrag where it is lifted.
+        public static bool Drag(string item, string target)
+        {
+            var t = Runtime.Objects.FirstOrDefault(g => g.name == target && g.activeInHierarchy);
+            if (t == null) return false;
+            Input.mousePosition = t.transform.position;
+            if (!Send(item, "OnDrag")) return false;
+            Runtime.Frame();
+            return Send(item, "OnEndDrag");
+        }
+
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -100,6 +112,7 @@ namespace EngineHost
                 case Slider s: return "slider=" + s.value.ToString("0.##", inv);
                 case Image i when i.type == Image.Type.Filled && i.fillAmount < 1f: return "fill=" + i.fillAmount.ToString("0.##", inv);
                 case Button b when !b.interactable: return "(disabled)";
+                case AudioSource a when a.isPlaying: return "(playing)";
             }
             var name = c.GetType().Name;   // NGUI widgets (stubs/Engine/Plugins)
             if (name == "UILabel") return Quote(c.GetType().GetProperty("text")?.GetValue(c) as string);

@@ -62,6 +62,8 @@ namespace UnityEngine
         {
             if (v == null || t.IsInstanceOfType(v)) return v ?? (t.IsValueType ? Activator.CreateInstance(t) : null);
             if (t.IsEnum) return Enum.Parse(t, v.ToString(), true);
+            // A component argument (a button passing its label) is named by its object's path.
+            if (v is string path && typeof(Component).IsAssignableFrom(t)) return FindByPath(path)?.GetComponent(t);
             return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
         }
         static IEnumerable<MonoBehaviour> Behaviours(bool activeOnly)
@@ -141,6 +143,7 @@ namespace UnityEngine
                     var v = f.GetValue(m);
                     if (ft.IsArray) { if (v == null && ft.GetArrayRank() == 1) f.SetValue(m, Array.CreateInstance(ft.GetElementType(), 0)); }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (v == null) f.SetValue(m, Activator.CreateInstance(ft)); }
+                    else if (ft == typeof(string)) { if (v == null) f.SetValue(m, ""); }   // Unity's serializer never leaves a string null
                     else if (typeof(Object).IsAssignableFrom(ft) && !(v as Object)) { var b = Blank(ft, f.Name, m); if (b != null) f.SetValue(m, b); }
                 }
         }

@@ -53,6 +53,8 @@ namespace GameServer
 	public class GameError : Exception
 	{
 		public readonly object[] Query;
+		/// <summary>The name of the reply's error element (SyncGoogleTask reads &lt;porterror&gt;).</summary>
+		public string Element = "error";
 		public GameError (string text, params object[] query) : base (text) { Query = query.Length == 0 ? null : query; }
 	}
 
@@ -96,7 +98,8 @@ namespace GameServer
 
 		internal Player PlayerOf (string account)
 		{
-			if (!Players.TryGetValue (account, out Player p)) {
+			Player p = Owner (account);
+			if (p == null) {
 				XElement n = data.Element ("newplayer");
 				p = Fill (new Player { Account = account }, n);
 				p.Name += "_" + account.Substring (0, Math.Min (5, account.Length));
@@ -153,7 +156,7 @@ namespace GameServer
 					return s.Reply (iq, body == null ? null : Ns (new XElement ("query", body), ns));
 				}
 			} catch (TargetInvocationException e) when (e.InnerException is GameError g) {
-				XElement reply = s.Reply (iq, Ns (new XElement ("error", g.Message), ns), g.Query == null ? null : Ns (new XElement ("query", g.Query), ns));
+				XElement reply = s.Reply (iq, Ns (new XElement (g.Element, g.Message), ns), g.Query == null ? null : Ns (new XElement ("query", g.Query), ns));
 				reply.SetAttributeValue ("type", "error");
 				return reply;
 			}
@@ -232,16 +235,18 @@ namespace GameServer
 				new XAttribute ("to", s.Jid), new XAttribute ("from", GameService), Ns (new XElement ("query", content), ns)));
 		}
 
-		/// <summary>The player's money, gems, trophies, level, arena and play stats.</summary>
+		/// <summary>The player's money, gems, trophies, level, arena and play stats; then the achievements they complete.</summary>
 		public void PushMoney (Session s)
 		{
 			Player p = s.Player;
-			lock (this)
+			lock (this) {
 				Push (s, "cryl:iq:updatemoney", new XElement ("money", p.Coins), new XElement ("diamonds", p.Gems),
 					new XElement ("trophies", p.Trophies), new XElement ("level", p.Level), new XElement ("arena", p.Arena),
 					new XElement ("maxlevel", p.MaxLevel), new XElement ("total_amrit", p.Amrit), new XElement ("crownswon", p.Crowns),
 					new XElement ("playstats", new XElement ("cardunlock", p.Cards.Count), new XElement ("totalgame", p.Games),
 						new XElement ("wingame", p.Wins), new XElement ("winstreak", p.Streak)));
+				Achieve (s);
+			}
 		}
 
 		/// <summary>A player's state as JSON, by account or JID; null if there is none.</summary>

@@ -70,15 +70,15 @@ namespace GameServer
 
 		/// <summary>
 		/// A guest account's node is the MD5 hex of its password (the device id), so the password
-		/// must hash to it. Other accounts (a Google account id, "fb_" + a Facebook id) carry a
-		/// provider token the stand-in cannot check, so any non-empty token is taken.
+		/// must hash to it. Other accounts (a Google account id, "fb_" + a Facebook id) must come
+		/// with the token their sign-in gives for them (Account.cs, AccountOf).
 		/// </summary>
 		public static bool CheckLogin (string user, string pass)
 		{
 			if (string.IsNullOrEmpty (user) || string.IsNullOrEmpty (pass) || user.IndexOfAny ("@/\"&'<>: ".ToCharArray ()) >= 0)
 				return false;
 			bool guest = user.Length == 32 && user.All (Uri.IsHexDigit);
-			return !guest || Convert.ToHexStringLower (MD5.HashData (Encoding.UTF8.GetBytes (pass))) == user;
+			return guest ? Convert.ToHexStringLower (MD5.HashData (Encoding.UTF8.GetBytes (pass))) == user : AccountOf (pass) == user;
 		}
 
 		/// <summary>A bound session becomes routable; an older session of the same account is replaced.</summary>
@@ -131,6 +131,8 @@ namespace GameServer
 		public string Host, Account, Resource;
 		public Player Player;
 		public bool Available;
+		/// <summary>Run once the reply to the request being handled is sent (e.g. a money push that must follow it).</summary>
+		public Action After;
 
 		public string Jid { get { return Account + "@" + Host + "/" + Resource; } }
 
@@ -288,6 +290,8 @@ namespace GameServer
 		{
 			if (to == null || to.StartsWith (Account + "@") || Server.Serves (to) && (!to.Contains ('@') || to.Contains ("@" + Server.GameService))) {
 				Send (server.Answer (this, iq, query));
+				After?.Invoke ();
+				After = null;
 				return;
 			}
 			XElement error = Reply (iq, new XElement ("error", new XAttribute ("type", "cancel"),

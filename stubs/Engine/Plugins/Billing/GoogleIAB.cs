@@ -1,7 +1,8 @@
-// Stands in for Prime31's Google IAB plug-in (namespace Prime31: GoogleIAB, GoogleIABManager, GooglePurchase).
-// Billing answers unpaid: purchaseProduct logs to EngineHost.Host.Log and raises
+// Stands in for Prime31's Google IAB plug-in (namespace Prime31: GoogleIAB, GoogleIABManager, GooglePurchase,
+// GoogleSkuInfo). Billing answers unpaid: purchaseProduct logs to EngineHost.Host.Log and raises
 // GoogleIABManager.purchaseFailedEvent (response 1, user cancelled). Only a test may mark a purchase paid,
-// with GoogleIAB.completePurchaseForTest; nothing in the game or the player calls it.
+// with GoogleIAB.completePurchaseForTest; nothing in the game or the player calls it. queryInventory lists
+// each SKU asked about at the plain price "0.99", with nothing owned.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -20,12 +21,20 @@ namespace Prime31
         public string originalJson { get; internal set; }
     }
 
+    public class GoogleSkuInfo
+    {
+        public string productId { get; internal set; }
+        public string price { get; internal set; }
+    }
+
     public static class GoogleIABManager
     {
         public static event Action<GooglePurchase> purchaseSucceededEvent;
         public static event Action<string, int> purchaseFailedEvent;
+        public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
 
         internal static void RaisePurchaseSucceeded(GooglePurchase purchase) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase); }
+        internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> owned, List<GoogleSkuInfo> skus) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(owned, skus); }
         internal static void RaisePurchaseFailed(string error, int response) { if (purchaseFailedEvent != null) purchaseFailedEvent(error, response); }
     }
 
@@ -39,6 +48,13 @@ namespace Prime31
             sPayloads[sku] = developerPayload;
             Host.Log.Add("GoogleIAB purchase " + sku + " not paid");
             GoogleIABManager.RaisePurchaseFailed("User canceled", 1);
+        }
+
+        public static void queryInventory(string[] skus)
+        {
+            var found = new List<GoogleSkuInfo>();
+            foreach (var sku in skus) found.Add(new GoogleSkuInfo { productId = sku, price = "0.99" });
+            GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(), found);
         }
 
         public static void consumeProduct(string sku) { Host.Log.Add("GoogleIAB consume " + sku); }

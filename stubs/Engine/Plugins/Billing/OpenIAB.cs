@@ -13,6 +13,7 @@ public class Inventory
 {
     readonly List<SkuDetails> mSkus = new List<SkuDetails>();
     public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(mSkus); }
+    public void AddSkuDetails(SkuDetails d) { mSkus.Add(d); }
 }
 
 public static class AppRater

@@ -1,7 +1,8 @@
 // Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity). Login signs in the local test account named
-// by EngineHost.Host.Account: user id "fb_" + account, token "fbtoken_" + account. With no account, login and
-// dialogs are cancelled (Cancelled true, Error null). Dialogs log to Host.Log. Every callback runs at once on
-// the calling (main) thread. A result's ToString() is its raw JSON, as callers parse it.
+// by EngineHost.Host.Account: user id = account (a bare id as the SDK gives; the game adds "fb_" for its XMPP
+// user), token "fbtoken_" + account. With no account, login and dialogs are cancelled (Cancelled true, Error
+// null). Dialogs log to Host.Log. Every callback runs at once on the calling (main) thread. A result's
+// ToString() is its raw JSON, as callers parse it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,7 +71,7 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            AccessToken token = string.IsNullOrEmpty(Host.Account) ? null : new AccessToken("fbtoken_" + Host.Account, "fb_" + Host.Account);
+            AccessToken token = string.IsNullOrEmpty(Host.Account) ? null : new AccessToken("fbtoken_" + Host.Account, Host.Account);
             Result result = Result.Dialog(("login " + token?.UserId).TrimEnd(), token == null ? null : new Dictionary<string, object> {
                 { "access_token", token.TokenString }, { "user_id", token.UserId },
                 { "granted_permissions", string.Join(",", permissions ?? Enumerable.Empty<string>()) } });

@@ -1,0 +1,90 @@
+// Jobs 9, 10, 50, 51, 56, 57 and 58: a public battle against the server's stand-in opponent, from the main
+// menu's Battle button to the result and back, a cancelled search, and a forfeit.
+using System.Collections.Generic;
+using System.Linq;
+using EngineHost;
+using NordaVel.Helpers;
+using NordaVel.NetworkInterface;
+using Xunit;
+
+public class BattleTests : IClassFixture<Game>
+{
+	readonly Game game;
+
+	public BattleTests(Game game) { this.game = game; Game.Server.Log = System.IO.TextWriter.Synchronized(System.IO.File.CreateText("/tmp/battle/srvlog.txt")); }
+
+	static string Screen => Host.Screen();
+
+	/// <summary>Taps Battle: the search shows, then the match runs once the server has seated the stand-in.</summary>
+	static void Join()
+	{
+		Game.Tap("MenuPanel", "onBattleBtnClicked");
+		Game.Until(() => Screen.Contains("headingText  \"Searching for opponent"), 5);
+		Game.Until(() => GamePlayUI.Instance != null && GamePlayUI.Instance.isStartTimeCalled, 20);
+	}
+
+	static PlayerUIScript[] OpenTiles() =>
+		GamePlayUI.Instance.characterToSpawnParent.GetComponentsInChildren<PlayerUIScript>().Where(t => t.m_CardIndex > 0).ToArray();
+
+	/// <summary>Taps the open cards that make the best hand (the highest HandType), as a player would.</summary>
+	static void PickBestHand()
+	{
+		PlayerUIScript[] open = null;
+		Game.Until(() => (open = OpenTiles()).Length >= 3);
+		var best = (from a in open from b in open from c in open
+			where a.m_CardIndex < b.m_CardIndex && b.m_CardIndex < c.m_CardIndex
+			orderby new HandEvaluator().GetHandType(new List<int> { a.m_CardIndex, b.m_CardIndex, c.m_CardIndex }) descending
+			select new[] { a, b, c }).First();
+		foreach (var tile in best)
+			Game.Tap(tile.name, "OnMouseDown");
+	}
+
+	static bool ShowsMenu() => NordaVel.UiScripts.GameScreens.GameInitializer.Instance && NordaVel.UiScripts.GameScreens.GameInitializer.Instance.mainPanel.activeInHierarchy;
+
+	[Fact]
+	public void WholeMatchFromBattleToResultAndBackToTheMenu()
+	{
+		long trophies = game.Player.Trophies;
+		int chests = game.Player.Chests.Count;
+		Join();
+		Assert.Contains("opponentNameText  \"BOT\"", Screen);
+
+		// A lane touched with no cards picked is refused on the screen, and nothing is sent.
+		Game.Tap("building1", "OnMouseUp");
+		Assert.Contains("notEnoughExilerText  \"Not enough cards\"", Screen);
+
+		// Three cards at most: a fourth tap leaves three picked.
+		PickBestHand();
+		Game.Tap(GamePlayUI.Instance.characterToSpawnParent.GetComponentsInChildren<PlayerUIScript>().First(t => !t.isPlayerSelected).name, "OnMouseDown");
+		Assert.Equal(3, GamePlayUI.Instance.getNumberOfSelectedCards());
+		Game.Tap("building1", "OnMouseUp");
+		PickBestHand();
+		Assert.True(Host.Drag("selectedCharacterUI", "building2"));
+		// Both units come back from the server's broadcasts, in lanes 1 and 2, and the stand-in's units too.
+		Game.Until(() => Screen.Contains("(Clone)1001") && Screen.Contains("(Clone)1002") && Screen.Contains("(Clone)2001"), 10);
+		Assert.Equal(new[] { 1, 2 }, GameManager.Instance.playerList.Where(p => p.IsMe).Select(p => p.buildingId).OrderBy(b => b));
+
+		// Then on as a player would, the best hand open into the next lane, until the result shows.
+		for (int lane = 3; !GamePlayUI.Instance.resultDialog.activeInHierarchy; lane = lane % 3 + 1)
+		{
+			Game.Until(() => GamePlayUI.Instance.resultDialog.activeInHierarchy || OpenTiles().Length >= 3, 60);
+			if (!GamePlayUI.Instance.resultDialog.activeInHierarchy)
+			{
+				PickBestHand();
+				Game.Tap("building" + lane, "OnMouseUp");
+			}
+		}
+		bool won = GamePlayUI.Instance.winnerObj.activeSelf;
+		Assert.True(won || GamePlayUI.Instance.LoserObj.activeSelf || GamePlayUI.Instance.drawObj.activeSelf);
+		long change = game.Player.Trophies - trophies; System.IO.File.AppendAllText("/tmp/battle/won.txt", won + " " + GamePlayUI.Instance.finalScore.text + " " + GamePlayUI.Instance.myScoreText.text + "-" + GamePlayUI.Instance.opponentScoreText.text + "\n");
+		Assert.Contains("chipsWon  \"" + (won ? "+" : "") + change + "\"", Screen);
+
+		Game.Tap("homeBtn", "Click");
+		Game.Until(ShowsMenu, 15);
+		Game.Until(() => MainApp.m_mainApp.CurrentUser.Trophies == game.Player.Trophies);
+		Assert.Equal(chests + (won ? 1 : 0), game.Player.Chests.Count);
+		if (won)   // the new chest flies into its slot and shows there locked
+			Game.Until(() => Screen.Replace(" ", "").Contains("winChest" + game.Player.Chests.Last().Slot + "\nlockedChest"));
+		Assert.Empty(Game.Server.Tables);
+	}
+}
