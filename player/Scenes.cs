@@ -360,6 +360,7 @@ public static class Scenes
 		s.characterInappItemScript = Many("characterItem", s.character, 3, (n, p) =>
 		{
 			var c = Add<CharacterInappItem>(n, p);
+			c.m_ID = "";   // Unity serializes a string field as "", never null
 			c.xpSlider = Bar("xpSlider", c);
 			return c;
 		});
@@ -706,7 +707,8 @@ public static class Scenes
 		ui.chatHolderObj = Go("chatHolderObj", ui, false);
 		ui.gameOverText = Go("gameOverText", ui, false);
 		ui.cardInfoPanel = Go("cardInfoPanel", ui, false);
-		ui.wantoToPlayAgainObj = Go("wantoToPlayAgainObj", ui, false);
+		ui.wantoToPlayAgainObj = Go("wantoToPlayAgainObj", ui.resultDialog, false);
+		ui.wantsToPlayAgainArrow = Go("wantsToPlayAgainArrow", ui.resultDialog, false);
 
 		// Six card tiles the player picks from, and the tile showing the next card.
 		ui.characterToSpawnParent = Go("characterToSpawnParent", ui);
@@ -739,8 +741,12 @@ public static class Scenes
 			}));
 		ui.spellActivateParentScript = spells;
 
+		// The phrase template stays in the scene, its button sending the phrase shown (the copy) to the chat script.
 		var chat = Add<PdmUIScript>("chatUIScript", ui);
-		chat.charprefab = Prefab("Prefabs/PdmElement");
+		var phrase = Add<PdmElement>("charprefab", chat, false);
+		phrase.messageText = Add<Text>("messageText", phrase);
+		OnClick(phrase.gameObject, chat, "onPdmClicked").GetComponent<ButtonClick>().argument = phrase.gameObject;
+		chat.charprefab = phrase.gameObject;
 		chat.parentGrid = Go("parentGrid", chat, false);
 		GameObject Bubble(string n, string finished)
 		{
@@ -756,19 +762,21 @@ public static class Scenes
 		ui.tutorialUIScript.hand = Go("hand", ui.tutorialUIScript, false);
 		ui.gameStartingParentScript = Add<GameStartingInfo>("gameStartingParentScript", ui);
 		ui.gameStartingParentScript.messageText = Add<Text>("messageText", Go("message", ui.gameStartingParentScript));
+		ui.gameStartingText = Add<Text>("gameStartingText", ui.gameStartingParentScript);
 	}
 }
 
 /// <summary>
 /// Stands in for a button's "On Click" list that the scenes fill in the inspector: Click calls the method on the
-/// target, active or not, as Unity's persistent listeners do.
+/// target, active or not, as Unity's persistent listeners do, with the argument object when one is set.
 /// </summary>
 public class ButtonClick : MonoBehaviour
 {
 	public MonoBehaviour target;
 	public string method;
+	public UnityEngine.Object argument;
 
-	public void Click() { target.GetType().GetMethod(method).Invoke(target, null); }
+	public void Click() { target.GetType().GetMethod(method).Invoke(target, argument ? new object[] { argument } : null); }
 }
 
 /// <summary>

@@ -256,9 +256,9 @@ public class NordaVelViewController : MonoBehaviour
     private void OnChatMessageReceived(System.Object sender, libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs5<libjingleCSharp.Source.XMPP.Jid, string, libjingleCSharp.Source.engine.MessageReceivedType, bool, bool> e)
     {
         // The value from handleReceivedMessage is written back into the event args, where the
-        // raiser can read it. Only public messages are passed on to GameManager.
+        // raiser can read it. Chat messages (the opponent's quick chat) are passed on to GameManager.
         e.data5_ = handleReceivedMessage(e.data1_, e.data2_, e.data3_, e.data4_);
-        if (e.data3_ == libjingleCSharp.Source.engine.MessageReceivedType.PUBLIC_MESSAGE)
+        if (e.data3_ == libjingleCSharp.Source.engine.MessageReceivedType.CHAT_MESSAGE)
         {
 
             GameManager.Instance.ChatMessageReceived(e.data1_, e.data2_);

@@ -96,6 +96,8 @@ public class PdmUIScript : MonoBehaviour
 
     void showChatText(GameObject textHolder, string message_)
     {
+        // Shown first: the bubble's fade deactivates it, and an inactive object's text is not found.
+        textHolder.SetActive(true);
         Text chatTextOne = textHolder.GetComponentInChildren<Text>();
         if (chatTextOne == null)
         {

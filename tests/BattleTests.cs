@@ -11,23 +11,25 @@ public class BattleTests : IClassFixture<Game>
 {
 	readonly Game game;
 
-	public BattleTests(Game game) { this.game = game; Game.Server.Log = System.IO.TextWriter.Synchronized(System.IO.File.CreateText("/tmp/battle/srvlog.txt")); }
+	public BattleTests(Game game) { this.game = game; }
 
 	static string Screen => Host.Screen();
 
 	/// <summary>Taps Battle: the search shows, then the match runs once the server has seated the stand-in.</summary>
-	static void Join()
+	internal static void Join()
 	{
 		Game.Tap("MenuPanel", "onBattleBtnClicked");
 		Game.Until(() => Screen.Contains("headingText  \"Searching for opponent"), 5);
 		Game.Until(() => GamePlayUI.Instance != null && GamePlayUI.Instance.isStartTimeCalled, 20);
 	}
 
-	static PlayerUIScript[] OpenTiles() =>
+	internal static bool Result() => GamePlayUI.Instance.resultDialog.activeInHierarchy;
+
+	internal static PlayerUIScript[] OpenTiles() =>
 		GamePlayUI.Instance.characterToSpawnParent.GetComponentsInChildren<PlayerUIScript>().Where(t => t.m_CardIndex > 0).ToArray();
 
 	/// <summary>Taps the open cards that make the best hand (the highest HandType), as a player would.</summary>
-	static void PickBestHand()
+	internal static void PickBestHand()
 	{
 		PlayerUIScript[] open = null;
 		Game.Until(() => (open = OpenTiles()).Length >= 3);
@@ -39,7 +41,22 @@ public class BattleTests : IClassFixture<Game>
 			Game.Tap(tile.name, "OnMouseDown");
 	}
 
-	static bool ShowsMenu() => NordaVel.UiScripts.GameScreens.GameInitializer.Instance && NordaVel.UiScripts.GameScreens.GameInitializer.Instance.mainPanel.activeInHierarchy;
+	internal static bool ShowsMenu() => NordaVel.UiScripts.GameScreens.GameInitializer.Instance && NordaVel.UiScripts.GameScreens.GameInitializer.Instance.mainPanel.activeInHierarchy;
+
+	/// <summary>Plays on as a player would, the best hand open into the next lane, until the result shows.</summary>
+	internal static void PlayToResult()
+	{
+		for (int lane = 3; !Result(); lane = lane % 3 + 1)
+		{
+			Game.Until(() => Result() || OpenTiles().Length >= 3 && GameManager.Instance.gameState == GameState.RUNNING, 60);
+			if (!Result())
+			{
+				PickBestHand();
+				Game.Tap("building" + lane, "OnMouseUp");
+				Game.Until(() => Result() || GamePlayUI.Instance.getNumberOfSelectedCards() == 0, 5);
+			}
+		}
+	}
 
 	[Fact]
 	public void WholeMatchFromBattleToResultAndBackToTheMenu()
@@ -64,19 +81,10 @@ public class BattleTests : IClassFixture<Game>
 		Game.Until(() => Screen.Contains("(Clone)1001") && Screen.Contains("(Clone)1002") && Screen.Contains("(Clone)2001"), 10);
 		Assert.Equal(new[] { 1, 2 }, GameManager.Instance.playerList.Where(p => p.IsMe).Select(p => p.buildingId).OrderBy(b => b));
 
-		// Then on as a player would, the best hand open into the next lane, until the result shows.
-		for (int lane = 3; !GamePlayUI.Instance.resultDialog.activeInHierarchy; lane = lane % 3 + 1)
-		{
-			Game.Until(() => GamePlayUI.Instance.resultDialog.activeInHierarchy || OpenTiles().Length >= 3, 60);
-			if (!GamePlayUI.Instance.resultDialog.activeInHierarchy)
-			{
-				PickBestHand();
-				Game.Tap("building" + lane, "OnMouseUp");
-			}
-		}
+		PlayToResult();
 		bool won = GamePlayUI.Instance.winnerObj.activeSelf;
 		Assert.True(won || GamePlayUI.Instance.LoserObj.activeSelf || GamePlayUI.Instance.drawObj.activeSelf);
-		long change = game.Player.Trophies - trophies; System.IO.File.AppendAllText("/tmp/battle/won.txt", won + " " + GamePlayUI.Instance.finalScore.text + " " + GamePlayUI.Instance.myScoreText.text + "-" + GamePlayUI.Instance.opponentScoreText.text + "\n");
+		long change = game.Player.Trophies - trophies;
 		Assert.Contains("chipsWon  \"" + (won ? "+" : "") + change + "\"", Screen);
 
 		Game.Tap("homeBtn", "Click");
@@ -85,6 +93,38 @@ public class BattleTests : IClassFixture<Game>
 		Assert.Equal(chests + (won ? 1 : 0), game.Player.Chests.Count);
 		if (won)   // the new chest flies into its slot and shows there locked
 			Game.Until(() => Screen.Replace(" ", "").Contains("winChest" + game.Player.Chests.Last().Slot + "\nlockedChest"));
-		Assert.Empty(Game.Server.Tables);
+		Assert.DoesNotContain(Game.Server.Tables.Values, t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@")));
+	}
+
+	[Fact]
+	public void SearchCancelledBeforeTheOpponentIsSeated()
+	{
+		Game.Tap("MenuPanel", "onBattleBtnClicked");
+		Game.Until(() => Screen.Contains("headingText  \"Searching for opponent"), 5);
+		Game.Tap("matchMakingScript", "OnCancelButtonClick");
+		Game.Until(() => !Screen.Contains("matchMakingScript"), 5);
+		Assert.DoesNotContain(Game.Server.Tables.Values, t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@")));
+		// No match opens after the search time either.
+		Host.RunFor(4);
+		Assert.True(ShowsMenu() && GamePlayUI.Instance == null, Screen);
+	}
+
+	[Fact]
+	public void CardInfoPanelAndForfeitBackToTheMenu()
+	{
+		int games = game.Player.Games;
+		Join();
+		Game.Tap("GamePlayUI", "OnShowCardInfoPanelClicked");
+		Assert.True(GamePlayUI.Instance.cardInfoPanel.activeInHierarchy);
+		Game.Tap("GamePlayUI", "OnCardPanelCloseBtnClick");
+		Assert.False(GamePlayUI.Instance.cardInfoPanel.activeInHierarchy);
+
+		Game.Tap("GamePlayUI", "leaveTableClicked");
+		Game.Until(() => Screen.Contains("HeadingText  \"Exit Game\""), 5);
+		Game.Tap("DialogManager", "onExitClicked");
+		Game.Until(ShowsMenu, 15);
+		// A leave during the match is a lost game, and the table is closed.
+		Assert.Equal(games + 1, game.Player.Games);
+		Assert.DoesNotContain(Game.Server.Tables.Values, t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@")));
 	}
 }

@@ -1,6 +1,5 @@
 // Jobs 21 and 34-37: arenas, the deck, card details, upgrades and the deck tutorials (a new player owns Goblin
 // and Wizard besides the six default cards; 21 amrit allowed, 21 used).
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using EngineHost;
@@ -8,15 +7,13 @@ using NordaVel.NetworkInterface;
 using NordaVel.Structs;
 using Xunit;
 
-public class DeckTests : System.IDisposable
+public class DeckTests
 {
-	public DeckTests() { File.AppendAllText("/tmp/deck/times.txt", "ctor " + System.DateTime.Now.ToString("HH:mm:ss.f") + "\n"); }
-	public void Dispose() { File.AppendAllText("/tmp/deck/times.txt", "dispose " + System.DateTime.Now.ToString("HH:mm:ss.f") + "\n"); }
 	/// <summary>A tap, then the frames that show its result.</summary>
 	static void Tap(string target, string method, string argument = null)
 	{
 		Game.Tap(target, method, argument);
-		Host.RunFor(0.3);
+		Host.RunFor(0.2);
 	}
 
 	static string Screen(string part) { string s = Host.Screen(); return s.Substring(s.IndexOf(part)); }
@@ -41,7 +38,6 @@ public class DeckTests : System.IDisposable
 	public void ArenasAndCardDetails()
 	{
 		using var game = new Game();
-		File.AppendAllText("/tmp/deck/times.txt", "started " + System.DateTime.Now.ToString("HH:mm:ss.f") + "\n");
 		Host.RunFor(1);
 		Tap("MainMenu", "onArenaClick");
 		Assert.Contains("HeadingText  \"Goblin Fort\"", Host.Screen());
@@ -66,7 +62,6 @@ public class DeckTests : System.IDisposable
 	public void DeckEditStaysWithinTheAmritBudgetAndGoesWithTheNextJoin()
 	{
 		using var game = new Game();
-		File.AppendAllText("/tmp/deck/times.txt", "started " + System.DateTime.Now.ToString("HH:mm:ss.f") + "\n");
 		OpenDeck();
 		// Sequence: Wizard (5 amrit) for Knight (4) would use 22 of 21.
 		Tap("sequenceD", "onClickCard");
@@ -87,6 +82,8 @@ public class DeckTests : System.IDisposable
 		try {
 			Tap("MenuPanel", "onBattleBtnClicked");
 			Game.Until(() => log.ToString().Contains("<deck_ele>2,3,4,5,6,7</deck_ele>"));
+			Tap("MatchMakingScreen", "OnCancelButtonClick");   // no battle here: the search ends
+			Game.Until(() => log.ToString().Contains("canceljoin\" />"));
 		} finally {
 			Game.Server.Log = null;
 		}
@@ -96,7 +93,6 @@ public class DeckTests : System.IDisposable
 	public void UpgradeSpendsGemsAndRaisesTheLevelUntilTheGemsRunOut()
 	{
 		using var game = new Game();
-		File.AppendAllText("/tmp/deck/times.txt", "started " + System.DateTime.Now.ToString("HH:mm:ss.f") + "\n");
 		game.Player.Cards.Find(c => c.Id == 1).Count = 2;   // two Swordsman and two Archer cards, as chests give them
 		game.Player.Cards.Find(c => c.Id == 2).Count = 2;
 		game.Player.Gems = 8;
@@ -135,7 +131,6 @@ public class DeckTests : System.IDisposable
 	public void TutorialsAfterTheFirstChestAndAfterANewCharacter()
 	{
 		using var game = new Game();
-		File.AppendAllText("/tmp/deck/times.txt", "started " + System.DateTime.Now.ToString("HH:mm:ss.f") + "\n");
 		game.Player.Cards.RemoveAll(c => c.Id == 7);   // this player has no Goblin yet
 		Restart(game);
 		Tap("MainMenu", "OnMenuBtnToggleChanged", "true");

@@ -9,7 +9,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using EngineHost;
-using Managers;
 using libjingleCSharp.Source.engine;
 using libjingleCSharp.Source.talk_base;
 using libjingleCSharp.Source.XMPP;
@@ -19,7 +18,7 @@ using NordaVel.UiScripts.GameScreens;
 using NordaVel.Utils;
 using Xunit;
 
-public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>
+public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposable
 {
 	/// <summary>The game's player and its friend, both logged in.</summary>
 	public class Two : Game, IDisposable
@@ -87,22 +86,20 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>
 
 	readonly Two game;
 	Friend friend => game.Friend;
-	public PrivateTableTests(Two game) { this.game = game; }
+	/// <summary>The device's Facebook account is signed in while a test runs.</summary>
+	public PrivateTableTests(Two game) { this.game = game; Host.Account = "priv" + game.Device; }
+	public void Dispose() { Host.Account = null; }
 
 	static bool Shows(string text) => Host.Screen().Contains(text);
 	static string Me => MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
-	static GameServer.Table MyTable() { lock (Game.Server) return Game.Server.TableOf(Game.Server.Sessions().First(s => s.Player != null && s.Account + "@" + s.Host == Me)); }
+	static GameServer.Table MyTable() { lock (Game.Server) return Game.Server.Tables.Values.FirstOrDefault(t => t.Seats.Exists(s => s.Jid == Me && !s.Left)); }
 
 	/// <summary>Links Facebook through the login button of the open screen, unless it is linked.</summary>
-	void LinkFacebook(string screen)
+	static void LinkFacebook(string screen)
 	{
-		if (MainApp.m_mainApp.isFbLoggedIn())
-			return;
-		Host.Account = "priv" + game.Device;
-		try {
+		if (!MainApp.m_mainApp.isFbLoggedIn())
 			Game.Tap(screen, "OnFBLoginBtnClick");
-			Game.Until(() => MainApp.m_mainApp.isFbLoggedIn());
-		} finally { Host.Account = null; }
+		Game.Until(() => MainApp.m_mainApp.isFbLoggedIn());
 	}
 
 	/// <summary>The challenge's match runs on both sides; the player forfeits it back to the menu.</summary>
@@ -175,7 +172,7 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>
 		friend.Jabber.InviteFriendToPrivateTable(table, game.Player.Account);
 		Game.Until(() => Shows("HeadingText  \"INVITATION\""));
 		friend.Jabber.LeaveNordaVelTable(table);
-		Game.Until(() => !MainApp.m_mainApp.getGameInvitationList().Any());   // withdrawn; its dialog still shows
+		Game.Until(() => { lock (Game.Server) return !Game.Server.Tables.ContainsKey(table); });   // withdrawn; its dialog still shows
 		Game.Tap("DialogManager", "OnOkPressed");
 		Game.Until(() => Shows("notificationText  \"This challenge is over\"") && Shows("descText  \"" + friend.Name + " has cancelled the challenge\""));
 		Game.Tap("DialogManager", "OnCancelPressed");
@@ -207,7 +204,7 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>
 		Game.Until(() => Shows("notificationText  \"You cannot challenge yourself\""));
 		Assert.Null(MyTable());
 
-		Host.Find<InfiniteLeaderBoardListPopulator>().listParent.GetComponentsInChildren<LeaderBoardContent>().First(r => r.name.text == friend.Name).onChallengeBtnClick();
+		Host.Find<NordaVel.UiScripts.InfiniteLeaderBoardListPopulator>().listParent.GetComponentsInChildren<LeaderBoardContent>().First(r => r.name.text == friend.Name).onChallengeBtnClick();
 		Game.Until(() => MyTable() != null && Shows("opponentNameText  \"" + friend.Name + "\""));
 		friend.Expect("invited " + MyTable().Jid + " by " + game.Player.Name);
 		Game.Tap("MatchMakingScreen", "OnCancelButtonClick");

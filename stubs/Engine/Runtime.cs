@@ -143,7 +143,6 @@ namespace UnityEngine
                     var v = f.GetValue(m);
                     if (ft.IsArray) { if (v == null && ft.GetArrayRank() == 1) f.SetValue(m, Array.CreateInstance(ft.GetElementType(), 0)); }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (v == null) f.SetValue(m, Activator.CreateInstance(ft)); }
-                    else if (ft == typeof(string)) { if (v == null) f.SetValue(m, ""); }   // Unity's serializer never leaves a string null
                     else if (typeof(Object).IsAssignableFrom(ft) && !(v as Object)) { var b = Blank(ft, f.Name, m); if (b != null) f.SetValue(m, b); }
                 }
         }

@@ -1,21 +1,22 @@
 // Stands in for the game's server, battle side: tables at their own JIDs, a public join that waits for a
 // second player and else seats a stand-in opponent (a scripted bot that deploys units over time), the match
-// clock (start, time syncs), spawns answered and broadcast to both seats, and at game over the winner worked
-// out from the simulation logs the clients sent, pushed with the seat's rewards (trophies and a win chest on
-// a public table). Private tables and tournaments reuse OpenTable, SeatPlayer, SeatStandIn, StartMatch and
-// the table's Rewards hook.
+// clock (start, time syncs), spawns (cards, spells, saved characters) answered and broadcast to both seats,
+// reserve saves and spells and slots bought with gems, and at game over the winner worked out from the
+// simulation logs the clients sent, pushed with the seat's rewards (trophies and a win chest on a public
+// table); then a rematch when both seats want one. Private tables and tournaments reuse OpenTable,
+// SeatPlayer, SeatStandIn, StartMatch and the table's Rewards and Closed hooks.
 using System.Xml.Linq;
 
 namespace GameServer
 {
 	public class Seat
 	{
-		public int Index, Level, Counter, Score, ScoreDt = -1;
-		/// <summary>Spells the seat holds (element ids).</summary>
-		public List<int> SpellsLeft = new List<int> ();
+		public int Index, Level, Counter, Score, ScoreDt = -1, Slots, SpellsBought, SlotsBought;
+		/// <summary>Spells the seat holds and characters saved in its reserve slots (element ids).</summary>
+		public List<int> SpellsLeft = new List<int> (), Saved = new List<int> ();
 		public string Jid, Name;
 		public long Trophies, Gems;
-		public bool Left, StandIn;
+		public bool Left, StandIn, Again;
 		/// <summary>The deck's characters and the owned spells as the table information lists them.</summary>
 		public List<XElement> Characters = new List<XElement> (), Spells = new List<XElement> ();
 		/// <summary>Card (1-52) to the step it unlocks at, in unlock order; used cards are removed.</summary>
@@ -58,8 +59,11 @@ namespace GameServer
 		[Handles ("cryl:iq:jointable")]
 		IEnumerable<XElement> JoinTable (Session s, XElement q, XElement d)
 		{
-			if (TableOf (s) is Table old && old.State != "over")
+			Table old = TableOf (s);
+			if (old != null && old.State != "over")
 				throw new GameError ("You are already at a table");
+			if (old != null)
+				Leave (old, old.Seats.First (x => x.Jid == Bare (s) && !x.Left));
 			if (q.Element (q.Name.Namespace + "tournament") != null)
 				return JoinTournamentTable (s, q);   // Tournaments.cs
 			Table t = Tables.Values.FirstOrDefault (x => x.Public && x.State == "waiting") ?? OpenTable (true);
@@ -119,16 +123,14 @@ namespace GameServer
 
 		Seat AddSeat (Table t, Seat seat, Player p, List<int> deck)
 		{
-			int factor = Setting ("speedfactor"), every = Setting ("cardevery");
+			int factor = Setting ("speedfactor");
 			foreach (XElement c in Cards (p, Section ("cryl:iq:characterDetails")).Where (c => c.Name == "character")) {
 				int id = (int)c.Element ("id");
 				bool spell = (string)c.Element ("element_type") == "spell";
-				if (spell && p.Cards.Any (x => x.Id == id)) {
-					// Each spell the player owns is in hand once at the start.
+				if (spell && p.Cards.Any (x => x.Id == id))
 					seat.Spells.Add (new XElement ("spell", new XElement ("name", (string)c.Element ("name")), new XElement ("duration", (int)c.Element ("duration") * 1000 / t.Dtime),
 						new XElement ("factor", (string)c.Element ("factor")), new XElement ("range", (string)c.Element ("range")), new XElement ("elementid", id)));
-					seat.SpellsLeft.Add (id);
-				} else if (!spell && deck.Contains (id))
+				else if (!spell && deck.Contains (id))
 					seat.Characters.Add (new XElement ("character", new XElement ("elementid", id), new XElement ("name", (string)c.Element ("name")),
 						new XElement ("health", (string)c.Element ("health")), new XElement ("attack", (string)c.Element ("attack")),
 						new XElement ("attack_speed", 1), new XElement ("speed", (int)c.Element ("speed") * factor),
@@ -136,12 +138,32 @@ namespace GameServer
 						new XElement ("combination", new XAttribute ("comb", (string)c.Element ("combination").Attribute ("comb")))));
 			}
 			seat.Index = t.Seats.Count + 1;
-			// A shuffled deck: six cards open at the start, then one every `cardevery` steps.
-			int [] order = Enumerable.Range (1, 52).OrderBy (_ => t.Random.Next ()).ToArray ();
-			for (int i = 0; i < order.Length; i++)
-				seat.Cards [order [i]] = Math.Max (0, i - 5) * every;
+			Deal (t, seat);
 			t.Seats.Add (seat);
 			return seat;
+		}
+
+		/// <summary>
+		/// A match's start for a seat: a shuffled deck (six cards open, then one every `cardevery` steps), each owned
+		/// spell in hand once, the free reserve slots, nothing bought, deployed or scored yet.
+		/// </summary>
+		void Deal (Table t, Seat seat)
+		{
+			int [] order = Enumerable.Range (1, 52).OrderBy (_ => t.Random.Next ()).ToArray ();
+			seat.Cards.Clear ();
+			for (int i = 0; i < order.Length; i++)
+				seat.Cards [order [i]] = Math.Max (0, i - 5) * Setting ("cardevery");
+			seat.SpellsLeft = seat.Spells.Select (x => (int)x.Element ("elementid")).ToList ();
+			seat.Saved.Clear ();
+			seat.Hands.Clear ();
+			seat.Slots = Setting ("slots");
+			seat.SpellsBought = seat.SlotsBought = seat.Counter = seat.Score = 0;
+			seat.ScoreDt = -1;
+			seat.Again = false;
+			if (Players.GetValueOrDefault (seat.Jid.Split ('@') [0]) is Player p) {
+				seat.Trophies = p.Trophies;
+				seat.Gems = p.Gems;
+			}
 		}
 
 		/// <summary>Pushes the table information to the seated players; the clock sends the start a few seconds later.</summary>
@@ -170,7 +192,8 @@ namespace GameServer
 					new XElement ("angle", seat.Index == 1 ? 0 : 180),
 					new XElement ("cardsopendt", string.Join (",", seat.Cards.Select (c => c.Key + ":" + c.Value))),
 					new XElement ("spells_price", (string)d.Attribute ("spellprices")), new XElement ("slots_price", (string)d.Attribute ("slotprices")),
-					new XElement ("slots_available", 0), seat.Spells.Count > 0 ? new XElement ("spell_available") : null, new XElement ("card_info"),
+					new XElement ("slots_available", seat.Slots), seat.Spells.Count > 0 ? new XElement ("spell_available") : null, new XElement ("card_info"),
+					new XElement ("saved_character", seat.Saved.Select (id => new XElement ("elementid", id))),
 					new XElement ("spells_available", seat.SpellsLeft.Select (id => new XElement ("spell", new XElement ("cardtype", "spell"), new XElement ("elementid", id)))),
 					new XElement ("character_selected", seat.Characters.Select (c => new XElement (c))), new XElement ("spell_selected", seat.Spells.Select (c => new XElement (c))));
 		}
@@ -179,12 +202,19 @@ namespace GameServer
 		void Tick (Table t)
 		{
 			double since = (DateTime.UtcNow - t.Opened).TotalSeconds;
-			if (t.State == "waiting" && since >= Setting ("search")) {
+			if (t.Seats.FirstOrDefault (x => !x.StandIn && !x.Left && Find (x.Jid) == null) is Seat gone)
+				Leave (t, gone);
+			else if (t.State == "waiting" && since >= Setting ("search")) {
 				SeatStandIn (t);
 				StartMatch (t);
+			} else if (t.State == "over" && t.Seats.Any (x => x.Again) && since >= Setting ("search")) {
+				// The stand-in takes the search time to want a rematch too.
+				foreach (Seat bot in t.Seats.Where (x => x.StandIn && !x.Again))
+					PlayAgain (t, bot);
 			} else if (t.State == "seated" && since >= Setting ("start")) {
 				t.State = "running";
 				t.Started = DateTime.UtcNow;
+				t.NextSync = 0;
 				t.NextBot = Setting ("botevery");
 				foreach (Seat seat in t.Seats)
 					TablePush (t, seat, "cryl:iq:startinfo");
@@ -206,33 +236,109 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A spawn: a spell the seat holds, or three of its open cards, whose hand type names the deck's character.
-		/// Answered with the card id, building and step; the broadcast goes to both seats.
+		/// A spawn: a spell the seat holds, a character saved in its reserve, or three of its open cards, whose hand type
+		/// names the deck's character. Answered with the card id, building and step; the broadcast goes to both seats.
 		/// </summary>
 		[Handles ("cryl:iq:spawn:character")]
 		IEnumerable<XElement> SpawnCharacter (Session s, XElement q, XElement d)
 		{
 			XNamespace ns = q.Name.Namespace;
-			Table t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
-			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s));
 			string cardId = (string)q.Element (ns + "cardid");
-			if (seat == null || t.State != "running")
-				throw new GameError ("The match is not running", new XElement ("cardid", cardId));
-			int building = (int)q.Element (ns + "building"), step = t.Step;
+			Seat seat = Seated (s, q, out Table t, new XElement ("cardid", cardId));
+			int building = (int)q.Element (ns + "building"), step = t.Step, id = (int?)q.Element (ns + "elementid") ?? 0;
 			List<int> hand = q.Elements (ns + "card_selected").Select (x => (int)x).ToList ();
 			XElement unit;
 			if (q.Element (ns + "spell") is XElement spell) {
-				int id = (int)spell.Element (ns + "elementid");
-				if (!seat.SpellsLeft.Remove (id))
+				if (!seat.SpellsLeft.Remove ((int)spell.Element (ns + "elementid")))
 					throw new GameError ("No such spell", new XElement ("cardid", cardId));
-				unit = seat.Spells.First (x => (int)x.Element ("elementid") == id);
+				unit = seat.Spells.First (x => (int)x.Element ("elementid") == (int)spell.Element (ns + "elementid"));
 				hand.Clear ();
-			} else if (hand.Count != 3 || hand.Distinct ().Count () != 3 || hand.Any (c => !seat.Cards.TryGetValue (c, out int open) || open > step))
+			} else if (q.Element (ns + "saved_character") != null) {
+				if (!seat.Saved.Remove (id))
+					throw new GameError ("No such character saved", new XElement ("cardid", cardId));
+				unit = seat.Characters.First (x => (int)x.Element ("elementid") == id);
+				hand.Clear ();
+			} else if (!Open (seat, hand, step))
 				throw new GameError ("Not enough cards", new XElement ("cardid", cardId));
 			else
 				unit = CharacterFor (seat, hand);
 			Later (s, () => Spawn (t, seat, unit, hand, building, step, cardId));
 			return new[] { new XElement ("cardid", cardId), new XElement ("building", building), new XElement ("time", step + 5) };
+		}
+
+		/// <summary>The seat of the player at the running table the request is addressed to; else the request is refused.</summary>
+		Seat Seated (Session s, XElement q, out Table t, params object[] query)
+		{
+			t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
+			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			if (seat == null || t.State != "running")
+				throw new GameError ("The match is not running", query);
+			return seat;
+		}
+
+		/// <summary>Three different cards the seat holds, open by the step.</summary>
+		static bool Open (Seat seat, List<int> hand, int step) =>
+			hand.Count == 3 && hand.Distinct ().Count () == 3 && hand.All (c => seat.Cards.TryGetValue (c, out int open) && open <= step);
+
+		/// <summary>A character saved into a free reserve slot from three open cards (its card id is the element id).</summary>
+		[Handles ("cryl:iq:save:character")]
+		IEnumerable<XElement> SaveCharacter (Session s, XElement q, XElement d)
+		{
+			XNamespace ns = q.Name.Namespace;
+			XElement cardId = new XElement ("cardid", (string)q.Element (ns + "cardid"));
+			Seat seat = Seated (s, q, out Table t, cardId);
+			List<int> hand = q.Elements (ns + "card_selected").Select (x => (int)x).ToList ();
+			if (seat.Saved.Count >= seat.Slots)
+				throw new GameError ("No free slot", cardId);
+			if (!Open (seat, hand, t.Step))
+				throw new GameError ("Not enough cards", cardId);
+			string type = HandType (hand);
+			seat.Saved.Add ((int)CharacterFor (seat, hand).Element ("elementid"));
+			seat.Hands [type] = seat.Hands.GetValueOrDefault (type) + 1;
+			foreach (int card in hand)
+				seat.Cards.Remove (card);
+			return new[] { new XElement ("cardid", seat.Saved.Last ()) };
+		}
+
+		/// <summary>An extra spell for gems at the seat's next price (0: no more); one of the player's spells is pushed to it.</summary>
+		[Handles ("cryl:iq:buyspell")]
+		IEnumerable<XElement> BuySpell (Session s, XElement q, XElement d)
+		{
+			Seat seat = Seated (s, q, out Table t);
+			int price = Pay (s, q, "spellprices", seat.SpellsBought, seat.Spells.Count > 0);
+			seat.SpellsBought++;
+			int id = (int)seat.Spells [t.Random.Next (seat.Spells.Count)].Element ("elementid");
+			seat.SpellsLeft.Add (id);
+			Later (s, () => {
+				TablePush (t, seat, "cryl:iq:spell:available", new XElement ("playerid", seat.Jid), new XElement ("elementid", id), new XElement ("dt", t.Step * t.Dtime));
+				PushMoney (s);
+			});
+			return new[] { new XElement ("diamond", price) };
+		}
+
+		/// <summary>A reserve slot for gems at the seat's next price (0: no more).</summary>
+		[Handles ("cryl:iq:buysavecharslot")]
+		IEnumerable<XElement> BuySaveCharSlot (Session s, XElement q, XElement d)
+		{
+			Seat seat = Seated (s, q, out Table t);
+			int price = Pay (s, q, "slotprices", seat.SlotsBought, true);
+			seat.SlotsBought++;
+			seat.Slots++;
+			Later (s, () => PushMoney (s));
+			return new[] { new XElement ("diamond", price) };
+		}
+
+		/// <summary>Takes the gems of the n-th price of data.xml's list, which the request must offer; else refused.</summary>
+		int Pay (Session s, XElement q, string prices, int n, bool buyable)
+		{
+			int [] list = ((string)BattleData.Attribute (prices)).Split (',').Select (int.Parse).ToArray ();
+			int price = n < list.Length && buyable ? list [n] : 0;
+			if (price == 0 || (int?)q.Element (q.Name.Namespace + "diamond") != price)
+				throw new GameError ("Nothing to buy at this price");
+			if (s.Player.Gems < price)
+				throw new GameError ("Not enough gems");
+			s.Player.Gems -= price;
+			return price;
 		}
 
 		static XElement CharacterFor (Seat seat, List<int> hand) =>
@@ -276,7 +382,7 @@ namespace GameServer
 			if (t == null)
 				throw new GameError ("No such table");
 			string text = System.Text.Encoding.UTF8.GetString (Convert.FromBase64String ((string)q.Element (ns + "data") ?? ""));
-			foreach (string [] f in text.Split ('\n', '\r').Select (l => l.Split (',')).Where (f => f.Length == 6 && f [1] != "rejoin")) {
+			foreach (string [] f in text.Split ('\n', '\r').Select (l => l.Split (',')).Where (f => f.Length == 6)) {
 				Seat seat = t.Seats.FirstOrDefault (x => x.Index == int.Parse (f [1]) / 1000);
 				if (seat != null && int.Parse (f [0]) >= seat.ScoreDt) {
 					seat.ScoreDt = int.Parse (f [0]);
@@ -343,6 +449,13 @@ namespace GameServer
 			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
 			if (seat == null)
 				throw new GameError ("You are not at this table");
+			Leave (t, seat);
+			return TournamentLeave (t, s);
+		}
+
+		/// <summary>A seat leaves (or its player is gone): during a match it is a forfeit; the others are told the opponent left.</summary>
+		void Leave (Table t, Seat seat)
+		{
 			seat.Left = true;
 			if (t.State == "running")
 				Decide (t, seat);
@@ -350,7 +463,48 @@ namespace GameServer
 				TablePush (t, other, "cryl:iq:updateseat", new XElement ("kill", "oppleft"));
 			if (t.Seats.All (x => x.Left || Find (x.Jid) == null))
 				CloseTable (t);
-			return TournamentLeave (t, s);
+		}
+
+		/// <summary>A rematch asked for after the result: the other seat is told; when both want it a new match starts.</summary>
+		[Handles ("cryl:iq:playagain")]
+		IEnumerable<XElement> PlayAgain (Session s, XElement q, XElement d)
+		{
+			Table t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
+			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			if (seat == null || t.State != "over" || t.Seats.Any (x => x.Left))
+				throw new GameError ("Your opponent has left");
+			if (!t.Seats.Any (x => x.Again))
+				t.Opened = DateTime.UtcNow;
+			Later (s, () => PlayAgain (t, seat));
+			return new XElement[0];
+		}
+
+		void PlayAgain (Table t, Seat seat)
+		{
+			seat.Again = true;
+			foreach (Seat other in t.Seats.Where (x => x != seat))
+				TablePush (t, other, "cryl:iq:broadcast:playagain", new XElement ("playerid", seat.Jid));
+			if (t.Seats.All (x => x.Again)) {
+				foreach (Seat x in t.Seats)
+					Deal (t, x);
+				StartMatch (t);
+			}
+		}
+
+		/// <summary>A rematch given up: the player leaves the table and the other seat is told.</summary>
+		[Handles ("cryl:iq:cancelrematch")]
+		IEnumerable<XElement> CancelRematch (Session s, XElement q, XElement d)
+		{
+			Table t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
+			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			if (seat == null)
+				throw new GameError ("You are not at this table");
+			seat.Left = true;
+			foreach (Seat other in t.Seats.Where (x => !x.Left))
+				TablePush (t, other, "cryl:iq:cancelrematch", new XElement ("msg", seat.Name + " does not want a rematch"));
+			if (t.Seats.All (x => x.Left || Find (x.Jid) == null))
+				CloseTable (t);
+			return new XElement[0];
 		}
 
 		/// <summary>Runs once the reply to the request being handled is sent (a push must follow the reply it goes with).</summary>

@@ -23,7 +23,7 @@ namespace GameServer
 			Table t = OpenTable (false);
 			t.State = "inviting";
 			t.Rewards = (_, _, _) => new[] { new XElement ("winamount", 0) };
-			t.Closed = _ => Withdraw (t, s.Player.Name + " has cancelled the challenge");
+			t.Closed = _ => Withdraw (t, null, s.Player.Name + " has cancelled the challenge");
 			SeatPlayer (t, s, (string)q.Element (ns + "deck_ele"));
 			if (friend != null)
 				Invite (t, s, friend);
@@ -51,16 +51,14 @@ namespace GameServer
 				throw new GameError ("This challenge is over");
 			if (t.Seats [0].Jid == Bare (s))
 				throw new GameError ("This is your own challenge");
-			invitations.RemoveAll (i => i.Table == t && i.To == s.Player);
-			Session host = Find (t.Seats [0].Jid);
+			Withdraw (t, s.Player, null);
 			if (q.Element (ns + "accept") == null) {
-				if (host != null)
-					Push (host, "carrom:iq:broadcast:cancelinvite", new XElement ("msg", s.Player.Name + " has declined your challenge"));
+				Tell (Owner (t.Seats [0].Jid.Split ('@') [0]), s.Player.Name + " has declined your challenge");
 				return new XElement[0];
 			}
 			LeaveOpen (s);
 			SeatPlayer (t, s, (string)q.Element (ns + "deck_ele"));
-			Withdraw (t, s.Player.Name + " has taken the challenge");
+			Withdraw (t, null, s.Player.Name + " has taken the challenge");
 			Later (s, () => StartMatch (t));
 			return new XElement[0];
 		}
@@ -99,21 +97,31 @@ namespace GameServer
 			TablePush (t, to, "cryl:iq:invitation", new XElement ("sender", Bare (from)), new XElement ("name", from.Player.Name), new XElement ("bootvalue", 0));
 		}
 
-		/// <summary>Withdraws the table's open invitations and tells each invited player why.</summary>
-		void Withdraw (Table t, string why)
+		/// <summary>Closes the table's open invitations (to one player, when given): each is withdrawn from the player's list, told why if a reason is given.</summary>
+		void Withdraw (Table t, Player to, string why)
 		{
-			foreach (var i in invitations.Where (i => i.Table == t).ToList ()) {
+			foreach (var i in invitations.Where (i => i.Table == t && (to == null || i.To == to)).ToList ()) {
 				invitations.Remove (i);
 				TablePush (t, i.To, "cryl:iq:invitation", new XElement ("sender", t.Seats [0].Jid), new XElement ("destroy"), new XElement ("bootvalue", 0));
-				foreach (Session s in Sessions ().Where (x => x.Player == i.To && x.Resource != null))
-					Push (s, "carrom:iq:broadcast:cancelinvite", new XElement ("msg", why));
+				if (why != null)
+					Tell (i.To, why);
 			}
+		}
+
+		/// <summary>The player's connected sessions (one, unless a login is being replaced).</summary>
+		IEnumerable<Session> SessionsOf (Player p) => Sessions ().Where (x => x.Player == p && x.Resource != null);
+
+		/// <summary>Tells the player why a challenge ended (the game shows it in a "Request Cancelled" dialog).</summary>
+		void Tell (Player p, string text)
+		{
+			foreach (Session s in SessionsOf (p))
+				Push (s, "carrom:iq:broadcast:cancelinvite", new XElement ("msg", text));
 		}
 
 		/// <summary>Pushes a query from the table to a player's sessions, seated or not.</summary>
 		void TablePush (Table t, Player p, string ns, params object[] content)
 		{
-			foreach (Session s in Sessions ().Where (x => x.Player == p && x.Resource != null))
+			foreach (Session s in SessionsOf (p))
 				TablePush (t, new Seat { Jid = Bare (s) }, ns, content);
 		}
 	}

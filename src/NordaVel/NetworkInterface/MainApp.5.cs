@@ -953,6 +953,7 @@ namespace NordaVel.NetworkInterface{
         private void HandleGetCancelRematchSuccess(string data)
         {
             m_appDelegate.OnCancelRematchSuccess();
+            fireOnGetCancelRematchSuccess(data);
         }
 
         /// <summary>
