@@ -22,7 +22,11 @@ public class BattleExtrasTests : IClassFixture<Game>
 
 	static string Screen => Host.Screen();
 
-	GameServer.Table Table() => Game.Server.Tables.Values.FirstOrDefault(t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@") && !x.Left));
+	GameServer.Table Table()
+	{
+		lock (Game.Server)
+			return Game.Server.Tables.Values.FirstOrDefault(t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@") && !x.Left));
+	}
 
 	[Fact]
 	public void SpellsAndReserveSlotBoughtWithGemsAndACharacterSaved()

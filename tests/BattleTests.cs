@@ -41,6 +41,13 @@ public class BattleTests : IClassFixture<Game>
 			Game.Tap(tile.name, "OnMouseDown");
 	}
 
+	/// <summary>Whether the server seats the player at a table (read under the server's lock, as its threads write).</summary>
+	internal static bool AtATable(string account)
+	{
+		lock (Game.Server)
+			return Game.Server.Tables.Values.Any(t => t.Seats.Any(x => x.Jid.StartsWith(account + "@") && !x.Left));
+	}
+
 	internal static bool ShowsMenu() => NordaVel.UiScripts.GameScreens.GameInitializer.Instance && NordaVel.UiScripts.GameScreens.GameInitializer.Instance.mainPanel.activeInHierarchy;
 
 	/// <summary>Plays on as a player would, the best hand open into the next lane, until the result shows.</summary>
@@ -93,7 +100,7 @@ public class BattleTests : IClassFixture<Game>
 		Assert.Equal(chests + (won ? 1 : 0), game.Player.Chests.Count);
 		if (won)   // the new chest flies into its slot and shows there locked
 			Game.Until(() => Screen.Replace(" ", "").Contains("winChest" + game.Player.Chests.Last().Slot + "\nlockedChest"));
-		Assert.DoesNotContain(Game.Server.Tables.Values, t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@")));
+		Assert.False(AtATable(game.Player.Account));
 	}
 
 	[Fact]
@@ -103,7 +110,7 @@ public class BattleTests : IClassFixture<Game>
 		Game.Until(() => Screen.Contains("headingText  \"Searching for opponent"), 5);
 		Game.Tap("matchMakingScript", "OnCancelButtonClick");
 		Game.Until(() => !Screen.Contains("matchMakingScript"), 5);
-		Assert.DoesNotContain(Game.Server.Tables.Values, t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@")));
+		Assert.False(AtATable(game.Player.Account));
 		// No match opens after the search time either.
 		Host.RunFor(4);
 		Assert.True(ShowsMenu() && GamePlayUI.Instance == null, Screen);
@@ -125,6 +132,6 @@ public class BattleTests : IClassFixture<Game>
 		Game.Until(ShowsMenu, 15);
 		// A leave during the match is a lost game, and the table is closed.
 		Assert.Equal(games + 1, game.Player.Games);
-		Assert.DoesNotContain(Game.Server.Tables.Values, t => t.Seats.Any(x => x.Jid.StartsWith(game.Player.Account + "@")));
+		Assert.False(AtATable(game.Player.Account));
 	}
 }

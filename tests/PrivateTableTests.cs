@@ -39,7 +39,7 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 			string device = "friend-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			Account = Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(device)));
 			XmppClientSettings settings = new XmppClientSettings();
-			settings.Server = TalkSocketAddress.CreateTalkSocketAddress("chat.example", 5222);
+			settings.Server = TalkSocketAddress.CreateTalkSocketAddress("chat.example", (ushort)Game.Server.Port);
 			settings.Host = "chat.example";
 			settings.UseTLS = true;
 			settings.Resource = "CardRoyale";

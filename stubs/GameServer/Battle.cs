@@ -59,10 +59,8 @@ namespace GameServer
 		[Handles ("cryl:iq:jointable")]
 		IEnumerable<XElement> JoinTable (Session s, XElement q, XElement d)
 		{
-			Table old = TableOf (s);
-			if (old != null && old.State != "over")
-				throw new GameError ("You are already at a table");
-			if (old != null)
+			LeaveOpen (s);   // Private.cs: the player's open challenge closes, a match elsewhere refuses
+			if (TableOf (s) is Table old)   // a match over: its seat is left
 				Leave (old, old.Seats.First (x => x.Jid == Bare (s) && !x.Left));
 			if (q.Element (q.Name.Namespace + "tournament") != null)
 				return JoinTournamentTable (s, q);   // Tournaments.cs
