@@ -165,15 +165,17 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 		PlayedAgainstTheFriend(table);
 	}
 
-	[Fact]
-	public void AcceptingACancelledChallengeShowsItIsOver()
+	[Theory]
+	[InlineData("OnOkPressed")]
+	[InlineData("OnCancelPressed")]
+	public void AnsweringACancelledChallengeShowsItIsOver(string answer)
 	{
 		string table = friend.CreateTable();
 		friend.Jabber.InviteFriendToPrivateTable(table, game.Player.Account);
 		Game.Until(() => Shows("HeadingText  \"INVITATION\""));
 		friend.Jabber.LeaveNordaVelTable(table);
 		Game.Until(() => { lock (Game.Server) return !Game.Server.Tables.ContainsKey(table); });   // withdrawn; its dialog still shows
-		Game.Tap("DialogManager", "OnOkPressed");
+		Game.Tap("DialogManager", answer);   // the cancel's dialog, queued behind it, shows next
 		Game.Until(() => Shows("notificationText  \"This challenge is over\"") && Shows("descText  \"" + friend.Name + " has cancelled the challenge\""));
 		Game.Tap("DialogManager", "OnCancelPressed");
 	}

@@ -733,10 +733,6 @@ namespace Managers
 			}
 		}
 
-		/// <summary>
-		/// The INVITE and SWITCH_ACCOUNT cases already hid the dialog, so this second hideDialog
-		/// also dequeues and drops the next queued dialog.
-		/// </summary>
 		public void OnCancelPressed()
 		{
 			DialogInfoStruct info_ = dialogQueue.Peek();
@@ -745,7 +741,6 @@ namespace Managers
 				case DialogType.SWITCH_ACCOUNT:
 				{
 					MainApp.m_mainApp.handleSwitchAccountCase(false);
-					hideDialog();
 				}
 					break;
 
@@ -757,7 +752,6 @@ namespace Managers
 					irpy.isAccept = false;
 					MainApp.m_mainApp.replyInviteToPrivateTable(irpy);
 					tojointableId = string.Empty;
-					hideDialog();
 				}
 					break;
 			}
