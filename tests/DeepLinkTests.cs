@@ -110,14 +110,14 @@ public class DeepLinkTests : IClassFixture<DeepLinkTests.Launched>
 		Game.Until(() => Host.Log.Contains("GoogleIAB purchase gems_80 not paid"));
 	}
 
-	[Theory(Skip = "fails in this class's run since the battle server changed; to look at")]
+	[Theory]
 	[InlineData(Link + "open_webview_outside=https%3A%2F%2Fcardgame-help.example%2Fnews", "https://cardgame-help.example/news")]
 	[InlineData("https://cardgame-help.example/news?open_shop=gems", "https://cardgame-help.example/news?open_shop=gems")]
 	[InlineData(Link + "open_profile", Link + "open_profile")]
 	public void OtherPagesGoToTheBrowser(string url, string page)
 	{
 		// The screen without its numbers and the passing "waiting for server" overlay.
-		string Screen() => Regex.Replace(Regex.Replace(Host.Screen(), @"\d", ""), @"(?m)^\s*waitingParentObj.*\n", "");
+		string Screen() => Regex.Replace(Regex.Replace(Host.Screen(), @"\d", ""), @"(?m)^\s*waiting\w*.*\n", "");
 		string before = Screen();
 		Open(url);
 		Game.Until(() => Host.Log.Contains("open url: " + page));
@@ -146,7 +146,7 @@ public class DeepLinkTests : IClassFixture<DeepLinkTests.Launched>
 		Game.Tap("DialogManager", "OnCancelPressed");
 	}
 
-	[Fact(Skip = "fails in this class's run since the battle server changed; to look at")]
+	[Fact]
 	public void PlayLinkSearchesForAnOpponent()
 	{
 		string me = MainApp.m_mainApp.CurrentUser.FriendJid.Node + "@";
