@@ -264,11 +264,17 @@ namespace GameServer
 			return new[] { new XElement ("cardid", cardId), new XElement ("building", building), new XElement ("time", step + 5) };
 		}
 
+		/// <summary>The player's seat at the table the request is addressed to (null when not seated there).</summary>
+		Seat SeatAt (Session s, XElement q, out Table t)
+		{
+			t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
+			return t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+		}
+
 		/// <summary>The seat of the player at the running table the request is addressed to; else the request is refused.</summary>
 		Seat Seated (Session s, XElement q, out Table t, params object[] query)
 		{
-			t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
-			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			Seat seat = SeatAt (s, q, out t);
 			if (seat == null || t.State != "running")
 				throw new GameError ("The match is not running", query);
 			return seat;
@@ -443,8 +449,7 @@ namespace GameServer
 		[Handles ("cryl:iq:leavetable")]
 		IEnumerable<XElement> LeaveTable (Session s, XElement q, XElement d)
 		{
-			Table t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
-			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			Seat seat = SeatAt (s, q, out Table t);
 			if (seat == null)
 				throw new GameError ("You are not at this table");
 			Leave (t, seat);
@@ -467,8 +472,7 @@ namespace GameServer
 		[Handles ("cryl:iq:playagain")]
 		IEnumerable<XElement> PlayAgain (Session s, XElement q, XElement d)
 		{
-			Table t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
-			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			Seat seat = SeatAt (s, q, out Table t);
 			if (seat == null || t.State != "over" || t.Seats.Any (x => x.Left))
 				throw new GameError ("Your opponent has left");
 			if (!t.Seats.Any (x => x.Again))
@@ -493,8 +497,7 @@ namespace GameServer
 		[Handles ("cryl:iq:cancelrematch")]
 		IEnumerable<XElement> CancelRematch (Session s, XElement q, XElement d)
 		{
-			Table t = Tables.GetValueOrDefault ((string)q.Parent.Attribute ("to") ?? "");
-			Seat seat = t?.Seats.FirstOrDefault (x => x.Jid == Bare (s) && !x.Left);
+			Seat seat = SeatAt (s, q, out Table t);
 			if (seat == null)
 				throw new GameError ("You are not at this table");
 			seat.Left = true;

@@ -77,12 +77,19 @@ namespace GameServer
 			XElement k = ChestKind (kind);
 			int[] pool = Section ("cryl:iq:characterDetails").Elements ("character")
 				.Where (c => (int)c.Element ("unlockarena") <= p.Arena).Select (c => (int)c.Element ("id")).ToArray ();
-			long money = (long?)k.Attribute ("money") ?? 0, gems = (long?)k.Attribute ("gems") ?? 0;
+			IEnumerable<int> drawn = Enumerable.Range (0, (int)k.Attribute ("cardscount")).Select (i => pool [Random.Shared.Next (pool.Length)]);
+			return ChestReply (s, duration, (long?)k.Attribute ("money") ?? 0, (long?)k.Attribute ("gems") ?? 0, drawn);
+		}
+
+		/// <summary>Gives the player a chest's money, gems and drawn cards and returns GiveChest's reply children.</summary>
+		internal List<XElement> ChestReply (Session s, long duration, long money, long gems, IEnumerable<int> drawn)
+		{
+			Player p = s.Player;
 			p.Coins += money;
 			p.Gems += gems;
 			List<XElement> reply = new List<XElement> { new XElement ("gems", p.Gems - gems), new XElement ("duration", duration),
 				new XElement ("money", money), new XElement ("gemsgained", gems) };
-			foreach (IGrouping<int, int> g in Enumerable.Range (0, (int)k.Attribute ("cardscount")).GroupBy (i => pool [Random.Shared.Next (pool.Length)])) {
+			foreach (IGrouping<int, int> g in drawn.GroupBy (id => id)) {
 				Card own = p.Cards.Find (x => x.Id == g.Key);
 				bool added = own == null;
 				if (added)

@@ -116,22 +116,10 @@ namespace GameServer
 			int[] tier = ((string)prize.Element ("chest_data")).Split (';').Select (x => x.Split (',').Select (int.Parse).ToArray ())
 				.LastOrDefault (x => x [0] <= p.TournamentWins) ?? new int[5];
 			p.Tournament = null;
-			p.Gems += tier [4];
-			List<XElement> reply = new List<XElement> { new XElement ("gems", p.Gems - tier [4]), new XElement ("duration", 0),
-				new XElement ("money", 0), new XElement ("gemsgained", tier [4]) };
 			XElement[] cards = Section ("cryl:iq:characterDetails").Elements ("character").Where (c => (int)c.Element ("unlockarena") <= p.Arena).ToArray ();
 			int Draw (string type) { int[] ids = cards.Where (c => (string)c.Element ("type") == type).Select (c => (int)c.Element ("id")).ToArray (); return ids [Random.Shared.Next (ids.Length)]; }
 			IEnumerable<int> drawn = Enumerable.Range (0, tier [1]).Select (i => Draw (i < tier [2] ? "rare" : i < tier [2] + tier [3] ? "epic" : "common"));
-			foreach (IGrouping<int, int> g in drawn.GroupBy (id => id)) {
-				Card own = p.Cards.Find (x => x.Id == g.Key);
-				bool added = own == null;
-				if (added)
-					p.Cards.Add (own = new Card { Id = g.Key, Level = 1 });
-				own.Count += g.Count ();
-				reply.Add (new XElement ("character", new XElement ("cardid", g.Key), new XElement ("count", g.Count ()), added ? new XElement ("new_char") : null));
-			}
-			s.After += () => PushMoney (s);
-			return reply;
+			return ChestReply (s, 0, 0, tier [4], drawn);   // Chests.cs
 		}
 	}
 }
