@@ -86,9 +86,12 @@ namespace GameServer
 		[Handles ("game:iq:activetable")]
 		IEnumerable<XElement> ActiveTable (Session s, XElement q, XElement d) => s.Player.Table == null ? new XElement[0] : new[] { new XElement ("table", s.Player.Table) };
 
+		/// <summary>Loads data.xml; an image URL "file:name" becomes the file URL of that file beside it.</summary>
 		void LoadData ()
 		{
 			data = XDocument.Load (DataFile).Root;
+			foreach (XElement e in data.Descendants ().Where (x => !x.HasElements && x.Value.StartsWith ("file:") && !x.Value.StartsWith ("file://")))
+				e.Value = new Uri (Path.Combine (Path.GetDirectoryName (Path.GetFullPath (DataFile)), e.Value.Substring (5))).AbsoluteUri;
 		}
 
 		XElement Section (string ns)
