@@ -92,6 +92,7 @@ public class BattleExtrasTests : IClassFixture<Game>
 
 		// A rematch given up: back to the menu, the table left and the other player told.
 		BattleTests.PlayToResult();
+		Assert.Contains("finalScore  \"2-0\"", Screen);   // the series' wins at the table
 		Game.Tap("rematchBtn", "Click");
 		Game.Until(() => Screen.Contains("gameStartingText  \"Waiting For Opponent...\""));
 		Game.Tap("GameStartingInfo", "OnCrossClicked");

@@ -68,8 +68,8 @@ public class BattleTests : IClassFixture<Game>
 	[Fact]
 	public void WholeMatchFromBattleToResultAndBackToTheMenu()
 	{
-		long trophies = game.Player.Trophies;
-		int chests = game.Player.Chests.Count;
+		long trophies = game.Player.Trophies, winnings = game.Player.Winnings;
+		int chests = game.Player.Chests.Count, crowns = game.Player.Crowns;
 		Join();
 		Assert.Contains("opponentNameText  \"BOT\"", Screen);
 
@@ -98,6 +98,9 @@ public class BattleTests : IClassFixture<Game>
 		Game.Until(ShowsMenu, 15);
 		Game.Until(() => MainApp.m_mainApp.CurrentUser.Trophies == game.Player.Trophies);
 		Assert.Equal(chests + (won ? 1 : 0), game.Player.Chests.Count);
+		// A win adds a crown to the crown chest's bar and its trophies to the profile's winnings.
+		Assert.Equal((crowns + (won ? 1 : 0), winnings + (won ? change : 0)), (game.Player.Crowns, game.Player.Winnings));
+		Game.Until(() => Screen.Contains("m_CrownWonText  \"" + game.Player.Crowns + " / 10\""));
 		if (won)   // the new chest flies into its slot and shows there locked
 			Game.Until(() => Screen.Replace(" ", "").Contains("winChest" + game.Player.Chests.Last().Slot + "\nlockedChest"));
 		Assert.False(AtATable(game.Player.Account));

@@ -1,5 +1,5 @@
-// Jobs 21 and 34-37: arenas, the deck, card details, upgrades and the deck tutorials (a new player owns Goblin
-// and Wizard besides the six default cards; 21 amrit allowed, 21 used).
+// Jobs 21 and 34-37: arenas, the deck, card details, upgrades and the deck tutorials (a new player owns Wizard
+// besides the six default cards, and a chest may bring Goblin; 21 amrit allowed, 21 used).
 using System.IO;
 using System.Reflection;
 using EngineHost;
@@ -62,7 +62,8 @@ public class DeckTests
 	public void DeckEditStaysWithinTheAmritBudgetAndGoesWithTheNextJoin()
 	{
 		using var game = new Game();
-		OpenDeck();
+		game.Player.Cards.Add(new GameServer.Card { Id = 7, Level = 1 });   // a chest has brought Goblin
+		Restart(game);
 		// Sequence: Wizard (5 amrit) for Knight (4) would use 22 of 21.
 		Tap("sequenceD", "onClickCard");
 		Tap("cardDeckDetail", "onChangeButtonClick", "changeButton/Text");
@@ -131,8 +132,7 @@ public class DeckTests
 	public void TutorialsAfterTheFirstChestAndAfterANewCharacter()
 	{
 		using var game = new Game();
-		game.Player.Cards.RemoveAll(c => c.Id == 7);   // this player has no Goblin yet
-		Restart(game);
+		OpenDeck();
 		Tap("MainMenu", "OnMenuBtnToggleChanged", "true");
 
 		// The first chest brings two Swordsman cards: the upgrade tutorial.

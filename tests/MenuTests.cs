@@ -110,12 +110,15 @@ public class MenuTests : IClassFixture<Game>
 			game.Player.Games = 3;
 			game.Player.Wins = 2;
 			game.Player.Streak = 2;
+			(game.Player.Winnings, game.Player.Trails, game.Player.ChallengeWins, game.Player.ChallengeLosses) = (90, 4, 5, 6);
 		}
 		Game.Server.PushMoney(SessionOf(game));
 		Game.Until(() => User.TotalGame == 3);
 		Game.Tap("MenuPanel", "OnProfileButtonClicked");
 		Game.Until(() => Host.Screen().Contains("winRatio  \"66%\""));
 		Assert.Contains("winStreak  \"2\"", Host.Screen());
+		foreach (string stat in new[] { "totalWinnings  \"90\"", "trailPercentage  \"4\"", "challengeWin  \"5\"", "challengeLost  \"6\"" })
+			Assert.Contains(stat, Host.Screen());
 		Assert.Contains("cardsUnlock  \"" + game.Player.Cards.Count + "\"", Host.Screen());
 		Game.Tap("ProfileScreen", "OnCrossButtonClicked");
 	}

@@ -106,6 +106,7 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 	void PlayedAgainstTheFriend(string table)
 	{
 		friend.Expect("match " + table);
+		int losses = game.Player.ChallengeLosses;
 		Game.Until(() => GamePlayUI.Instance != null && GamePlayUI.Instance.isStartTimeCalled, 20);
 		Assert.Contains("opponentNameText  \"" + friend.Name.ToUpper() + "\"", Host.Screen());
 		lock (Game.Server)
@@ -113,6 +114,7 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 		Game.Tap("GamePlayUI", "leaveTableClicked");
 		Game.Tap("DialogManager", "onExitClicked");
 		Game.Until(() => GameInitializer.Instance && GameInitializer.Instance.mainPanel.activeInHierarchy, 20);
+		Assert.Equal(losses + 1, game.Player.ChallengeLosses);   // the forfeit is a challenge lost
 		friend.Jabber.LeaveNordaVelTable(table);
 	}
 
@@ -129,6 +131,7 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 		LinkFacebook("inviteScreenObj");
 		InviteFrienItemUI row = null;
 		Game.Until(() => (row = Host.Find<InviteFriendNewUI>().listParent.GetComponentsInChildren<InviteFrienItemUI>().FirstOrDefault(r => r.nameText.text == friend.Name)) != null);
+		Assert.True(row.onlineObj.activeSelf);   // the friend plays: the server told of its presence
 		row.onClick();
 		friend.Expect("invited " + table.Jid + " by " + game.Player.Name);
 		Game.Until(() => Shows("opponentNameText  \"" + friend.Name + "\"") && !Shows("inviteScreenObj"));

@@ -133,15 +133,15 @@ public class ShopTests : IClassFixture<Game>
 	}
 
 	[Fact]
-	public void VideoAndOfferWallButtonsAndTheMenuVideoAreRefusedWithoutAnAdNetwork()
+	public void VideoAndOfferWallButtonsAreRefusedWithoutAnAdNetworkAndTheMenuVideoIsRewarded()
 	{
-		long trophies = game.Player.Trophies;
+		long gems = game.Player.Gems;
 		Assert.DoesNotContain("videoAdBtn", Host.Screen());
 		Game.Tap("InAppUIScript", "OnVideoAdBtnClick");
 		Game.Until(() => Shows("toastText  \"This feature is not available for this version\""));
 		Game.Tap("InAppUIScript", "OnTapJoyBtnClick");
 		Game.Tap("MenuPanel", "WatchVedio");
-		Game.Until(() => Shows("notificationText  \"No video ad was watched\""));
-		Assert.Equal(trophies, game.Player.Trophies);
+		Game.Until(() => Shows("GemsText  \"" + (gems + 2) + "\""));   // data.xml's videogems
+		Assert.Equal(gems + 2, game.Player.Gems);
 	}
 }

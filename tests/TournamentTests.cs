@@ -21,8 +21,14 @@ public class TournamentTests : IClassFixture<Game>
 	public void BrowseRulesAndPrizesThenJoinForTheFee()
 	{
 		Entry(p => p.Tournament = null);
+		// Enough trophies raise the player to arena 2, where tournaments open.
+		lock (Game.Server)
+			game.Player.Trophies = 400;
+		Game.Server.PushMoney(Game.Server.Sessions().First(s => s.Player == game.Player));
+		Game.Until(() => Shows("You have reached Goblin Fort!") && game.Player.Arena == 2);
+		Game.Tap("DialogManager", "OnOkPressed");
 		Game.Tap("MenuPanel", "OnTournamentClicked");
-		Game.Until(() => Shows("tournamentNameText  \"Weekend Cup\"") && Shows("joinFeeText  \"50\"") && Shows("startTime  \"Ends in: 1d 23H\""));
+		Game.Until(() => Shows("tournamentNameText  \"Weekend Cup\"") && Shows("joinFeeText  \"50\"") && Shows("startTime  \"Ends in: 1d 23H\"") && Shows("joinBtn"));
 		Game.Tap("parentScreen", "OnInfoClicked");
 		Assert.Contains("descriptionText  \"Three losses end your run.\"", Host.Screen());
 		Game.Tap("rulesObj", "OnCrossButtonClicked");

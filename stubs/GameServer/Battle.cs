@@ -11,7 +11,8 @@ namespace GameServer
 {
 	public class Seat
 	{
-		public int Index, Level, Counter, Score, ScoreDt = -1, Slots, SpellsBought, SlotsBought;
+		/// <summary>Won: the matches of the series at this table the seat has won.</summary>
+		public int Index, Level, Counter, Score, ScoreDt = -1, Slots, SpellsBought, SlotsBought, Won;
 		/// <summary>Spells the seat holds and characters saved in its reserve slots (element ids).</summary>
 		public List<int> SpellsLeft = new List<int> (), Saved = new List<int> ();
 		public string Jid, Name;
@@ -401,26 +402,33 @@ namespace GameServer
 			return new[] { process ? new XElement ("process") : null };
 		}
 
-		/// <summary>Ends the match: the higher score wins (a forfeit makes the leaver lose); each seat is pushed the winner and its rewards.</summary>
+		/// <summary>
+		/// Ends the match: the higher score wins (a forfeit makes the leaver lose); each seat is pushed the winner, the
+		/// series' wins at the table and its rewards; the players' Trail hands are counted.
+		/// </summary>
 		internal void Decide (Table t, Seat forfeit = null)
 		{
 			t.State = "over";
 			Seat [] bySeat = t.Seats.OrderByDescending (x => x == forfeit ? int.MinValue : x.Score).ToArray ();
 			Seat winner = forfeit == null && bySeat [0].Score == bySeat [1].Score ? null : bySeat [0];
+			if (winner != null)
+				winner.Won++;
 			foreach (Seat seat in t.Seats)
 				if (Find (seat.Jid) != null || seat.Left) {
+					if (Players.GetValueOrDefault (seat.Jid.Split ('@') [0]) is Player p)
+						p.Trails += seat.Hands.GetValueOrDefault ("Trail");
 					List<XElement> rewards = t.Rewards (t, seat, winner == null ? null : winner == seat).ToList ();
 					if (!seat.Left)
 						TablePush (t, seat, "cryl:iq:broadcast:winner", new XElement ("winnerid", winner?.Jid ?? ""), winner == null ? new XElement ("draw", "1") : null,
 							new XElement ("battleid", t.Jid.Split ('@') [0]), rewards, t.Seats.Select (x => new XElement ("player", new XElement ("playerid", x.Jid),
-								new XElement ("index", x.Index), new XElement ("score", x.Score), new XElement ("win_count", x == winner ? 1 : 0),
+								new XElement ("index", x.Index), new XElement ("score", x.Score), new XElement ("win_count", x.Won),
 								HandTypes.Reverse ().Select (h => new XElement ("hand", new XElement ("type", h), new XElement ("count", x.Hands.GetValueOrDefault (h)))))));
 					if (Find (seat.Jid) is Session s)
 						PushMoney (s);
 				}
 		}
 
-		/// <summary>A public table's rewards: trophies won or lost and, for a win, a chest in the first free slot.</summary>
+		/// <summary>A public table's rewards: trophies won or lost and, for a win, a crown (up to the crown chest's) and a chest in the first free slot.</summary>
 		IEnumerable<XElement> PublicRewards (Table t, Seat seat, bool? won)
 		{
 			Player p = Players.GetValueOrDefault (seat.Jid.Split ('@') [0]);
@@ -431,6 +439,9 @@ namespace GameServer
 			p.Games++;
 			p.Wins += won == true ? 1 : 0;
 			p.Streak = won == true ? p.Streak + 1 : 0;
+			p.Winnings += Math.Max (0, change);
+			if (won == true)
+				p.Crowns = Math.Min (p.Crowns + 1, (int)Section ("cryl:iq:chest:info").Element ("crown").Attribute ("crowns"));
 			yield return new XElement ("winamount", change);
 			int slot = Enumerable.Range (1, 4).FirstOrDefault (i => p.Chests.All (c => c.Slot != i));
 			if (won != true || slot == 0)

@@ -28,6 +28,9 @@ namespace GameServer
 		public string Account, Name, Table;
 		public long Coins, Gems, Trophies;
 		public int Arena, Level, MaxLevel, Amrit, Crowns, Games, Wins, Streak;
+		/// <summary>The profile's stats: winamount won, hands played as Trail, private challenges won and lost.</summary>
+		public long Winnings;
+		public int Trails, ChallengeWins, ChallengeLosses;
 		public DateTime FreeChestAt, CrownChestAt;
 		public List<Card> Cards = new List<Card> ();
 		public List<Chest> Chests = new List<Chest> ();
@@ -238,17 +241,28 @@ namespace GameServer
 				new XAttribute ("to", s.Jid), new XAttribute ("from", GameService), Ns (new XElement ("query", content), ns)));
 		}
 
-		/// <summary>The player's money, gems, trophies, level, arena and play stats; then the achievements they complete.</summary>
+		/// <summary>
+		/// The player's money, gems, trophies, level, arena and play stats; then the achievements they complete and,
+		/// when the trophies reach a higher arena's un_coin (data.xml arenas), the arena raised to it.
+		/// </summary>
 		public void PushMoney (Session s)
 		{
 			Player p = s.Player;
 			lock (this) {
+				XElement arena = Section ("cryl:iq:arena").Elements ("arena").LastOrDefault (a => (int)a.Element ("id") > p.Arena && (long)a.Element ("un_coin") <= p.Trophies && a.Element ("csoon") == null);
+				if (arena != null)
+					p.Arena = (int)arena.Element ("id");
 				Push (s, "cryl:iq:updatemoney", new XElement ("money", p.Coins), new XElement ("diamonds", p.Gems),
 					new XElement ("trophies", p.Trophies), new XElement ("level", p.Level), new XElement ("arena", p.Arena),
 					new XElement ("maxlevel", p.MaxLevel), new XElement ("total_amrit", p.Amrit), new XElement ("crownswon", p.Crowns),
 					new XElement ("playstats", new XElement ("cardunlock", p.Cards.Count), new XElement ("totalgame", p.Games),
-						new XElement ("wingame", p.Wins), new XElement ("winstreak", p.Streak)));
+						new XElement ("wingame", p.Wins), new XElement ("winstreak", p.Streak), new XElement ("totalwinnings", p.Winnings),
+						new XElement ("trailcount", p.Trails)),
+					new XElement ("challengestats", new XElement ("challengewin", p.ChallengeWins), new XElement ("challengeloss", p.ChallengeLosses)));
 				Achieve (s);
+				if (arena != null)
+					Push (s, "cryl:iq:arena:changed", new XElement ("playerid", Bare (s)), new XElement ("arenaid", p.Arena),
+						new XElement ("message", "You have reached " + (string)arena.Element ("name") + "!"));
 			}
 		}
 

@@ -1,6 +1,6 @@
 // Stands in for the game's server, main-menu side: the friends' leaderboard (every player the
-// server holds), achievements completed from the player's stats (data.xml's stat and goal) and
-// claimed for their gems, and the admin, rate-us and update messages the operators send.
+// server holds) and their presence, achievements completed from the player's stats (data.xml's stat
+// and goal) and claimed for their gems, and the admin, rate-us and update messages the operators send.
 using System.Xml.Linq;
 
 namespace GameServer
@@ -15,6 +15,26 @@ namespace GameServer
 				new XAttribute ("rank", ++rank), new XElement ("user", p.Account + "@" + s.Host), new XElement ("name", p.Name),
 				new XElement ("money", p.Coins), new XElement ("gems", p.Gems), new XElement ("trophies", p.Trophies), new XElement ("level", p.Level)))) };
 		}
+
+		/// <summary>
+		/// A player comes (its first presence: its friends, the players the leaderboard lists, are pushed to it with
+		/// their status) or goes; each connected friend is pushed the player's status.
+		/// </summary>
+		internal void Presence (Session s, bool online)
+		{
+			lock (this) {
+				if (online)
+					Push (s, "game:iq:friendsinfo", new XElement ("fresh"), Players.Values.Where (p => p != s.Player)
+						.Select (p => FriendInfo (p, s.Host, SessionsOf (p).Any (x => x.Available))));
+				foreach (Session to in Sessions ().Where (x => x.Available && x.Player != s.Player))
+					Push (to, "game:iq:friendsinfo", FriendInfo (s.Player, to.Host, online));
+			}
+		}
+
+		/// <summary>A friend as FriendsInfoTask reads it: its id is the account (a Facebook one without "fb_"), as the game's ids are.</summary>
+		static XElement FriendInfo (Player p, string host, bool online) => new XElement ("friend", new XElement ("name", p.Name),
+			new XElement ("fbid", p.Account.StartsWith ("fb_") ? p.Account.Substring (3) : p.Account), new XElement ("jid", p.Account + "@" + host),
+			new XElement ("hash"), new XElement ("status", online ? "online" : "offline"), new XElement ("gender", "male"), new XElement ("money", p.Coins));
 
 		[Handles ("cryl:iq:claimachieve")]
 		IEnumerable<XElement> ClaimAchievement (Session s, XElement q, XElement d)

@@ -22,13 +22,23 @@ namespace GameServer
 			LeaveOpen (s);
 			Table t = OpenTable (false);
 			t.State = "inviting";
-			t.Rewards = (_, _, _) => new[] { new XElement ("winamount", 0) };
+			t.Rewards = ChallengeRewards;
 			t.Closed = _ => Withdraw (t, null, s.Player.Name + " has cancelled the challenge");
 			SeatPlayer (t, s, (string)q.Element (ns + "deck_ele"));
 			if (friend != null)
 				Invite (t, s, friend);
 			q.Parent.SetAttributeValue ("to", t.Jid);   // the reply comes from the table
 			return new[] { new XElement ("maxplayers", 2), challenged == null ? null : new XElement ("challengeplayer", challenged) };
+		}
+
+		/// <summary>A challenge's result: no trophies at stake; the player's challenge wins or losses count it.</summary>
+		IEnumerable<XElement> ChallengeRewards (Table t, Seat seat, bool? won)
+		{
+			if (Players.GetValueOrDefault (seat.Jid.Split ('@') [0]) is Player p) {
+				p.ChallengeWins += won == true ? 1 : 0;
+				p.ChallengeLosses += won == false ? 1 : 0;
+			}
+			return new[] { new XElement ("winamount", 0) };
 		}
 
 		[Handles ("cryl:iq:invitefriend")]

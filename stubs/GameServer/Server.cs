@@ -94,9 +94,12 @@ namespace GameServer
 			old?.Close ("conflict", "Replaced by new connection");
 		}
 
+		/// <summary>A connection ends: a player who was present is gone, unless another login of theirs is.</summary>
 		internal void Closed (Session s)
 		{
 			lock (sessions) sessions.Remove (s);
+			if (s.Available && !SessionsOf (s.Player).Any (x => x.Available))
+				Presence (s, false);
 		}
 
 		/// <summary>The connected player a JID names (node@host[/resource]), or null.</summary>
@@ -274,10 +277,12 @@ namespace GameServer
 			} else if (e.Name == "iq" && (type == "get" || type == "set"))
 				Iq (e, to, query);
 			else if (e.Name == "presence" && to == null) {
-				bool first = !Available && type == null;
+				bool first = !Available && type == null, gone = Available && type == "unavailable";
 				Available = type != "unavailable";
 				if (first)
 					server.PushMoney (this);
+				if (first || gone)
+					server.Presence (this, first);
 			}
 			return false;
 		}

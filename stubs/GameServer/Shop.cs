@@ -1,8 +1,8 @@
 // Stands in for the game's server, shop side: the product list (data.xml's products, each card's XP
 // prices less the cards the player has bought), gems spent by that list on coins, card XP and chests
-// (opened at once), the offers the operators push, and two claims it refuses: payment receipts (it has
-// no store to check them with; the error carries no code, so never 409) and video-ad rewards (no ad
-// network reports a watched video).
+// (opened at once), the offers the operators push, a watched video's reward (the list's videogems; the
+// client reports the video itself), and payment receipts, which it refuses (it has no store to check
+// them with; the error carries no code, so never 409).
 using System.Xml.Linq;
 
 namespace GameServer
@@ -80,7 +80,12 @@ namespace GameServer
 		IEnumerable<XElement> Payment (Session s, XElement q, XElement d) => throw new GameError ("The purchase could not be verified");
 
 		[Handles ("cryl:iq:videoinapp")]
-		IEnumerable<XElement> VideoReward (Session s, XElement q, XElement d) => throw new GameError ("No video ad was watched");
+		IEnumerable<XElement> VideoReward (Session s, XElement q, XElement d)
+		{
+			s.Player.Gems += (long)Section ("cryl:iq:productlist").Element ("videogems");
+			s.After += () => PushMoney (s);
+			return new XElement[0];
+		}
 
 		/// <summary>An operator's offer to a connected player: gems, and a chest of a kind opened for them.</summary>
 		[Command ("offer", "offer <user> <gems> [chest kind]")]
