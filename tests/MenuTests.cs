@@ -185,10 +185,11 @@ public class MenuTests : IClassFixture<Game>
 	{
 		Game.Until(() => Active("MszImg"));   // the server's messages are unread
 		Game.Tap("MenuPanel", "OnMessageButtonClicked");
-		Game.Until(() => Host.Screen().Contains("headingText  \"Welcome\"") && Host.Screen().Contains("headingText  \"Chests\""));
+		Game.Until(() => Host.Screen().Contains("headingText  \"Welcome\"") && Host.Screen().Contains("headingText  \"Chests\"") && Active("bannerGo"));
 		Game.Tap("GameMessageScreen", "OnCrossButtonClicked");
 		Assert.False(Active("MszImg"));
 
+		Game.Until(() => Active("infoButton"));   // shown with the game stuff's image
 		Game.Tap("MainMenu", "onInfoButtonClick");   // the game stuff's button links to the inbox
 		Game.Until(() => Active("GameMessageScreen"));
 		Game.Tap("GameMsgContent", "OnUrlButtonClicked");   // "Open deck" on the first message
