@@ -137,6 +137,7 @@ public class FacebookHandler : MonoSingleton<FacebookHandler> {
         NordaVel.NetworkInterface.MainApp.m_mainApp.SetLoggingInAsFacebook();
         MainApplication app = GameObject.FindGameObjectWithTag(Const.TAG_GAME_CONTROLLER).GetComponent<MainApplication>();
         app.AssociateFb();
+        FB.API("/me/invitable_friends?fields=id,name,picture", HttpMethod.GET, resultCallBack);
     }
 
 

@@ -204,6 +204,10 @@ public class InviteFriendNewUI : MonoBehaviour {
 				}
             }
         }
+		// The Facebook friends who don't play, asked for at the Facebook login, follow the players.
+		if (FacebookHandler.Instance.invitableFriends != null) {
+			fbFriends.AddRange(FacebookHandler.Instance.invitableFriends);
+		}
         StartCoroutine(Initialized(fbFriends));
 		yield return new WaitForEndOfFrame();
 	}

@@ -86,8 +86,8 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 
 	readonly Two game;
 	Friend friend => game.Friend;
-	/// <summary>The device's Facebook account is signed in while a test runs.</summary>
-	public PrivateTableTests(Two game) { this.game = game; Host.Account = "priv" + game.Device; }
+	/// <summary>The device's Facebook account, with a Facebook friend who does not play, is signed in while a test runs.</summary>
+	public PrivateTableTests(Two game) { this.game = game; Host.Account = "priv" + game.Device; Host.FacebookFriends = "100200300:Nia Nonplayer"; }
 	public void Dispose() { Host.Account = null; }
 
 	static bool Shows(string text) => Host.Screen().Contains(text);
@@ -101,6 +101,8 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 			Game.Tap(screen, "OnFBLoginBtnClick");
 		Game.Until(() => MainApp.m_mainApp.isFbLoggedIn());
 	}
+
+	static InviteFrienItemUI Row(string name) => Host.Find<InviteFriendNewUI>().listParent.GetComponentsInChildren<InviteFrienItemUI>().FirstOrDefault(r => r.nameText.text == name);
 
 	/// <summary>The challenge's match runs on both sides; the player forfeits it back to the menu.</summary>
 	void PlayedAgainstTheFriend(string table)
@@ -124,20 +126,18 @@ public class PrivateTableTests : IClassFixture<PrivateTableTests.Two>, IDisposab
 		Game.Until(() => Shows("headingText  \"Invite friends\"") && (table = MyTable()) != null && Host.Find<MatchMakingScreen>().tableId_ == table.Jid);
 		Assert.False(table.Public);
 
-		// The invite list (Facebook linked) shows the friend; a tap invites it.
+		// The invite list (Facebook linked) shows the friend and a Facebook friend who does not play; a tap invites the friend.
 		Game.Tap("matchMakingScript", "onFbClicked");
 		LinkFacebook("inviteScreenObj");
 		InviteFrienItemUI row = null;
-		Game.Until(() => (row = Host.Find<InviteFriendNewUI>().listParent.GetComponentsInChildren<InviteFrienItemUI>().FirstOrDefault(r => r.nameText.text == friend.Name)) != null);
+		Game.Until(() => Row("Nia Nonplayer") != null && (row = Row(friend.Name)) != null);
 		row.onClick();
 		friend.Expect("invited " + table.Jid + " by " + game.Player.Name);
 		Game.Until(() => Shows("opponentNameText  \"" + friend.Name + "\"") && !Shows("inviteScreenObj"));
 
 		// A Facebook friend who does not play is sent Facebook's app request.
 		Game.Tap("matchMakingScript", "onFbClicked");
-		Game.Until(() => (row = Host.Find<InviteFriendNewUI>().listParent.GetComponentsInChildren<InviteFrienItemUI>().FirstOrDefault()) != null);
-		row.friendID = "100200300";
-		row.setIsGameFriend(false);
+		Game.Until(() => (row = Row("Nia Nonplayer")) != null);
 		row.onClick();
 		Assert.Contains("Facebook app request to 100200300: Want to play Teen Patti Battle with me?", Host.Log);
 		Assert.False(Shows("inviteScreenObj"));

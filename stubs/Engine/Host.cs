@@ -18,6 +18,7 @@ namespace EngineHost
         public static string DataPath = Env("PLAYER_DATA") ?? Path.Combine(Path.GetTempPath(), "player-data");
         public static string DeviceId = Env("PLAYER_DEVICE_ID") ?? "0123456789abcdef";
         public static string Account = Env("PLAYER_ACCOUNT");
+        public static string FacebookFriends = Env("PLAYER_FB_FRIENDS");
         public static string LaunchUrl = Env("PLAYER_LAUNCH_URL") ?? "";
         public static string ResourcesPath = Env("PLAYER_RESOURCES") ?? FindResources();
         public static bool NetworkAvailable = true;

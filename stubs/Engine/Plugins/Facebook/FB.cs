@@ -1,8 +1,9 @@
 // Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity). Login signs in the local test account named
 // by EngineHost.Host.Account: user id = account (a bare id as the SDK gives; the game adds "fb_" for its XMPP
 // user), token "fbtoken_" + account. With no account, login and dialogs are cancelled (Cancelled true, Error
-// null). Dialogs log to Host.Log. Every callback runs at once on the calling (main) thread. A result's
-// ToString() is its raw JSON, as callers parse it.
+// null). Dialogs log to Host.Log. The Graph API serves /me/invitable_friends: the Facebook friends who don't play
+// that EngineHost.Host.FacebookFriends names (none when unset); it refuses any other query. Every callback runs
+// at once on the calling (main) thread. A result's ToString() is its raw JSON, as callers parse it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,7 @@ namespace Facebook.Unity
     public delegate void InitDelegate();
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -25,8 +27,9 @@ namespace Facebook.Unity
     public interface IShareResult : IResult { }
     public interface IAppRequestResult : IResult { }
     public interface IAppInviteResult : IResult { }
+    public interface IGraphResult : IResult { }
 
-    class Result : ILoginResult, IShareResult, IAppRequestResult, IAppInviteResult
+    class Result : ILoginResult, IShareResult, IAppRequestResult, IAppInviteResult, IGraphResult
     {
         public string Error { get; set; }
         public string RawResult { get; set; }
@@ -80,6 +83,27 @@ namespace Facebook.Unity
         }
 
         public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+
+        // GET /me/invitable_friends answers as the Graph API does, {"data":[{"id","name","picture":{"data":{"is_silhouette","url"}}}]},
+        // with the friends Host.FacebookFriends names ("id:name,id:name"). Any other query is refused.
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        {
+            Result r = new Result();
+            if (query.Split('?')[0].Trim('/') != "me/invitable_friends" || !IsLoggedIn)
+                r.Error = "Unsupported request: " + query;
+            else
+            {
+                List<object> friends = new List<object>();
+                foreach (string pair in (Host.FacebookFriends ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string[] f = pair.Split(':', 2);
+                    Dictionary<string, object> picture = new Dictionary<string, object> { { "is_silhouette", false }, { "url", "https://graph.facebook.com/" + f[0] + "/picture" } };
+                    friends.Add(new Dictionary<string, object> { { "id", f[0] }, { "name", f[1] }, { "picture", new Dictionary<string, object> { { "data", picture } } } });
+                }
+                r.RawResult = Json.Serialize(new Dictionary<string, object> { { "data", friends } });
+            }
+            if (callback != null) callback(r);
+        }
 
         public static void ActivateApp() { Host.Log.Add("Facebook activate app"); }
 
