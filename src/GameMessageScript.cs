@@ -299,8 +299,8 @@ public class GameMessageScript : MonoBehaviour
 
     public void onBannerClick()
     {
-        MonoSingleton<DeepLink>.Instance.PerformDeepLinkOnUrl(gamemszData.bannerActionUrl);
         OnCrossButtonClicked();
+        MonoSingleton<DeepLink>.Instance.PerformDeepLinkOnUrl(gamemszData.bannerActionUrl);
     }
 
     public void OnCrossButtonClicked()

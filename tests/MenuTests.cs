@@ -182,9 +182,11 @@ public class MenuTests : IClassFixture<Game>
 	{
 		Game.Until(() => Active("MszImg"));   // the server's messages are unread
 		Game.Tap("MenuPanel", "OnMessageButtonClicked");
-		Game.Until(() => Host.Screen().Contains("headingText  \"Welcome\"") && Host.Screen().Contains("headingText  \"Chests\""));
-		Game.Tap("GameMessageScreen", "OnCrossButtonClicked");
+		Game.Until(() => Host.Screen().Contains("headingText  \"Welcome\"") && Host.Screen().Contains("headingText  \"Chests\"") && Active("bannerGo"));
+		Game.Tap("GameMessageScreen", "onBannerClick");   // the banner links to the achievements
+		Game.Until(() => Active("AchivementScreen") && !Active("GameMessageScreen"));
 		Assert.False(Active("MszImg"));
+		Game.Tap("SubScreenPopUps", "OnCrossClicked");
 
 		Game.Tap("MainMenu", "onInfoButtonClick");   // the game stuff's button links to the inbox
 		Game.Until(() => Active("GameMessageScreen"));
