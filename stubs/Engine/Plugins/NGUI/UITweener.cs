@@ -19,6 +19,9 @@ public abstract class UITweener : MonoBehaviour
 
     public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
+    // Played again (disabled at its end, or its object hidden), a tween waits its delay again.
+    void OnDisable() { mStarted = false; }
+
     protected void Update()
     {
         float delta = Time.deltaTime;
