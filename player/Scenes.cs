@@ -189,6 +189,7 @@ public static class Scenes
 		var m = Add<GameMsgContent>("gameMsgItem", inbox, false);
 		m.gameObject.AddComponent<Image>();
 		m.MsgBtn = Button("MsgBtn", m);
+		m.MsgBtn.SetActive(false);   // updateMsg shows it for a message with an action
 		m.parentObj = inbox.gameObject;
 		return m.gameObject;
 	}

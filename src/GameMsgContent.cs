@@ -46,8 +46,8 @@ public class GameMsgContent : MonoBehaviour
         dateText.text = (getDate(GameMsg.noOfDay)).ToString("MM/dd/yyyy");
         if (!string.IsNullOrEmpty(GameMsg.actionBtntext))
         {
-            MsgBtn.GetComponentInChildren<Text>().text = GameMsg.actionBtntext;
             MsgBtn.SetActive(true);
+            MsgBtn.GetComponentInChildren<Text>().text = GameMsg.actionBtntext;
         }
         else
         {

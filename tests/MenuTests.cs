@@ -183,6 +183,7 @@ public class MenuTests : IClassFixture<Game>
 		Game.Until(() => Active("MszImg"));   // the server's messages are unread
 		Game.Tap("MenuPanel", "OnMessageButtonClicked");
 		Game.Until(() => Host.Screen().Contains("headingText  \"Welcome\"") && Host.Screen().Contains("headingText  \"Chests\"") && Active("bannerGo"));
+		Assert.Single(Host.Screen().Split('\n'), l => l.Trim() == "MsgBtn");   // "Chests" has no action, so no button
 		Game.Tap("GameMessageScreen", "onBannerClick");   // the banner links to the achievements
 		Game.Until(() => Active("AchivementScreen") && !Active("GameMessageScreen"));
 		Assert.False(Active("MszImg"));
