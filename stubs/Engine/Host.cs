@@ -1,4 +1,9 @@
-// The host API (not Unity): how the player and the tests drive the engine stand-in. See /tmp/team/HOST_API.md.
+// The host API (not Unity): how the player and the tests drive the engine stand-in. Settings come from the
+// environment (PLAYER_DATA, PLAYER_DEVICE_ID, PLAYER_ACCOUNT, PLAYER_FB_FRIENDS, PLAYER_LAUNCH_URL, PLAYER_RESOURCES);
+// they and NetworkAvailable may be set in code. RegisterScene and RegisterPrefab take the player's builders; Start
+// loads scene 0; Frame, RunFor and RunUntil run frames in real time; Send calls a public method as a button does,
+// PressKey presses a key, Drag drags as a finger, Pause sends OnApplicationPause; Find finds a live object; Screen
+// prints what the screen shows and Log holds what the device did off it; Reset clears the engine for the next Start.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
