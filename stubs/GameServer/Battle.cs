@@ -99,6 +99,9 @@ namespace GameServer
 			t.Closed?.Invoke (t);
 		}
 
+		/// <summary>The player a seat is for (null for the stand-in opponent).</summary>
+		Player PlayerAt (Seat seat) => Players.GetValueOrDefault (seat.Jid.Split ('@') [0]);
+
 		internal Table TableOf (Session s) => Tables.Values.FirstOrDefault (t => t.Seats.Any (x => x.Jid == Bare (s) && !x.Left));
 
 		/// <summary>Seats a connected player with the deck it sent (card ids it owns; its default cards when none).</summary>
@@ -159,7 +162,7 @@ namespace GameServer
 			seat.SpellsBought = seat.SlotsBought = seat.Counter = seat.Score = 0;
 			seat.ScoreDt = -1;
 			seat.Again = false;
-			if (Players.GetValueOrDefault (seat.Jid.Split ('@') [0]) is Player p) {
+			if (PlayerAt (seat) is Player p) {
 				seat.Trophies = p.Trophies;
 				seat.Gems = p.Gems;
 			}
@@ -415,7 +418,7 @@ namespace GameServer
 				winner.Won++;
 			foreach (Seat seat in t.Seats)
 				if (Find (seat.Jid) != null || seat.Left) {
-					if (Players.GetValueOrDefault (seat.Jid.Split ('@') [0]) is Player p)
+					if (PlayerAt (seat) is Player p)
 						p.Trails += seat.Hands.GetValueOrDefault ("Trail");
 					List<XElement> rewards = t.Rewards (t, seat, winner == null ? null : winner == seat).ToList ();
 					if (!seat.Left)
@@ -431,7 +434,7 @@ namespace GameServer
 		/// <summary>A public table's rewards: trophies won or lost and, for a win, a crown (up to the crown chest's) and a chest in the first free slot.</summary>
 		IEnumerable<XElement> PublicRewards (Table t, Seat seat, bool? won)
 		{
-			Player p = Players.GetValueOrDefault (seat.Jid.Split ('@') [0]);
+			Player p = PlayerAt (seat);
 			if (p == null)
 				yield break;
 			long change = won == true ? Setting ("win") : won == false ? -Math.Min (p.Trophies, Setting ("loss")) : 0;

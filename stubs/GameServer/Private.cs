@@ -34,7 +34,7 @@ namespace GameServer
 		/// <summary>A challenge's result: no trophies at stake; the player's challenge wins or losses count it.</summary>
 		IEnumerable<XElement> ChallengeRewards (Table t, Seat seat, bool? won)
 		{
-			if (Players.GetValueOrDefault (seat.Jid.Split ('@') [0]) is Player p) {
+			if (PlayerAt (seat) is Player p) {
 				p.ChallengeWins += won == true ? 1 : 0;
 				p.ChallengeLosses += won == false ? 1 : 0;
 			}

@@ -88,7 +88,7 @@ namespace GameServer
 		/// <summary>A tournament seat's result: a win or a loss counted (a draw neither); the push carries the counts.</summary>
 		IEnumerable<XElement> TournamentRewards (Table t, Seat seat, bool? won)
 		{
-			Player p = Players.GetValueOrDefault (seat.Jid.Split ('@') [0]);
+			Player p = PlayerAt (seat);
 			if (p?.Tournament == null)
 				yield break;
 			p.TournamentWins += won == true ? 1 : 0;
