@@ -47,6 +47,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
+        internal static long frameId;   // never repeats: a new one each frame and each Reset
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
         internal static void BeginFrame()
         {
@@ -54,10 +55,11 @@ namespace UnityEngine
             float dt = last < 0 ? 1f / Application.FrameRate : (float)Math.Min(now - last, 1.0 / 3);
             last = now;
             frameCount++;
+            frameId++;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
-        internal static void Reset() { last = -1; time = deltaTime = 0; frameCount = 0; timeScale = 1f; clock.Restart(); }
+        internal static void Reset() { last = -1; time = deltaTime = 0; frameCount = 0; frameId++; timeScale = 1f; clock.Restart(); }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }

@@ -11,8 +11,7 @@ namespace Analytics
     public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         static T instance;
-        static int destroyedFrame = -1;
-        static float destroyedAt;
+        static long destroyedFrame = -1;
 
         // The scene's existing one, else a new object named after T kept across scenes. Null once destroyed, for
         // the rest of that frame (a teardown, such as a scene change or Host.Reset); a later frame gets a new one.
@@ -20,7 +19,7 @@ namespace Analytics
         {
             get
             {
-                if (Time.frameCount == destroyedFrame && Time.realtimeSinceStartup >= destroyedAt) return null;
+                if (Time.frameId == destroyedFrame) return null;
                 if (instance == null)
                 {
                     instance = FindObjectOfType<T>();
@@ -37,7 +36,7 @@ namespace Analytics
 
         protected virtual void OnDestroy()
         {
-            if (ReferenceEquals(instance, this)) { destroyedFrame = Time.frameCount; destroyedAt = Time.realtimeSinceStartup; }
+            if (ReferenceEquals(instance, this)) destroyedFrame = Time.frameId;
         }
     }
 
