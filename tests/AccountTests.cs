@@ -1,5 +1,6 @@
 // Account jobs (jobs.md 2.1, 2-8): Google sign-in and link, the switch-account dialog, Google disconnect,
-// Facebook connect and disconnect, retry after a replaced connection, a failed Google sign-in, the push setting.
+// Facebook connect (kept across a restart) and disconnect, a cancelled Facebook login from the invite list,
+// retry after a replaced connection, a failed Google sign-in, the push setting.
 using System;
 using System.IO;
 using EngineHost;
@@ -104,7 +105,7 @@ public class AccountTests
 	}
 
 	[Fact]
-	public void FacebookConnectsAndDisconnectsInSettings()
+	public void FacebookConnectsKeepsTheConnectionAcrossARestartAndDisconnectsInSettings()
 	{
 		using var game = new NewDevice();
 		Host.Account = Unique("carol");
@@ -116,9 +117,41 @@ public class AccountTests
 		Assert.Equal("fb_" + Host.Account, game.Player.Facebook);
 		Assert.Equal(Host.Account, AppSettings.Instance.FacebookAccountId);
 
+		// The next start checks the stored token with the Graph API and links the account again.
+		game.Player.Facebook = null;
+		game.Restart();
+		Game.Until(() => game.Player.Facebook == "fb_" + Host.Account);
+		Host.RunFor(0.5);
+		Game.Tap("MenuPanel", "OnSettingButtonClicked");
+		Assert.Contains("FbBtnText  \"Connected\"", Host.Screen());
+		Assert.Equal("fbtoken_" + Host.Account, AppSettings.Instance.FacebookAccessToken);
+
 		Game.Tap("SettingScreen", "OnFacebookClicked");
 		Game.Until(() => Host.Screen().Contains("FbBtnText  \"Disconnected\""));
 		Assert.Null(game.Player.Facebook);
+
+		// A token Facebook did not issue is refused at the start and cleared.
+		AppSettings.Instance.FacebookAccessToken = "not-issued";
+		game.Restart();
+		Game.Until(() => AppSettings.Instance.FacebookAccessToken == "");
+		Assert.Null(game.Player.Facebook);
+	}
+
+	[Fact]
+	public void ACancelledFacebookLoginFromTheInviteListOffersTheLoginAgain()
+	{
+		using var game = new NewDevice();
+		Host.Account = null;
+		Game.Tap("MenuPanel", "onChallangeClicked");
+		Game.Until(() => Host.Screen().Contains("headingText  \"Invite friends\""));
+		Game.Tap("matchMakingScript", "onFbClicked");
+		Game.Tap("inviteScreenObj", "OnFBLoginBtnClick");
+		Game.Until(() => Host.Find<InviteFriendNewUI>().LoginPannel.activeSelf);
+
+		Host.Account = Unique("erin");
+		Game.Tap("inviteScreenObj", "OnFBLoginBtnClick");
+		Game.Until(() => App.isFbLoggedIn());
+		Assert.False(Host.Find<InviteFriendNewUI>().LoginPannel.activeSelf);
 	}
 
 	[Fact]

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using EngineHost;
 using Managers;
 using NordaVel.NetworkInterface;
+using NordaVel.UiScripts.GameScreens;
 using Xunit;
 
 public class DeepLinkTests : IClassFixture<DeepLinkTests.Launched>
@@ -116,8 +117,8 @@ public class DeepLinkTests : IClassFixture<DeepLinkTests.Launched>
 	[InlineData(Link + "open_profile", Link + "open_profile")]
 	public void OtherPagesGoToTheBrowser(string url, string page)
 	{
-		// The screen without its numbers and the passing "waiting for server" overlay.
-		string Screen() => Regex.Replace(Regex.Replace(Host.Screen(), @"\d", ""), @"(?m)^\s*waiting\w*.*\n", "");
+		// The screen without its numbers (a stopped timer may turn negative) and the passing "waiting for server" overlay.
+		string Screen() => Regex.Replace(Regex.Replace(Host.Screen(), @"-?\d", ""), @"(?m)^\s*waiting\w*.*\n", "");
 		string before = Screen();
 		Open(url);
 		Game.Until(() => Host.Log.Contains("open url: " + page));
@@ -162,7 +163,8 @@ public class DeepLinkTests : IClassFixture<DeepLinkTests.Launched>
 		try
 		{
 			Open(Link + "google_login");
-			Game.Until(() => Shows("NameText  \"deeplink ( Lvl 1 )\"") && MainApp.m_mainApp.IsLoggedIn());
+			Game.Until(() => MainApp.m_mainApp.CurrentUser?.FriendJid?.Node == "g_deeplink" && Shows("NameText  \"deeplink ( Lvl 1 )\"")
+				&& MainApp.m_mainApp.IsLoggedIn() && GameInitializer.Instance.mainPanel.activeInHierarchy);
 			lock (Game.Server)
 				Assert.Contains(Game.Server.Players.Values, p => p.Google == "g_deeplink");
 		}
@@ -176,7 +178,7 @@ public class DeepLinkTests : IClassFixture<DeepLinkTests.Launched>
 		try
 		{
 			Open(Link + "fb_login");
-			Game.Until(() => { lock (Game.Server) return Game.Server.Players.Values.Any(p => p.Facebook == "fb_deeplink"); });
+			Game.Until(() => { lock (Game.Server) return Game.Server.Players.Values.Any(p => p.Facebook == "fb_deeplink") && MainApp.m_mainApp.isFbLoggedIn(); });
 		}
 		finally { Host.Account = null; }
 	}

@@ -1,4 +1,4 @@
-// Stands in for Unity's yield instructions, Coroutine, AsyncOperation, ResourceRequest, WWW and WWWForm.
+// Stands in for Unity's yield instructions, Coroutine, AsyncOperation, ResourceRequest, WWW (graph.facebook.com goes to the Facebook stand-in) and WWWForm.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -60,6 +60,7 @@ namespace UnityEngine
         {
             this.url = url;
             if (url != null && url.StartsWith("file://")) task = System.Threading.Tasks.Task.Run(() => File.ReadAllBytes(new Uri(url).LocalPath));
+            else if (url != null && url.StartsWith("https://graph.facebook.com/")) task = System.Threading.Tasks.Task.Run(() => Facebook.Unity.FB.Graph(new Uri(url)));
             else if (url != null && (url.StartsWith("http://") || url.StartsWith("https://"))) task = Fetch(url);
             else task = System.Threading.Tasks.Task.FromException<byte[]>(new Exception("<url> malformed"));
         }

@@ -15,6 +15,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, float time)> Destroys = new List<(Object, float)>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<MonoBehaviour> Pending = new List<MonoBehaviour>();
+        internal static readonly List<Action> NextFrame = new List<Action>();   // plug-in callbacks that answer after the call
         internal static readonly Dictionary<int, (string name, Action build)> Scenes = new Dictionary<int, (string, Action)>();
         internal static readonly Dictionary<string, Func<GameObject>> PrefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
@@ -363,6 +364,9 @@ namespace UnityEngine
         {
             Time.BeginFrame();
             Input.BeginFrame();
+            var due = NextFrame.ToArray();
+            NextFrame.Clear();
+            foreach (var a in due) try { a(); } catch (Exception e) { Debug.LogException(e); }
             Starts();
             Each("FixedUpdate");
             Resume(1);
@@ -442,7 +446,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             foreach (var g in Objects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(g);
-            Objects.Clear(); Destroys.Clear(); Coroutines.Clear(); Pending.Clear(); Scenes.Clear();
+            Objects.Clear(); Destroys.Clear(); Coroutines.Clear(); Pending.Clear(); NextFrame.Clear(); Scenes.Clear();
             PrefabBuilders.Clear(); Prefabs.Clear(); AsyncLoads.Clear();
             ActiveScene = 0; Loading = 0; NextScene = null; BuildingTemplate = false;
         }

@@ -1,12 +1,16 @@
 // Stands in for the Facebook SDK for Unity 7.x (Facebook.Unity). Login signs in the local test account named
 // by EngineHost.Host.Account: user id = account (a bare id as the SDK gives; the game adds "fb_" for its XMPP
 // user), token "fbtoken_" + account. With no account, login and dialogs are cancelled (Cancelled true, Error
-// null). Dialogs log to Host.Log. The Graph API serves /me/invitable_friends: the Facebook friends who don't play
-// that EngineHost.Host.FacebookFriends names (none when unset); it refuses any other query. Every callback runs
-// at once on the calling (main) thread. A result's ToString() is its raw JSON, as callers parse it.
+// null). Dialogs log to Host.Log and, as the SDK's dialogs do, answer after the call has returned (on the next
+// frame); Init and the Graph API answer at once. The Graph API serves /me/invitable_friends: the Facebook friends
+// who don't play that EngineHost.Host.FacebookFriends names (none when unset); it refuses any other query. The
+// game's WWW requests to graph.facebook.com come to Graph, which answers /me for a token this stand-in issued.
+// A result's ToString() is its raw JSON, as callers parse it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Web;
 using EngineHost;
 using Facebook.MiniJSON;
 
@@ -78,8 +82,7 @@ namespace Facebook.Unity
             Result result = Result.Dialog(("login " + token?.UserId).TrimEnd(), token == null ? null : new Dictionary<string, object> {
                 { "access_token", token.TokenString }, { "user_id", token.UserId },
                 { "granted_permissions", string.Join(",", permissions ?? Enumerable.Empty<string>()) } });
-            if (token != null) AccessToken.CurrentAccessToken = result.AccessToken = token;
-            if (callback != null) callback(result);
+            Later(callback, result, token);
         }
 
         public static void LogOut() { AccessToken.CurrentAccessToken = null; }
@@ -105,20 +108,40 @@ namespace Facebook.Unity
             if (callback != null) callback(r);
         }
 
+        // GET /me as WWW asks it (graph.facebook.com/me?fields=third_party_id&access_token=...): for a token this
+        // stand-in issued, {"id","third_party_id"} of its account; any other token or request is refused, as the
+        // Graph API answers a bad token with 400.
+        internal static byte[] Graph(Uri url)
+        {
+            string token = HttpUtility.ParseQueryString(url.Query)["access_token"] ?? "";
+            string id = token.StartsWith("fbtoken_") ? token.Substring(8) : "";
+            if (url.AbsolutePath.Trim('/') != "me" || id == "") throw new Exception("400 Bad Request");
+            return Encoding.UTF8.GetBytes(Json.Serialize(new Dictionary<string, object> { { "id", id }, { "third_party_id", "tp_" + id } }));
+        }
+
+        // A dialog's answer (and a login's token) comes on the next frame, after the call has returned.
+        static void Later<T>(FacebookDelegate<T> callback, Result r, AccessToken login = null) where T : IResult
+        {
+            UnityEngine.Runtime.NextFrame.Add(() => {
+                if (login != null) AccessToken.CurrentAccessToken = r.AccessToken = login;
+                if (callback != null) callback((T)(IResult)r);
+            });
+        }
+
         public static void ActivateApp() { Host.Log.Add("Facebook activate app"); }
 
         public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "",
             Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
         {
             Result r = Result.Dialog("feed share " + link, new Dictionary<string, object> { { "postId", "post_" + ++requestCount } });
-            if (callback != null) callback(r);
+            Later(callback, r);
         }
 
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null,
             FacebookDelegate<IShareResult> callback = null)
         {
             Result r = Result.Dialog("share link " + contentURL, new Dictionary<string, object> { { "postId", "post_" + ++requestCount } });
-            if (callback != null) callback(r);
+            Later(callback, r);
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
@@ -127,7 +150,7 @@ namespace Facebook.Unity
             List<string> recipients = to == null ? new List<string>() : to.ToList();
             Result r = Result.Dialog("app request to " + string.Join(",", recipients) + ": " + message,
                 new Dictionary<string, object> { { "request", "request_" + ++requestCount }, { "to", recipients } });
-            if (callback != null) callback(r);
+            Later(callback, r);
         }
 
         public static class Mobile
@@ -135,7 +158,7 @@ namespace Facebook.Unity
             public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
             {
                 Result r = Result.Dialog("app invite " + appLinkUrl, new Dictionary<string, object> { { "didComplete", true } });
-                if (callback != null) callback(r);
+                Later(callback, r);
             }
         }
     }
