@@ -212,8 +212,8 @@ public class CharacterInappItem : MonoBehaviour
         imageSprite = sp_;
         m_ID = id_;
         int.TryParse(id_, out charIdInt);
-        // Passes the stored imageUrl field, not the imageUrl_ argument.
-        setImageUrl(imageUrl);
+        // Passes the imageUrl_ argument.
+        setImageUrl(imageUrl_);
         setName(name_);
         // The first entry of the XP price list overrides the price argument when present.
         long value = xpPriceList.Count > 0 ? xpPriceList[0] : price_;
