@@ -302,7 +302,7 @@ public class DeepLink : MonoSingleton<DeepLink>
 
     public void PerformDeepLinkOnUrl(string deepLinkUrl)
     {
-        if (MainApp.m_mainApp == null || !MainApp.m_mainApp.IsLoggedIn())
+        if (string.IsNullOrEmpty(deepLinkUrl) || MainApp.m_mainApp == null || !MainApp.m_mainApp.IsLoggedIn())
         {
             return;
         }
