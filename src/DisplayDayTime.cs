@@ -29,7 +29,7 @@ public class DisplayDayTime : MonoBehaviour {
         else
         {
             long time = TimeParser.getCurrentTime();
-            long timeInSec = time - m_timeWhenPause;
+            long timeInSec = m_timeWhenPause == 0 ? 0 : time - m_timeWhenPause;
             myUpdate(timeInSec / 1000.0f);
             m_timeWhenPause = 0;
 
@@ -53,16 +53,15 @@ public class DisplayDayTime : MonoBehaviour {
         enabled = true;
     }
     /// <summary>
-    /// With a null label it returns early, leaving the timer enabled and the callback set, so it
-    /// can fire again.
+    /// With a null label it skips clearing the text, but still disables the timer and clears the
+    /// callback.
     /// </summary>
     public void StopTimer()
     {
-		if (timerLabel == null)
+		if (timerLabel != null)
 	    {
-		    return;
+		    timerLabel.text = string.Empty;
 	    }
-        timerLabel.text = string.Empty;
         enabled = false;
         OnTimeUp = null;
     }
@@ -81,15 +80,16 @@ public class DisplayDayTime : MonoBehaviour {
     protected void myUpdate(float decTime)
     {
         m_timeInSec -= decTime;
-        // The callback runs before StopTimer clears it, so it may start a new timer. StopTimer
-        // then disables this component and clears that new callback.
+        // StopTimer runs before the callback, so the callback may start a new timer that stays
+        // enabled.
         if(m_timeInSec <= 0)
         {
-			if (OnTimeUp != null)
-			{
-				OnTimeUp();
-			}
+			Action callback = OnTimeUp;
             StopTimer();
+			if (callback != null)
+			{
+				callback();
+			}
         }
 
         // A negative remainder from overshoot formats as negative parts just after expiry.
