@@ -26,7 +26,7 @@ public class DisplayTimer : MonoBehaviour {
         {
             m_timeWhenPause = TimeParser.getCurrentTime();
         }
-        else
+        else if (m_timeWhenPause != 0)
         {
             long time = TimeParser.getCurrentTime();
             long timeInSec = time - m_timeWhenPause;
@@ -77,11 +77,12 @@ public class DisplayTimer : MonoBehaviour {
         m_timeInSec -= decTime;
         if(m_timeInSec <= 0)
         {
-			if (OnTimeUp != null)
-			{
-				OnTimeUp();
-			}
+            Action timeUp = OnTimeUp;
             StopTimer();
+			if (timeUp != null)
+			{
+				timeUp();
+			}
         }
 
         TimeSpan time = TimeSpan.FromSeconds(m_timeInSec);
