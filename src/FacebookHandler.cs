@@ -289,6 +289,10 @@ public class FacebookHandler : MonoSingleton<FacebookHandler> {
             // The record is rewritten after every successful load, which also refreshes its time
             // and restarts the two day window.
             System.IO.File.WriteAllText (AppData.AVATAR_DIRECTORY  +"/"+ userId + ".txt" , json);
+            if (needTosave)
+            {
+                System.IO.File.WriteAllBytes(path, pic.bytes);
+            }
 
             UnityEngine.UI.Image fbPic = UIFBProfilePic.GetComponent <UnityEngine.UI.Image>();
             // The sprite rectangle is fixed at 128 by 128 even though 200 by 200 pixels are
@@ -495,13 +499,13 @@ public class FacebookHandler : MonoSingleton<FacebookHandler> {
         {
             var responseObject =
                 Facebook.MiniJSON.Json.Deserialize(
-                    result.ToString()) as Dictionary<string, object>;
+                    result.RawResult) as Dictionary<string, object>;
             object obj = 0;
-            if (responseObject.TryGetValue("cancelled", out obj))
+            if (responseObject != null && responseObject.TryGetValue("cancelled", out obj))
             {
                 Util.Log("Request cancelled");
             }
-            else if (responseObject.TryGetValue("request", out obj))
+            else if (responseObject != null && responseObject.TryGetValue("request", out obj))
             {
                 Util.Log("Request sent");
             }

@@ -39,7 +39,6 @@ namespace Facebook.Unity
         public string RawResult { get; set; }
         public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
-        public override string ToString() { return RawResult; }
 
         // A dialog answered by the local account, or cancelled when there is none.
         internal static Result Dialog(string what, Dictionary<string, object> answer)
