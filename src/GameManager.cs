@@ -684,7 +684,7 @@ public class GameManager : MonoBehaviour
                                 // of 1000.
                                 int distance = UnityEngine.Mathf.RoundToInt(UnityEngine.Mathf.Abs(userPlayer_.initialPos.z - userPlayer_.m_position.z) + UnityEngine.Mathf.Abs(opponentPlayer_.initialPos.z - opponentPlayer_.m_position.z));
                                 distance = GameConst.TOTAL_LANE_DIST - distance;
-                                if (distance <= GameConst.FIGHT_DISTANCE)
+                                if (distance <= FIGHT_DISTANCE)
                                 {
                                     // Only the closest pair in a lane fights. On a tie, the
                                     // opponent with the lower numeric character id wins, so both
@@ -1158,7 +1158,7 @@ public class GameManager : MonoBehaviour
         // A saved unit that the server spawns is taken off its owner's saved list.
         if (spawnInfo_.isAddedFromServer)
         {
-            playerInfo info = getPlayerInfoOfType(spawnInfo_.elementId, true);
+            playerInfo info = getPlayerInfoOfType(spawnInfo_.elementId, MainApp.m_mainApp.isCurrentUser(spawnInfo_.playerId));
             if (info != null && info.elementType == ElementType.NORMAL_UNIT)
             {
                 if(MainApp.m_mainApp.isCurrentUser(spawnInfo_.playerId))
@@ -1203,9 +1203,16 @@ public class GameManager : MonoBehaviour
                 // the unit, and lowers lastSimulationDT. The next simulatePlayers then replays the
                 // missed steps with the unit present. The rewind has to happen before
                 // AddCharacter, so the new unit is not rewound along with the others.
-                ResetToDT(spawnInfo_.dtCount - 1);
-                AddCharacter(spawnInfo_);
-                lastSimulationDT = spawnInfo_.dtCount - 1;
+                if (spawnInfo_.dtCount - 1 < lastSimulationDT)
+                {
+                    ResetToDT(spawnInfo_.dtCount - 1);
+                    AddCharacter(spawnInfo_);
+                    lastSimulationDT = spawnInfo_.dtCount - 1;
+                }
+                else
+                {
+                    AddCharacter(spawnInfo_);
+                }
             }
             else
             {
