@@ -44,7 +44,10 @@ public class GameStartingInfo : MonoBehaviour
         if (NordaVel.Game.MelvizoDemoGame.getInstance() != null && NordaVel.Game.MelvizoDemoGame.getInstance().OpponentPlayer() != null)
         {
             myNameStr = NordaVel.NetworkInterface.MainApp.m_mainApp.CurrentUser.FriendName;
-            myTrophiesCountStr = NordaVel.Game.MelvizoDemoGame.getInstance().myPlayer().getTotalChips().ToString();
+            if (NordaVel.Game.MelvizoDemoGame.getInstance().myPlayer() != null)
+            {
+                myTrophiesCountStr = NordaVel.Game.MelvizoDemoGame.getInstance().myPlayer().getTotalChips().ToString();
+            }
             
             opponentNameStr = NordaVel.Game.MelvizoDemoGame.getInstance().OpponentPlayer().contact.FriendName;
             opponentTrophiesCountStr = NordaVel.Game.MelvizoDemoGame.getInstance().OpponentPlayer().getTotalChips().ToString();
