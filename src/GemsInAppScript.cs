@@ -33,6 +33,7 @@ public class GemsInAppScript : MonoBehaviour
 	public Text GemsText;
 	WaitForSeconds m_waitForSeconds;
 	DisplayDayTime m_timerObj;
+	Coroutine m_buildCoroutine;
 
 	void Awake ()
 	{
@@ -81,11 +82,12 @@ public class GemsInAppScript : MonoBehaviour
 
 	void Initialize ()
 	{
-		// StopCoroutine with a fresh enumerator does not match the running one, so repeated
-		// product or inventory events can leave several waits running, each calling
-		// InitializeStore once data arrives.
-		StopCoroutine (InappProductsReceiced ());
-		StartCoroutine (InappProductsReceiced ());
+		// A wait already running is stopped through its handle, so repeated product or inventory
+		// events leave one wait running.
+		if (m_buildCoroutine != null) {
+			StopCoroutine (m_buildCoroutine);
+		}
+		m_buildCoroutine = StartCoroutine (InappProductsReceiced ());
 	}
 
 	public void openChestInfo (object sender, libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs1<OpenChestTaskData> e)
@@ -192,9 +194,8 @@ public class GemsInAppScript : MonoBehaviour
 		if (MainApp.m_mainApp.inAppProductStruct.inappGemsProductInfo != null) {
 
 			int index = 0;
-			// DetachChildren leaves the grid with no children, so childCount is 0 afterwards and
-			// every matching product gets a new prefab instance.
-			parentGrid.transform.DetachChildren ();
+			// Existing children are reused in order; a new prefab instance is created only when
+			// more products match than the grid already holds.
 			if (MainApp.m_mainApp.InAppInventory != null) {
 				foreach (InAppProductInfo productInfo in MainApp.m_mainApp.inAppProductStruct.inappGemsProductInfo) {
 					foreach (SkuDetails skuDetail in MainApp.m_mainApp.InAppInventory.GetAllAvailableSkus()) {
@@ -206,6 +207,7 @@ public class GemsInAppScript : MonoBehaviour
 								GameObject imageInApp = parentGrid.transform.GetChild (index).gameObject;
 								InAppItemBehaviour itemBehaviour = imageInApp.GetComponent<InAppItemBehaviour> ();
 								itemBehaviour.setValues (skuDetail, productInfo);
+								imageInApp.SetActive (true);
 							} else {
 								GameObject imageInApp = GameObject.Instantiate (gemsItemPrefab);
 								InAppItemBehaviour itemBehaviour = imageInApp.GetComponent<InAppItemBehaviour> ();

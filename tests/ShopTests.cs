@@ -41,6 +41,7 @@ public class ShopTests : IClassFixture<Game>
 		SetGems(100);
 		Game.Tap("MainMenu", "OnGemsBtnToggleChanged", "true");
 		Game.Until(() => Shows("productName  \"80 Gems\"") && Shows("priceText  \"0.99\""));
+		Assert.Single(Host.Screen().Split('\n'), l => l.Contains("productName  \"80 Gems\""));
 		Game.Tap("0.99", "OnBuyClicked");
 		Game.Until(() => Shows("notificationText  \"Purchase failed: User canceled\""));
 
