@@ -76,7 +76,7 @@ public class GooglePlayGamesManager : MonoBehaviour {
         
         // authTry stops the retry from being started again on every frame while a retry is still
         // running.
-        if (authFail && !authTry)
+        if (authFail && !authTry && !authFailAgain)
         {
             authTry = true;
             CheckAgainForAuthToken();
@@ -194,6 +194,7 @@ public class GooglePlayGamesManager : MonoBehaviour {
         authTry = true;
         PlayGamesPlatform.Instance.GetAnotherServerAuthCode (true, (string authCode) => {
             string GoAccId = PlayGamesPlatform.Instance.GetUserId();
+            m_goAcntId = GoAccId;
             m_authCodeDetail = authCode;
             if(!string.IsNullOrEmpty(authCode))
             {
