@@ -322,7 +322,7 @@ public class ImmediateSpell : Spell
             return;
         foreach (RedPlayer player in lane.playersList)
         {
-            if (player.checkIfPlayerReadyToSpawn(simulationDT) && player.IsMe == isMe)
+            if (player.checkIfPlayerReadyToSpawn(simulationDT) && player.IsMe != isMe)
             {
                 // Slows by Factor percent of the current speed each tick, so the effect compounds:
                 // speed 100 with Factor 10 gives 90, then 81.
