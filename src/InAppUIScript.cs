@@ -42,6 +42,8 @@ public class InAppUIScript : MonoBehaviour
 
     private DisplayDayTime m_timerObj;
 
+    private Coroutine m_buildCoroutine;
+
     /// <summary>
     /// Instance is set in the constructor and again in OnEnable, so it points at the latest
     /// constructed or enabled copy and is cleared on destroy.
@@ -106,8 +108,10 @@ public class InAppUIScript : MonoBehaviour
 
     void OnQueryInvertoryReceived(object sender, EventArgs e)
     {
-        // Unlike a product update, an inventory result does not clear isInitialized, so after the
-        // first build this call does nothing.
+        // Like a product update, an inventory result forces a full rebuild so promotion items pick
+        // up their store prices.
+        isInitialized = false;
+        contentHeight = 0;
         Initialize();
     }
     
@@ -126,10 +130,12 @@ public class InAppUIScript : MonoBehaviour
             return;
         }
         
-        // StopCoroutine with a new enumerator does not match the running instance, so a build
-        // already waiting may keep running alongside this one.
-        StopCoroutine(InappProductsReceiced());
-        StartCoroutine(InappProductsReceiced());
+        // A build already waiting is stopped through its handle, so only one build runs.
+        if (m_buildCoroutine != null)
+        {
+            StopCoroutine(m_buildCoroutine);
+        }
+        m_buildCoroutine = StartCoroutine(InappProductsReceiced());
     }
 
     public void openChestInfo(object sender, GenericEventArgs1<OpenChestTaskData> e)
@@ -548,8 +554,8 @@ public class InAppUIScript : MonoBehaviour
 
         thresureChest.anchoredPosition = new Vector2(0, thresureChest.anchoredPosition.y + (promotion.rect.height + 30));
 
-        // The free-chips block is shifted only while hidden.
-        if (freeChips.gameObject.activeSelf == false)
+        // The free-chips block is shifted only while shown.
+        if (freeChips.gameObject.activeSelf == true)
         {
             freeChips.anchoredPosition = new Vector2(0, freeChips.anchoredPosition.y + (promotion.rect.height + 30));
         }
