@@ -89,7 +89,7 @@ public class LeaderBoardContent : MonoBehaviour
 
     public void HandleFrndPresence(object sender, TalkEventArgs.GenericEventArgs<FriendInfo> finfo )
     {
-        if (finfo.data_.fbId_.Equals(userId))
+        if (finfo.data_.fbId_.Equals(userFBId))
         {
             // Only the exact status "online" shows green. Any other value shows red.
             setOnlineState(finfo.data_.Status.Equals("online"));
