@@ -15,6 +15,7 @@ public class LoadAssets : MonoBehaviour
     public const string AssetBundlesOutputPath = "/AssetBundles/";
     private bool isLoadingInProgress = false;
     private bool isStartCalled = false;
+    private Coroutine loaderRoutine;
 
     public struct CharacterDataBundle
     {
@@ -63,7 +64,12 @@ public class LoadAssets : MonoBehaviour
             // again.
             isStartCalled = false;
 
-            StopCoroutine ( InstantiateGameObjectAsync ( ) );
+            if ( loaderRoutine != null )
+            {
+                StopCoroutine ( loaderRoutine );
+                loaderRoutine = null;
+            }
+            isLoadingInProgress = false;
             loadAssetQueue.Clear ( );
 
             // Rebuilt from the dictionary, so each character id is queued once, with the first
@@ -118,7 +124,7 @@ public class LoadAssets : MonoBehaviour
             // Initialize AssetBundleManager
             yield return StartCoroutine ( Initialize ( ) );
             isStartCalled = true;
-            StartCoroutine ( InstantiateGameObjectAsync ( ) );
+            loaderRoutine = StartCoroutine ( InstantiateGameObjectAsync ( ) );
         }
     }
 
@@ -139,7 +145,7 @@ public class LoadAssets : MonoBehaviour
         // A running loader takes new items itself, since it rechecks the queue count each pass.
         if ( isStartCalled && !isLoadingInProgress )
         {
-            StartCoroutine ( InstantiateGameObjectAsync ( ) );
+            loaderRoutine = StartCoroutine ( InstantiateGameObjectAsync ( ) );
         }
     }
 
@@ -171,6 +177,8 @@ public class LoadAssets : MonoBehaviour
             if ( AssetBundleManager.AssetBundleManifestObject == null )
             {
                 restartDownloadingAll ( );
+                isLoadingInProgress = false;
+                yield break;
             }
             // Peeked, not dequeued, so the item still counts in getQueueAssetCount while it loads.
             CharacterDataBundle data_ = ( CharacterDataBundle ) loadAssetQueue.Peek ( );
