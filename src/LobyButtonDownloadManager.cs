@@ -126,6 +126,7 @@ public class LobyButtonDownloadManager
             ZipName =  order.zipName.ToString();
             ButtonHash = order.imgHash;
             BytesReceived = 0;
+            cancelDownload = false;
 
             if (client != null)
             {
@@ -157,6 +158,8 @@ public class LobyButtonDownloadManager
         ButtonReadCompletedEventArgs args=new ButtonReadCompletedEventArgs();
         if (e.Error == null && (!e.Cancelled))
         {
+            try
+            {
             rcounter++;
             long byte_num=0;
             // A missing or unparseable Content-Length gives 0. In that case only an empty body
@@ -183,10 +186,18 @@ public class LobyButtonDownloadManager
                 ExtractZipFile(zipPath, null, outPath);
                 DownloadableBtnCnt = DownloadableBtnCnt - 1;
             }
+            }
+            catch (Exception ex)
+            {
+                Debug.LogError("Downloading error " + ex);
+            }
+            finally
+            {
             if (currentDownloadStream != null)
             {
                 currentDownloadStream.Close();
                 currentDownloadStream = null;
+            }
             }
         }
         else
@@ -199,10 +210,14 @@ public class LobyButtonDownloadManager
         {
             OnDownloadButtonCompleted(sender, new TalkEventArgs.GenericEventArgs<OpenReadCompletedEventArgs, ButtonReadCompletedEventArgs>(e, args));
         }
+        bool isCurrent = wb == client;
         wb.Dispose();
         wb = null;
-        IsDownloading = false;
-        ProcessDownloadQueue();
+        if (isCurrent)
+        {
+            IsDownloading = false;
+            ProcessDownloadQueue();
+        }
     }
 
     /// <summary>
