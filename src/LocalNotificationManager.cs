@@ -37,11 +37,12 @@ public class LocalNotificationManager : MonoSingleton<LocalNotificationManager>
 	} 
 	
 	/// <summary>
-	/// Start runs after Awake, so CancelAll also drops the daily reminder Awake just scheduled.
+	/// Start runs after Awake, so the daily reminder is scheduled again after CancelAll.
 	/// </summary>
 	void Start()
 	{
 		ClearAllNotifications();
+		SetDailyRewardNotificationMessage();
 	}
 	
 	public void ClearAllNotifications() 

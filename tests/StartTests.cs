@@ -13,6 +13,8 @@ public class StartTests
 		Game.Until(() => Host.Screen().Contains("ChipsText  \"" + game.Player.Coins + "\""));
 		Assert.Contains("GemsText  \"" + game.Player.Gems + "\"", Host.Screen());
 		Assert.Contains("NameText  \"" + name + " ( Lvl 1 )\"", Host.Screen());
+		// Start-up cancels every notification, then sets the daily reminder again.
+		Assert.True(Host.Log.FindLastIndex(l => l.StartsWith("notification: setLocalNotification 111 ")) > Host.Log.FindLastIndex(l => l == "notification: CancelAll"));
 
 		game.Start(game.Device, Path.Combine(Path.GetTempPath(), "game-tests", game.Device));
 		Assert.Equal(name, MainApp().CurrentUser.FriendName);
