@@ -210,7 +210,7 @@ public class MainMenu : MonoBehaviour
 		spellPanel.sizeDelta = new Vector2 (panelWidth, panelHeight);
 		CenterPanelTweenPos.gameObject.transform.SetParent (viewPort.transform);
 		scrollRect.gameObject.SetActive (true);
-		parentPanel.sizeDelta = new Vector2 (4.0f * panelWidth, parentPanel.sizeDelta.y);
+		parentPanel.sizeDelta = new Vector2 (5.0f * panelWidth, parentPanel.sizeDelta.y);
 		scrollRect.horizontalScrollbar.value = 0.5f;
 	}
 
