@@ -676,8 +676,9 @@ namespace NordaVel.Game
 						int index = Convert.ToInt32(indexStr);
 						NordaVelPlayer thisUser = this.getPlayerAtIndex (index);
 						if (thisUser == null) {
-							// Runs only when no player is stored at this key, so it stores a null
-							// entry under that key and makes it the local seat.
+							// Runs only when no player is stored at this key, so it stores a player
+							// for the current user under that key and makes it the local seat.
+							thisUser = new NordaVelPlayer(MainApp.m_mainApp.CurrentUser);
 							this.addMe (thisUser, index);
 						}
 					}
