@@ -25,11 +25,11 @@ namespace NordaVel.Helpers
 		}
 		
 		/// <summary>
-		/// Equality compares suit only; rank is ignored.
+		/// Equality compares both suit and rank.
 		/// </summary>
 		public bool Equals (Card other)
 		{
-			if (other.Suit == this.Suit) {
+			if (other.Suit == this.Suit && other.Rank == this.Rank) {
 				return true;
 			}
 			return false;
