@@ -61,6 +61,13 @@ namespace NordaVel.Helpers
 			yield return null;			
     	}
 		
+		private static string getCacheFileName(string url_)
+		{
+			foreach (char c in System.IO.Path.GetInvalidFileNameChars())
+				url_ = url_.Replace(c, '_');
+			return url_;
+		}
+		
 		public static Sprite GetResourceImage(string resourceName)
 		{
 			string path = resourceName;			
@@ -139,8 +146,8 @@ namespace NordaVel.Helpers
 		{
 			if (!string.IsNullOrEmpty(url_) )
 			{
-				// The URL itself is used as the cache file name under the persistent data path.
-				byte[] savedImage_ = getSavedImage(Application.persistentDataPath + "/" + url_);
+				// A file name built from the URL is used as the cache file under the persistent data path.
+				byte[] savedImage_ = getSavedImage(Application.persistentDataPath + "/" + getCacheFileName(url_));
 				
 				if(savedImage_!= null)
 				{			
@@ -162,9 +169,8 @@ namespace NordaVel.Helpers
 						image_.sprite = spr;
 						image_.overrideSprite = spr;
 						www.Dispose();
-						// The returned enumerator is never started, so this call writes nothing to
-						// the cache.
-						saveImage(Application.persistentDataPath + "/" +url_,Tex2D.EncodeToPNG());
+						// Yielding the enumerator runs the save as a nested coroutine.
+						yield return saveImage(Application.persistentDataPath + "/" +getCacheFileName(url_),Tex2D.EncodeToPNG());
 					}
 				}
 			}
