@@ -190,6 +190,13 @@ namespace NordaVel.Helpers
                     if (temp.unique_BattleID.Equals(newresult.unique_BattleID))
                     {
                         savedResultData.Remove(temp);
+                        // Newer entries move up one so the ranks stay contiguous up to 20.
+                        foreach (ResultSaveStruct other in savedResultData)
+                        {
+                            if (other.resultCount < temp.resultCount)
+                                other.resultCount++;
+                        }
+                        i--;
                     }
                 }
                 // With 5 entries stored, the new one gets rank 20 - 5 = 15.
