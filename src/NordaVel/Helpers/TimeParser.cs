@@ -36,14 +36,14 @@ namespace NordaVel.Helpers
             if (lastTime.DayOfYear == currentTime.DayOfYear)
             {
                 TimeSpan t = currentTime - lastTime;
-                // Only values above 1 take this branch, so exactly 1 hour falls through to minutes
-                // and 1 minute to seconds.
-                if (t.Hours > 1)
+                // Values of 1 or more take this branch, so any whole hour shows in hours
+                // and any whole minute in minutes.
+                if (t.Hours >= 1)
                 {
                     resultStr = t.Hours.ToString() + " hours ago";
                 }
 
-                else if (t.Minutes > 1)
+                else if (t.Minutes >= 1)
                 {
                     resultStr = t.Minutes.ToString() + " mins ago";
                 }
