@@ -28,6 +28,7 @@ namespace NordaVel.NetworkInterface
         internal void Update()
         {
             #region key mapping for debug
+#if UNITY_EDITOR || DEVELOPMENT_BUILD
 
             if (Input.GetKeyDown(KeyCode.Q))
             {
@@ -37,6 +38,7 @@ namespace NordaVel.NetworkInterface
             {
                 doLoginAsGuest();
             }
+#endif
 
 
             #endregion
