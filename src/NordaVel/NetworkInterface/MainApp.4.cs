@@ -640,12 +640,14 @@ namespace NordaVel.NetworkInterface
 						if (isCurrentUser)
 						{
 							Jid jid = string.IsNullOrEmpty(CurrentFriendJabberId) ? null : new Jid(CurrentFriendJabberId);
-							VCardManager.GetVCard(jid.Str(), CurrentFriendVcardhashId, jid.Domain, isCurrentUser);
+							if (jid != null)
+								VCardManager.GetVCard(jid.Str(), CurrentFriendVcardhashId, jid.Domain, isCurrentUser);
 						}
 						else
 						{
 							Jid jid = string.IsNullOrEmpty(CurrentFriendJabberId) ? null : new Jid(CurrentFriendJabberId);
-							VCardManager.GetVCard(jid.Str(), CurrentFriendVcardhashId, jid.Domain, isCurrentUser);
+							if (jid != null)
+								VCardManager.GetVCard(jid.Str(), CurrentFriendVcardhashId, jid.Domain, isCurrentUser);
 						}
 					}
 				}
@@ -1063,10 +1065,9 @@ namespace NordaVel.NetworkInterface
 		{
 			m_appDelegate.OnPlayerUpdateMoneyReceived(infoData);
 
-			// The enable flag is read from infoData after TournamentInfoData is set to that same
-			// object, so the comparison compares a value with itself and the change event does not
-			// fire.
-			bool tournamentEnableStatus = infoData.enableTournament;
+			// The previous enable flag is read before TournamentInfoData is replaced, so the
+			// change event fires when the flag changes.
+			bool tournamentEnableStatus = TournamentInfoData.enableTournament;
 
 			TournamentInfoData = infoData;
 
