@@ -1036,7 +1036,7 @@ namespace NordaVel.NetworkInterface{
         {
             MainApplication.mApp.hideWaitingForServerUI();
             //For Deassociation failiure
-            if (errorStr.Equals("Deassociate Unsuccessful"))
+            if (string.Equals(errorStr, "Deassociate Unsuccessful"))
             {
                 
             }
