@@ -910,7 +910,7 @@ namespace NordaVel.NetworkInterface
 
         public byte[] GetPlayerVCard(string id)
         {
-            string filePath = AppData.AVATAR_DIRECTORY + "\\" + id + ".png";
+            string filePath = AppData.AVATAR_DIRECTORY + "//" + id + ".png";
             byte[] vcardByte = null;
             if (File.Exists(filePath))
             {
