@@ -179,9 +179,14 @@ namespace NordaVel.Tasks
 				}
 				FireGetAchievementDetailError(msg);
 			}else {
-				// On a result the query element is dereferenced without a null check. The arena
+				// On a result a missing query element is reported as an error. The arena
 				// and rematch tasks do check it at this point.
 				XmlElement get_achievement_detail = stanza.FirstNamed(QN_MELVIZO_GET_CARDROYALE_ACHIEVEMENTS_QUERY);
+				if (get_achievement_detail == null)
+				{
+					FireGetAchievementDetailError("Invalid response from server.");
+					return;
+				}
 
 				List<AcheivementDetailInfoStruct> leaderBoardList = new List<AcheivementDetailInfoStruct>();
 
