@@ -207,14 +207,14 @@ namespace NordaVel.Tasks
 			} else {
 				
 				
-				// A result with no query child makes xmlQuery null, and the next FirstNamed
-				// throws.
+				// A result with no query child makes xmlQuery null, which is handled like a
+				// missing friend element.
 				XmlElement xmlQuery = stanza.FirstNamed(QN_MELVIZO_GET_TEENPATTI_LEADERBOARD_QUERY);
 				
 				List<LeaderboardItemInfo> leaderBoardList = new LeaderboardItemInfoList ();
 				
 				// With no friend element, success is still raised, carrying an empty list.
-				XmlElement xmlFriend = xmlQuery.FirstNamed (QN_MELVIZO_GET_MELVIZO_LEADERBOARD_FRIEND);
+				XmlElement xmlFriend = (null != xmlQuery) ? xmlQuery.FirstNamed (QN_MELVIZO_GET_MELVIZO_LEADERBOARD_FRIEND) : null;
 				if (null != xmlFriend) {
 					XmlElement xmlLeader = xmlFriend.FirstNamed (QN_MELVIZO_GET_TEENPATTI_LEADERBOARD_LEADER);
 					
