@@ -137,6 +137,13 @@ namespace NordaVel.Tasks
 			return string.Empty;
 		}
 
+		private static int toIntOrZero (string text)
+		{
+			int value;
+			int.TryParse (text, out value);
+			return value;
+		}
+
 		/// <summary>
 		/// Only type="set" IQs are parsed. Other IQ types that reach this point are still
 		/// acknowledged but raise no event. Any tag missing from the push leaves its field on
@@ -250,10 +257,9 @@ namespace NordaVel.Tasks
 						infoData.tournamentInfo = tournamentInfoNode.BodyText ();
 					}
 					var tournamentrankNode = query.FirstNamed (QN_MELVIZO_PLAYER_TOURNAMENT_RANK);
-					// A missing rank becomes 0. Convert.ToInt32 throws FormatException on an empty
-					// or non-numeric body, and OverflowException on a value outside the int range,
-					// and that aborts the rest of the parse and the event.
-					infoData.tournamentRank = tournamentrankNode == null ? 0 : Convert.ToInt32(tournamentrankNode.BodyText ());
+					// A missing rank becomes 0, as does an empty or non-numeric body or a value
+					// outside the int range.
+					infoData.tournamentRank = tournamentrankNode == null ? 0 : toIntOrZero(tournamentrankNode.BodyText ());
 
 					// Tournament levels are repeated <level> elements inside <tournamentlevels>,
 					// and each holds its own nested <level> tag with the level number. For
@@ -271,25 +277,25 @@ namespace NordaVel.Tasks
 								TournamentLevel level = new TournamentLevel ();
 								var tournamentLevelNode = tournamentLevel.FirstNamed (QN_MELVIZO_PLAYER_LEVEL);
 								if (tournamentLevelNode != null) {
-									// Like the rank, these Convert.ToInt32 calls throw on an empty
-									// or non-numeric body. Fields whose tag is missing keep
-									// whatever TournamentLevel starts with.
-									level.mLevel = Convert.ToInt32 (tournamentLevelNode.BodyText ());
+									// Like the rank, these read as 0 on an empty or non-numeric
+									// body. Fields whose tag is missing keep whatever
+									// TournamentLevel starts with.
+									level.mLevel = toIntOrZero (tournamentLevelNode.BodyText ());
 								}
 
 								var tournamentBuyinNode = tournamentLevel.FirstNamed (QN_MELVIZO_PLAYER_TOURNAMENT_LEVEL_BUYIN);
 								if (tournamentBuyinNode != null) {
-									level.mBuyIn = Convert.ToInt32 (tournamentBuyinNode.BodyText ());
+									level.mBuyIn = toIntOrZero (tournamentBuyinNode.BodyText ());
 								}
 
 								var tournamentRakeNode = tournamentLevel.FirstNamed (QN_MELVIZO_PLAYER_TOURNAMENT_LEVEL_RAKE);
 								if (tournamentRakeNode != null) {
-									level.mRake = Convert.ToInt32(tournamentRakeNode.BodyText ());
+									level.mRake = toIntOrZero(tournamentRakeNode.BodyText ());
 								}
 
 								var tournamentWinAmtNode = tournamentLevel.FirstNamed (QN_MELVIZO_PLAYER_TOURNAMENT_LEVEL_WINAMT);
 								if (tournamentWinAmtNode != null) {
-									level.mWinAmt = Convert.ToInt32(tournamentWinAmtNode.BodyText ());
+									level.mWinAmt = toIntOrZero(tournamentWinAmtNode.BodyText ());
 								}
 
 								var tournamentDisableNode = tournamentLevel.FirstNamed (QN_MELVIZO_PLAYER_TOURNAMENT_LEVEL_DISABLE);
