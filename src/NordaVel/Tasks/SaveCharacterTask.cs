@@ -107,9 +107,9 @@ namespace NordaVel.Tasks
             catch (Exception ex)
             {
                 Debug.LogError(" exception caught in player spawn task sendPlayerSpawn " + ex);
+                return XmppReturnStatus.XMPP_RETURN_BADSTATE;
             }
-            // OK is returned even after a caught exception; in that case stanza_ may still be null
-            // when ProcessStart sends it.
+            // OK is returned only when the request was built completely.
             return XmppReturnStatus.XMPP_RETURN_OK;
         }
 
