@@ -113,6 +113,7 @@ namespace NordaVel.Tasks
 
 		protected override TaskState OnTimeout()
 		{
+			FireUpgradeCardError("Error occured while updating player", false);
 			return base.OnTimeout();
 		}
 		protected string NextId()
