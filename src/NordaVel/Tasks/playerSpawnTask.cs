@@ -136,9 +136,10 @@ namespace NordaVel.Tasks
             }
             catch (Exception ex)
             {
-                // If building the stanza throws, OK is still returned and stanza_ keeps whatever
-                // it held before.
+                // If building the stanza throws, an error status is returned and stanza_ keeps
+                // whatever it held before.
                 Debug.LogError(" exception caught in player spawn task sendPlayerSpawn " + ex);
+                return XmppReturnStatus.XMPP_RETURN_BADSTATE;
             }
 
             return XmppReturnStatus.XMPP_RETURN_OK;
