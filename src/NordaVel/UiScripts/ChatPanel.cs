@@ -372,12 +372,13 @@ namespace NordaVel.UiScripts
 
 
         /// <summary>
-        /// addChat ignores the jid and alternates sides on each call, so the side depends on how
-        /// many calls came before, not on who sent the message.
+        /// addChat compares the bare jid with the current user's, so the side depends on who sent
+        /// the message.
         /// </summary>
         bool isMe = false;
         public void addChat(string msg, string jid)
         {
+            isMe = !string.IsNullOrEmpty(jid) && new Jid(jid).BareJid.Str() == MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
             if (isMe)
             {
                 HandleSelfChat(msg);
@@ -442,14 +443,14 @@ namespace NordaVel.UiScripts
         void RepositionAllChats()
         {
             int count = chatHolder.transform.childCount;
+            chat_temp = null;
             for (int i = count; i > 0; i--)
             {
                 GameObject go = chatHolder.transform.GetChild(i - 1).gameObject;
                 go.name = "chat_" + i;
                 Vector3 position = go.transform.localPosition;
 
-                // chat_temp is never cleared, so later calls stack new bubbles above the last
-                // bubble placed instead of restarting at -200.
+                // chat_temp is cleared at the start of each call, so every pass restarts at -200.
                 if (chat_temp == null)
                 {
                     go.transform.localPosition = new Vector3(position.x, 0 - 200, position.z);
@@ -462,8 +463,11 @@ namespace NordaVel.UiScripts
                 chat_temp = go;
                 height = height + (chat_temp.GetComponent<RectTransform>().rect.height);
             }
-            // The content height is a flat 70 per bubble, not the measured bubble heights.
-            chat_scrollRect.GetComponent<ScrollRect>().content.sizeDelta = new Vector2(chatHolder.GetComponent<RectTransform>().sizeDelta.x, chatHolder.transform.childCount * 70);
+            // The content height is at least 70 per bubble, and grows to cover the stacked bubbles.
+            float contentHeight = chatHolder.transform.childCount * 70;
+            if (chat_temp != null)
+                contentHeight = Mathf.Max(contentHeight, chat_temp.transform.localPosition.y + chat_temp.GetComponent<RectTransform>().rect.height + 200);
+            chat_scrollRect.GetComponent<ScrollRect>().content.sizeDelta = new Vector2(chatHolder.GetComponent<RectTransform>().sizeDelta.x, contentHeight);
 
         }
 
@@ -524,9 +528,16 @@ namespace NordaVel.UiScripts
             // position, and that position is then updated.
             PDMHolder.transform.localPosition = new Vector3(PDMHolderInitalPosition.x, (PDMHolderInitalPosition.y) - height1 - height, PDMHolderInitalPosition.z);
             PDMHolderInitalPosition = PDMHolder.transform.localPosition;
+            float topY = 0;
+            if (PDMHolder.transform.childCount > 0)
+            {
+                topY = float.MinValue;
+                foreach (Transform child in PDMHolder.transform)
+                    topY = Mathf.Max(topY, child.localPosition.y + height1 + height);
+            }
             go.transform.parent = PDMHolder.transform;
             go.transform.localScale = new Vector3(1, 1, 1);
-            go.transform.localPosition = Vector3.zero;
+            go.transform.localPosition = new Vector3(0, topY, 0);
 
             Image sprite = go.GetComponent<Image>();
 
@@ -695,9 +706,19 @@ namespace NordaVel.UiScripts
             // Loaded as a GameObject here, which the Instantiate ... as GameObject casts elsewhere
             // depend on.
             chatPDMPrefab = Resources.Load("ChatPDM") as GameObject;
+            int index = 0;
+            string pdmTextFilePath = Application.persistentDataPath + "/PDM.txt";
+            if (File.Exists(pdmTextFilePath))
+            {
+                foreach (string saved in FileHelper.ReadAllText(pdmTextFilePath).Split('-'))
+                {
+                    if (saved != string.Empty)
+                        InstantiatePDM(saved, true, index++);
+                }
+            }
             for (int i = 0; i < 20; i++)
             {
-                InstantiatePDM(" NordaVel  Chat-" + i, true, i);
+                InstantiatePDM(" NordaVel  Chat-" + i, true, index + i);
             }
         }
 
