@@ -319,10 +319,11 @@ namespace NordaVel.UiScripts
                 if (www.error != null)
                 {
                 }
-                Texture2D tex = new Texture2D(_webcamTexture.width, _webcamTexture.height, TextureFormat.RGB24, true);
+                Texture2D tex = new Texture2D(_WEBCAM_WIDTH, _WEBCAM_HEIGHT, TextureFormat.RGB24, true);
                 www.LoadImageIntoTexture(tex);
                 www.Dispose();
                 www = null;
+                _scale_tex = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f));
 
                 Resources.UnloadUnusedAssets();
 
