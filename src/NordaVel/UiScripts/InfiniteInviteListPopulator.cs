@@ -212,7 +212,7 @@ namespace NordaVel.UiScripts
             {
                 foreach (var item in m_buttonList)
                 {
-                    if (item.transform.position.y > upperLimit)
+                    if (lowerIndex < allFriendList.Count && item.transform.position.y > upperLimit)
                     {
                         // Moves a row down by the height of the whole pool. Example: 10 rows of
                         // 100 units shift it 1000 units.
@@ -315,7 +315,7 @@ namespace NordaVel.UiScripts
             {
                 for (int i = (m_buttonList.Count - 1); i >= 0; i--)
                 {
-                    if (m_buttonList[i].transform.position.y < lowerLimit)
+                    if (lowerIndex - m_buttonList.Count > 0 && m_buttonList[i].transform.position.y < lowerLimit)
                     {
                         lowerIndex--;
                         m_buttonList[i].anchoredPosition = new Vector2(m_buttonList[i].anchoredPosition.x, m_buttonList[i].anchoredPosition.y + (itemHeight * (m_buttonList.Count)));
