@@ -452,7 +452,7 @@ namespace NordaVel.UiScripts{
             {
                 foreach (RectTransform button in m_buttonList)
                 {
-                    if (button.transform.position.y > upperLimit)
+                    if (lowerIndex < allFriendList.Count && button.transform.position.y > upperLimit)
                     {
                         // Moves the row down by the full pool height. For example 10 rows * 100 =
                         // 1000 puts it just below the last row.
@@ -554,7 +554,7 @@ namespace NordaVel.UiScripts{
                 // and the row shows entry 4.
                 for (int i = m_buttonList.Count - 1; i >= 0; i--)
                 {
-                    if (m_buttonList[i].transform.position.y < lowerLimit)
+                    if (lowerIndex - m_buttonList.Count > 0 && m_buttonList[i].transform.position.y < lowerLimit)
                     {
                         lowerIndex--;
                         m_buttonList[i].anchoredPosition = new Vector2(m_buttonList[i].anchoredPosition.x, m_buttonList[i].anchoredPosition.y + (itemHeight * m_buttonList.Count));
