@@ -40,17 +40,18 @@ namespace NordaVel.UiScripts
                 string data = FileHelper.ReadAllText(path);
                 string msg = transform.Find("Label").GetComponent<UILabel>().text;
                 // PDM.txt stores phrases separated by "-". The first phrase is removed with its
-                // trailing dash and any later one with the dashes on both sides: in "hi-ok-bye-",
-                // deleting "ok" removes "-ok-" and leaves "hibye-".
+                // trailing dash and any later one with its dashes replaced by a single dash: in "hi-ok-bye-",
+                // deleting "ok" replaces "-ok-" with "-" and leaves "hi-bye-".
                 if (data.StartsWith(msg + "-"))
                 {
                     msg = msg + "-";
+                    data = data.Substring(msg.Length);
                 }
                 else
                 {
                     msg = "-" + msg + "-";
+                    data = data.Replace(msg, "-");
                 }
-                data = data.Replace(msg, string.Empty);
                 FileHelper.WriteAllText(path,data);
             }
             repositionAllPDMs();
