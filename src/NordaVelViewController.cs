@@ -273,7 +273,7 @@ public class NordaVelViewController : MonoBehaviour
 
     void OnDisable() {
         // Every handler is detached here, so a disabled table gets no more events.
-        // OnRejoinTableError is subscribed in subscribeEvents but is not removed in this list.
+        // OnRejoinTableError stays subscribed while disabled and is removed at destroy.
         unsubscribeAllEvents();
     }
 
@@ -1112,8 +1112,8 @@ public class NordaVelViewController : MonoBehaviour
             // Dequeue only after the handler returns, so an item is never lost mid-dispatch; if a
             // handler throws, the same item stays at the head and is retried on the next frame.
             // The fast path inserts at index 0, so a fast item queued during a handler lands ahead
-            // of the current one, and this removal then drops the fast item instead.
-            m_animationArray.RemoveAt(0);
+            // of the current one; the processed item is removed by reference so the fast item stays.
+            m_animationArray.Remove(itemToProcess);
             processed = true;
         }
 
@@ -1123,5 +1123,6 @@ public class NordaVelViewController : MonoBehaviour
     void OnDestroy()
     {
         Instance = null;
+        MainApp.m_mainApp.OnRejoinTableError -= OnRejoinTableError;
     }
 }
