@@ -108,6 +108,15 @@ public class NotificationManager : MonoBehaviour {
             if (notificationQueue.Peek().notifyType == type_)
             {
                 HideCurrentNotification();
+                NotificationStruct[] notifications_ = notificationQueue.ToArray();
+                notificationQueue.Clear();
+                for (int i = 0; i < notifications_.Length; i++)
+                {
+                    if (i == 0 || notifications_[i].notifyType != type_)
+                    {
+                        notificationQueue.Enqueue(notifications_[i]);
+                    }
+                }
             }
             else
             {
