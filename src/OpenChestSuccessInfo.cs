@@ -63,6 +63,7 @@ public class OpenChestSuccessInfo : MonoBehaviour
         if (infoQueue.Count > 0)
         {
             isDataReceived = true;
+            isStartCalled = true;
             showCardInfo();
         }
         else
