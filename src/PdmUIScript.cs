@@ -14,6 +14,7 @@ using UnityEngine.UI;
 public class PdmUIScript : MonoBehaviour
 {
     private bool isStartCalled = false;
+    private Coroutine pdmPollRoutine;
     public GameObject myChatObj;
     public GameObject opponentChatObj;
     public GameObject charprefab;
@@ -36,8 +37,9 @@ public class PdmUIScript : MonoBehaviour
         {
             // Stopping first keeps a repeated Initialize from leaving several polling loops
             // running.
-            StopCoroutine(receivePdms());
-            StartCoroutine(receivePdms());
+            if (pdmPollRoutine != null)
+                StopCoroutine(pdmPollRoutine);
+            pdmPollRoutine = StartCoroutine(receivePdms());
         }
     }
 
@@ -96,9 +98,7 @@ public class PdmUIScript : MonoBehaviour
 
     void showChatText(GameObject textHolder, string message_)
     {
-        // Shown first: the bubble's fade deactivates it, and an inactive object's text is not found.
-        textHolder.SetActive(true);
-        Text chatTextOne = textHolder.GetComponentInChildren<Text>();
+        Text chatTextOne = textHolder.GetComponentInChildren<Text>(true);
         if (chatTextOne == null)
         {
             return;
