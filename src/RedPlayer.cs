@@ -328,7 +328,7 @@ public class RedPlayer : Character
 
     if (animationController != null)
     {
-      animationController.setInfo(IsMe, AnimationController.animationTypeEnum.MECHANIM, "State");
+      animationController.setInfo(IsMe_, AnimationController.animationTypeEnum.MECHANIM, "State");
     }
 
     // totalHealth must be set before setHealth and before any draw, because the health text and
@@ -436,7 +436,10 @@ public class RedPlayer : Character
         gameObject.SetActive(isObjectActivated);
       }
 
-      animationController.m_update(shouldSimulate);
+      if (animationController != null)
+      {
+        animationController.m_update(shouldSimulate);
+      }
     }
   }
 
