@@ -42,9 +42,9 @@ public class ShowCardIndexSpawned : MonoBehaviour
         }
         else
         {
-            // Without a combination name the whole info panel is hidden, but the cards below are
+            // Without a combination name only the name text is hidden, and the cards below are
             // still filled.
-            gameObject.SetActive(false);
+            combinationNameText.gameObject.SetActive(false);
         }
 
         int counter = 0;
