@@ -25,6 +25,7 @@ public class SpellElement : MonoBehaviour{
     public Image headingBaseImg;
     public Image borderImg;
     bool isUpgradable = false;
+    bool hasData = false;
 
     int level;
     int currentXp;
@@ -190,6 +191,7 @@ public class SpellElement : MonoBehaviour{
     public void SetElementData(NordaVelCharacterDetailsStruct data)
     {
         SubScreenPopUps.Instance.OnCrossClicked();
+        bool levelledUp = hasData && characterId == data.m_charID && data.m_level > level;
 
         // The upgradable flag is only ever set to true and never cleared on later calls.
         if (data.m_currentXP >= data.m_targetXP)
@@ -203,7 +205,11 @@ public class SpellElement : MonoBehaviour{
         type = data.m_type;
         characterId = data.m_charID;
         UpdateUI(data);
-        characterUpgrated();
+        hasData = true;
+        if (levelledUp)
+        {
+            characterUpgrated();
+        }
     }
 
     public void onCharacterClick()
