@@ -168,11 +168,12 @@ public class SpellPanel : MonoBehaviour {
 
 		}
 
-		// Looks up by the "cardDeck" name prefix, while elements here are named "spellDeck".
-		GameObject card = GameObject.Find("cardDeck"+currentId);
+		// Looks up the unlocked grid by the "spellDeck" name prefix used for elements here.
+		Transform card = unlockedSpellParent.Find("spellDeck"+currentId);
 		if(card != null)
 		{
 			card.GetComponent<SpellElement>().onCharacterClick();
+			elementContainer.localPosition = new Vector3(elementContainer.localPosition.x,card.GetComponent<SpellElement>().getPosY(),elementContainer.localPosition.z);
 		}
 	}
 
