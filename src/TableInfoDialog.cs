@@ -78,6 +78,7 @@ public class TableInfoDialog : MonoBehaviour
         tp.PlayForward();
         
         yield return new WaitForSeconds(tp.duration);
+        infoDialog.transform.localPosition = tp.from;
         Destroy(tp);
         infoDialog.GetComponent<UIPanel>().alpha = 0;
         closeButton.transform.localScale = Vector3.zero;
