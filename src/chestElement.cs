@@ -72,7 +72,7 @@ public class chestElement : MonoBehaviour
 		eventUpdateUI -= UpdateOnMainThread;
 		if(MainApp.m_mainApp != null)
 		{
-			MainApp.m_mainApp.OnUnlockSuccess -= new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs1<string>>(OnUnlockSuccessHandler);
+			MainApp.m_mainApp.OnUnlockingChestSuccess -= new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs1<string>>(OnUnlockSuccessHandler);
 		}
 	}
 
@@ -90,7 +90,7 @@ public class chestElement : MonoBehaviour
     {
         string logString = String.Format("setWinChests {0} {1} {2} {3} {4}", chest.lockstate, chest.slot, chest.timeRemaining, chest.GetChestType(), chest.unlockduration);
         // A negative or missing time falls back to 10000 seconds.
-        if (chest.timeRemaining.Contains("-") || string.IsNullOrEmpty(chest.timeRemaining))
+        if (string.IsNullOrEmpty(chest.timeRemaining) || chest.timeRemaining.Contains("-"))
         {
             timeRemaining = 10000;
         }
@@ -158,8 +158,9 @@ public class chestElement : MonoBehaviour
             SubScreenPopUps.Instance.showWinningChestDialogInfo();
             SubScreenPopUps.Instance.winningChestInfoDialog.fillDataStartUnlocking(unlockDuration.ToString(), cardCount, coins, slotId, ESlotType.eSlotTypeWinner, chestType, name, noOfgemsToUnlock, chestState);
 
-			// The handler is attached here to OnUnlockingChestSuccess but removed from
-			// OnUnlockSuccess.
+			// The handler is attached here once to OnUnlockingChestSuccess and removed from
+			// the same event.
+			MainApp.m_mainApp.OnUnlockingChestSuccess -= new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs1<string>>(OnUnlockSuccessHandler);
 			MainApp.m_mainApp.OnUnlockingChestSuccess += new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs1<string>>(OnUnlockSuccessHandler);
         }
         else if (chestState == EChestState.eChestStateUnlocking)
@@ -174,7 +175,7 @@ public class chestElement : MonoBehaviour
         // Every slot hears the event; only the slot whose id matches acts.
         if (slotId != e.data_)
             return;
-        MainApp.m_mainApp.OnUnlockSuccess -= 
+        MainApp.m_mainApp.OnUnlockingChestSuccess -= 
             new System.EventHandler<libjingleCSharp.Source.talk_base.TalkEventArgs.GenericEventArgs1<string>>(OnUnlockSuccessHandler);
         chestState = EChestState.eChestStateUnlocking;
         ChestBoxAnimator chestAnimator = chestBoxAnim;
@@ -212,9 +213,10 @@ public class chestElement : MonoBehaviour
         {
             long currentTime = TimeParser.getCurrentTimeInSec();
             // Takes off the time gone since the data arrived; e.g. 600 s left, received at 1000,
-            // now 1100 gives 500 s. The result is written back, so each redraw takes off time
-            // again from the same stamp.
+            // now 1100 gives 500 s. The result is written back and the stamp moves to now, so
+            // each redraw takes off only the time since the last one.
             timeRemaining = timeRemaining + m_timeDataReceived - currentTime;
+            m_timeDataReceived = currentTime;
             unlockingChestImg.SetActive(true);
             unlockingChestImg.transform.Find("ChestBoxImg").GetComponent<Image>().sprite = Util.getchestBoxImg(chestType, string.Empty);
 			m_timerObj.StartTimer(timeRemaining, noOfgemsToUnlock, unlockDuration, new Action(TimeUP));
