@@ -69,10 +69,10 @@ namespace libjingleCSharp.Source.engine
         }
 
         /// <summary>
-        /// This is declared virtual, not override, so it hides the base OnTimeout; whether it runs
-        /// depends on how the base class calls the timeout handler.
+        /// This overrides the base OnTimeout, so it runs when the base class calls the timeout
+        /// handler.
         /// </summary>
-        public virtual TaskState OnTimeout()
+        protected override TaskState OnTimeout()
         {
             
             SignalError(EventArgs.Empty);
