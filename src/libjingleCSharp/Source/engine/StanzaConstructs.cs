@@ -157,8 +157,8 @@ namespace libjingleCSharp.Source.engine
         public string OrigNumber { get; set; }
 
         /// <summary>
-        /// Equality needs both numbers to match. GetHashCode is not overridden, so hash-based
-        /// collections won't treat equal instances as the same key.
+        /// Equality needs both numbers to match. GetHashCode combines the same two numbers, so
+        /// equal instances hash alike.
         /// </summary>
         public bool Equals(MessagingContactInfo other)
         {
@@ -175,6 +175,17 @@ namespace libjingleCSharp.Source.engine
                 return false;
             }
             return this.Equals(obj as MessagingContactInfo);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (MNumber == null ? 0 : MNumber.GetHashCode());
+                hash = hash * 31 + (OrigNumber == null ? 0 : OrigNumber.GetHashCode());
+                return hash;
+            }
         }
     }
 
