@@ -1,4 +1,4 @@
-// Account jobs (jobs.md 2.1, 2-8): Google sign-in and link, the switch-account dialog, Google disconnect,
+// Account jobs: Google sign-in and link, the switch-account dialog, Google disconnect,
 // Facebook connect (kept across a restart) and disconnect, a cancelled Facebook login from the invite list,
 // retry after a replaced connection, a failed Google sign-in, the push setting.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 52-55, 59 and 60: in a running match, a spell and a reserve slot bought with gems (and one refused for
+// In a running match, a spell and a reserve slot bought with gems (and one refused for
 // too few gems) and a character saved into the reserve and deployed from it; against a second player on its own
 // connection, quick chat both ways, a rematch both want, and a rematch given up.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 9, 10, 50, 51, 56, 57 and 58: a public battle against the server's stand-in opponent, from the main
+// A public battle against the server's stand-in opponent, from the main
 // menu's Battle button to the result and back, a cancelled search, and a forfeit.
 using System.Collections.Generic;
 using System.Linq;

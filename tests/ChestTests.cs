@@ -1,4 +1,4 @@
-// Jobs 23-27: the main menu's free, crown and won chests, opened and unlocked through the stand-in
+// The main menu's free, crown and won chests, opened and unlocked through the stand-in
 // server. Winning a chest, winning crowns or waiting out an unlock can't be done here, so those
 // tests set the server's record and have the client ask for its chest info again, as at a start.
 using System;

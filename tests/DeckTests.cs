@@ -1,4 +1,4 @@
-// Jobs 21 and 34-37: arenas, the deck, card details, upgrades and the deck tutorials (a new player owns Wizard
+// Arenas, the deck, card details, upgrades and the deck tutorials (a new player owns Wizard
 // besides the six default cards, and a chest may bring Goblin; 21 amrit allowed, 21 used).
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Job 62: a deep link the app is opened with (Host.LaunchUrl, read through the Android bridge's geturl)
+// A deep link the app is opened with (Host.LaunchUrl, read through the Android bridge's geturl)
 // goes through DeepLink.PerformDeepLinkOnUrl to the screen or entry its action names; any other URL goes
 // to the browser. The game starts with one link; the others come as the app returns from the background.
 using System.Linq;

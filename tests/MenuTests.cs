@@ -1,4 +1,4 @@
-// Jobs 18-22 and 38-45: the main menu's pop-ups (settings, leaderboard, profile, achievements, battle
+// The main menu's pop-ups (settings, leaderboard, profile, achievements, battle
 // report, game messages), its tabs, info button and exit dialog, and the dialogs the server's operators push.
 using System;
 using System.IO;

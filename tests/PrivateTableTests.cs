@@ -1,4 +1,4 @@
-// Jobs 11-15 and 40: challenges between two players side by side. The game runs one player; the other is the
+// Challenges between two players side by side. The game runs one player; the other is the
 // game's own XMPP client (NordaVelJabber, the requests and pushes its code makes and hears) logged in as a
 // guest of its own device. A challenge opens a private table, the WhatsApp link, the invite list and the
 // leaderboard invite the friend, a cancel and a decline reach the other player, an accept starts the match.

@@ -1,4 +1,4 @@
-// Jobs 28-33 and 16: the shop and gems tabs through the stand-in server and billing. Each test sets the
+// The shop and gems tabs through the stand-in server and billing. Each test sets the
 // player's gems on the server (with a money push, as the server sends) so its prices decide the outcome.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Job 1: the game logs in automatically as a guest and reaches the main menu.
+// The game logs in automatically as a guest and reaches the main menu.
 using System.IO;
 using EngineHost;
 using Xunit;

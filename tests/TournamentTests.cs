@@ -1,4 +1,4 @@
-// Jobs 17, 46-49: the tournaments from the main menu (list, rules, prizes), joining one for its fee (refused
+// The tournaments from the main menu (list, rules, prizes), joining one for its fee (refused
 // without the gems), a tournament battle whose counts come back with the winner push, and the prize claim.
 // Winning or losing a whole run can't be waited out here, so those tests set the server's record and have the
 // client ask for the tournaments again, as at a start.

@@ -1,4 +1,4 @@
-// Job 61: a new player is shown the guided first battle from the start, plays it to its end against the
+// A new player is shown the guided first battle from the start, plays it to its end against the
 // simulated opponent and reaches the main menu; the server records the end, and the next start goes
 // straight to the main menu.
 using System;
