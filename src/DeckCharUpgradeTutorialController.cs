@@ -280,7 +280,7 @@ public class DeckCharUpgradeTutorialController : MonoBehaviour
     /// Appends one character every 0.1 seconds onto the existing text; nothing shown here starts
     /// it.
     /// </summary>
-    IEnumerator test(string strToShow_)
+    IEnumerator typeMessage(string strToShow_)
     {
         int i = 0;
         while (i < strToShow_.Length)

@@ -250,7 +250,7 @@ public class DeckTutorialController : MonoBehaviour
     /// <summary>
     /// Types text one character per 0.1 seconds after whatever is already shown.
     /// </summary>
-    IEnumerator test(string strToShow_)
+    IEnumerator typeMessage(string strToShow_)
     {
         int i = 0;
         while (i < strToShow_.Length)
