@@ -79,7 +79,7 @@ public class GameManager : MonoBehaviour
     Dictionary<int, ImmediateSpell> spellListToDebug = new Dictionary<int, ImmediateSpell>();
     int tempcounter;
 
-    int FIGHT_DISTANCE = 1000;
+    int FIGHT_DISTANCE = GameConst.FIGHT_DISTANCE;
     int SYNC_TIME_FOR_DELAY = 50;
     int MAX_SIMUL_TIME_DIFF_DT = 30;
     int ALLOWED_DT_DIFF_CLIENT_SERVER = 15;
