@@ -375,19 +375,16 @@ namespace NordaVel.UiScripts
         /// addChat compares the bare jid with the current user's, so the side depends on who sent
         /// the message.
         /// </summary>
-        bool isMe = false;
         public void addChat(string msg, string jid)
         {
-            isMe = !string.IsNullOrEmpty(jid) && new Jid(jid).BareJid.Str() == MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
+            bool isMe = !string.IsNullOrEmpty(jid) && new Jid(jid).BareJid.Str() == MainApp.m_mainApp.CurrentUser.FriendJid.BareJid.Str();
             if (isMe)
             {
                 HandleSelfChat(msg);
-                isMe = false;
             }
             else
             {
                 HandleOthersChat(msg);
-                isMe = true;
             }
         }
 
