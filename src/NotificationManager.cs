@@ -108,15 +108,7 @@ public class NotificationManager : MonoBehaviour {
             if (notificationQueue.Peek().notifyType == type_)
             {
                 HideCurrentNotification();
-                NotificationStruct[] notifications_ = notificationQueue.ToArray();
-                notificationQueue.Clear();
-                for (int i = 0; i < notifications_.Length; i++)
-                {
-                    if (i == 0 || notifications_[i].notifyType != type_)
-                    {
-                        notificationQueue.Enqueue(notifications_[i]);
-                    }
-                }
+                removeNotificationType(type_, true);
             }
             else
             {
@@ -146,17 +138,17 @@ public class NotificationManager : MonoBehaviour {
          notificaitonObj.SetActive(false);
      }
 
-    public void removeNotificationType(NotificationType type_)
+    public void removeNotificationType(NotificationType type_, bool keepDisplayed = false)
     {
         // The queue is rebuilt without that type, keeping the rest in order. This includes the
-        // head, even if it is on screen.
+        // head, even if it is on screen, unless keepDisplayed leaves it for its tween to dequeue.
         NotificationStruct[] notifications_ = notificationQueue.ToArray();
         notificationQueue.Clear();
-        foreach (var notification in notifications_)
+        for (int i = 0; i < notifications_.Length; i++)
         {
-            if (notification.notifyType != type_)
+            if ((keepDisplayed && i == 0) || notifications_[i].notifyType != type_)
             {
-                notificationQueue.Enqueue(notification);
+                notificationQueue.Enqueue(notifications_[i]);
             }
         }
     }
