@@ -110,9 +110,7 @@ public class InAppUIScript : MonoBehaviour
     {
         // Like a product update, an inventory result forces a full rebuild so promotion items pick
         // up their store prices.
-        isInitialized = false;
-        contentHeight = 0;
-        Initialize();
+        inappProductsReceived(sender, e);
     }
     
 
