@@ -151,8 +151,9 @@ namespace libjingleCSharp.Source.XMPP
 		/// <summary>
 		/// The client does no in-band registration, so there are no register errors to report.
 		/// </summary>
-		public void GetRegisterErrorStrings(string code, string type, string name, string text)
+		public void GetRegisterErrorStrings(out string code, out string type, out string name, out string text)
 		{
+			code = type = name = text = string.Empty;
 		}
 
 		public XmppReturnStatus SendStanza(XmlElement stanza)

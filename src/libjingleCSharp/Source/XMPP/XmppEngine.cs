@@ -111,8 +111,8 @@ namespace libjingleCSharp.Source.XMPP
 		event EventHandler<TalkEventArgs.CaptchaRegisterListEventArgs> CaptchaRegisterListResult;
 
 		/// <summary>
-		/// Takes the register error details: code, type, name and text.
+		/// Hands back the register error details: code, type, name and text.
 		/// </summary>
-		void GetRegisterErrorStrings(string code, string type, string name, string text);
+		void GetRegisterErrorStrings(out string code, out string type, out string name, out string text);
 	}
 }

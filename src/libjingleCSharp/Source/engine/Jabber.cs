@@ -518,7 +518,7 @@ namespace libjingleCSharp.Source.engine
 			}
 		}
 
-		public void GetRegisterErrorStrings(string code, string type, string name, string text)
+		public void GetRegisterErrorStrings(out string code, out string type, out string name, out string text)
 		{
 			code = register_error_code_;
 			type = register_error_type_;
@@ -1123,7 +1123,7 @@ namespace libjingleCSharp.Source.engine
 					XmppError xe = iXmppClient_.GetError(ref err);
 					int showerr = (int)err; // Hmm almost 0 weird right
 
-					iXmppClient_.GetRegisterErrorStrings(register_error_code_, register_error_type_, register_error_name_, register_error_text_);
+					iXmppClient_.GetRegisterErrorStrings(out register_error_code_, out register_error_type_, out register_error_name_, out register_error_text_);
 
 					string str = strerror(xe);
 					jabberStateString_ = "Logged Out...";
