@@ -326,10 +326,7 @@ namespace libjingleCSharp.Source.engine
             return m_settings[i].m_Val;
         }
 
-        /// <summary>
-        /// Parameters are passed by value, so the caller never sees the values assigned here.
-        /// </summary>
-        public void GetAt(int i, string key, string val)
+        public void GetAt(int i, out string key, out string val)
         {
             key = m_settings[i].m_Key;
             val = m_settings[i].m_Val;
