@@ -702,10 +702,8 @@ namespace Managers
 
 		public void OnGoogleLoginRetryPressed()
 		{
-			// This hides and dequeues first, so the Peek reads the next dialog and throws if none
-			// is queued.
-			hideDialog();
 			DialogInfoStruct info_ = dialogQueue.Peek();
+			hideDialog();
 			bool doLogout = false;
 			if (!MainApp.m_mainApp.isLoggedOut())
 			{
