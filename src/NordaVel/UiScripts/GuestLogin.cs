@@ -14,7 +14,7 @@ namespace NordaVel.UiScripts
     {
         private WebCamTexture _webcamTexture;
         private Sprite _scale_tex;
-        private MelvizoImagePicker _ImagePicker;
+        private MelvizoImagePicker _ImagePicker = new MelvizoImagePicker();
         private GameObject _previouslySelctedAvatar;
         private int _WEBCAM_WIDTH = 96;
         private int _WEBCAM_HEIGHT = 96;
